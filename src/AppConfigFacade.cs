@@ -16,6 +16,7 @@ using Encore.Utilities;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Infrastructure = Encore.BL.Infrastructure;
 using Validation = Encore.BL.Validation;
+using EntitySettingDefinition = Encore.DataContainers.Entity.EntitySettingDefinition;
 
 namespace Encore.BL
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Encore.DataContainers.Entity;
 using Encore.DAL.Interface;
+using EntitySettingDefinition = Encore.DataContainers.Entity.EntitySettingDefinition;
 
 namespace Encore.BL
 {	

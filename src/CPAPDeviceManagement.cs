@@ -1,0 +1,6 @@
+namespace Encore.BL
+{
+    public class CPAPDeviceManagement
+    {
+    }
+}

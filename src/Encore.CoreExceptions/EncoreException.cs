@@ -1,0 +1,6 @@
+namespace Encore.CoreExceptions
+{
+    public class EncoreException : System.Exception
+    {
+    }
+}

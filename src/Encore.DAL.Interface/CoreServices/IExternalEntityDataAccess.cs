@@ -1,0 +1,6 @@
+namespace Encore.DAL.Interface.CoreServices
+{
+    public interface IExternalEntityDataAccess
+    {
+    }
+}

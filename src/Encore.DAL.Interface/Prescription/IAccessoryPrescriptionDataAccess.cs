@@ -1,0 +1,6 @@
+namespace Encore.DAL.Interface.Prescription
+{
+    public interface IAccessoryPrescriptionDataAccess
+    {
+    }
+}

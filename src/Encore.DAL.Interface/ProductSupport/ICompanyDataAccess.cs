@@ -1,0 +1,6 @@
+namespace Encore.DAL.Interface.ProductSupport
+{
+    public interface ICompanyDataAccess
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Encore.DAL.Publisher.Events
+{
+    public class PatientActivationStatusChangedEvent
+    {
+    }
+}

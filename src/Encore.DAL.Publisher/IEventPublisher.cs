@@ -1,0 +1,6 @@
+namespace Encore.DAL.Publisher
+{
+    public interface IEventPublisher
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Encore.DataContainers
+{
+    public enum AccessLevelTypes
+    {
+        Read
+    }
+}

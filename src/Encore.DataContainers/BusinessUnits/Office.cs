@@ -1,0 +1,6 @@
+namespace Encore.DataContainers.BusinessUnits
+{
+    public class Office
+    {
+    }
+}

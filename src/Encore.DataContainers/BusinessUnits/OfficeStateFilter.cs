@@ -1,0 +1,9 @@
+namespace Encore.DataContainers.BusinessUnits
+{
+    public enum OfficeStateFilter
+    {
+        COMPUTERIZED,
+        REGISTERED,
+        UNFILTERED
+    }
+}

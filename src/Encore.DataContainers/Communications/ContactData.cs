@@ -1,0 +1,6 @@
+namespace Encore.DataContainers.Communications
+{
+    public class ContactData
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Encore.DataContainers.Communications
+{
+    public enum ReminderStatus
+    {
+        Completed,
+        Deleted,
+        Pending
+    }
+}

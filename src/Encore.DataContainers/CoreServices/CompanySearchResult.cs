@@ -1,0 +1,6 @@
+namespace Encore.DataContainers.CoreServices
+{
+    public class CompanySearchResult
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Encore.DataContainers.CoreServices
+{
+    public enum CompanyTypes
+    {
+
+    }
+}

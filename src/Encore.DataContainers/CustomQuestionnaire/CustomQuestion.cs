@@ -1,0 +1,6 @@
+namespace Encore.DataContainers.CustomQuestionnaire
+{
+    public class CustomQuestion
+    {
+    }
+}

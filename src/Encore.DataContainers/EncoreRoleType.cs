@@ -1,0 +1,29 @@
+namespace Encore.DataContainers
+{
+    public enum EncoreRoleType
+    {
+        Clerical,
+        ClinicAdmin,
+        Clinician,
+        CompanyAdmin,
+        DMEClinician,
+        DMEUser,
+        MODEM,
+        Modem,
+        None,
+        OFFICE_ADMIN,
+        OFFICE_REPORTS,
+        OFFICE_STAFF,
+        OfficeAdmin,
+        PATIENT,
+        PHYSICIAN,
+        PULMONOLOGIST,
+        Patient,
+        Provider,
+        Reporting,
+        SYS_ADMIN,
+        Supervisor,
+        TECH,
+        UNDEFINED
+    }
+}

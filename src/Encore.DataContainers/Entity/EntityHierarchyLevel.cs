@@ -1,0 +1,10 @@
+namespace Encore.DataContainers.Entity
+{
+    public enum EntityHierarchyLevel
+    {
+        Application,
+        Company,
+        Office,
+        Patient
+    }
+}

@@ -1,0 +1,10 @@
+namespace Encore.DataContainers
+{
+    public enum EquipmentType
+    {
+        Accessory,
+        Humidifier,
+        Mask,
+        Therapy
+    }
+}

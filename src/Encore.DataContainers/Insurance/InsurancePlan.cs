@@ -1,0 +1,6 @@
+namespace Encore.DataContainers.Insurance
+{
+    public class InsurancePlan
+    {
+    }
+}

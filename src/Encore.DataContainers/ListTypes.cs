@@ -1,0 +1,14 @@
+namespace Encore.DataContainers
+{
+    public enum ListTypes
+    {
+        Accessories,
+        Center,
+        ContactReason,
+        ContactType,
+        Humidifier,
+        InsuranceProvider,
+        Masks,
+        Physician
+    }
+}

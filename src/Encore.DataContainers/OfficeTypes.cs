@@ -1,0 +1,8 @@
+namespace Encore.DataContainers
+{
+    public enum OfficeTypes
+    {
+        DME,
+        SleepLab
+    }
+}

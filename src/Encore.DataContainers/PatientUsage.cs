@@ -1,0 +1,6 @@
+namespace Encore.DataContainers
+{
+    public class PatientUsage
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Encore.DataContainers.People
+{
+    public class Patient
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Encore.DataContainers.Prescription
+{
+    public enum ConfigTypes
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace Encore.DataContainers.Prescription
+{
+    public class DeviceRxSetting
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Encore.DataContainers.SR
+{
+    public class SRLicenseAgreedUser
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Encore.DataContainers.UserFields
+{
+    public class UserDefinedFieldsInfo
+    {
+    }
+}

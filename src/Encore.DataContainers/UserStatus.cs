@@ -1,0 +1,11 @@
+namespace Encore.DataContainers
+{
+    public enum UserStatus
+    {
+        ACTIVE,
+        ANY,
+        Active,
+        DELETED,
+        Deleted
+    }
+}

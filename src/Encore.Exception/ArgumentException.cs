@@ -1,0 +1,6 @@
+namespace Encore.Exception
+{
+    public class ArgumentException : System.Exception
+    {
+    }
+}

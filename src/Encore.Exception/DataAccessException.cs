@@ -1,0 +1,6 @@
+namespace Encore.Exception
+{
+    public class DataAccessException : System.Exception
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Encore.Features
+{
+    public class FeatureManager
+    {
+    }
+}

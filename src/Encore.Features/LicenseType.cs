@@ -1,0 +1,7 @@
+namespace Encore.Features
+{
+    public enum LicenseType
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace Encore.Logger
+{
+    public class Log
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Encore.Utilities
+{
+    public class Utility
+    {
+    }
+}

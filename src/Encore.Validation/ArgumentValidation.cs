@@ -1,0 +1,6 @@
+namespace Encore.Validation
+{
+    public class ArgumentValidation
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Encore.BL.Infrastructure
+{
+    public class FrameworkEventPublisher
+    {
+    }
+}

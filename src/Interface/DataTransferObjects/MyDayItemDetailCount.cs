@@ -1,0 +1,6 @@
+namespace Encore.BL.Interface.DataTransferObjects
+{
+    public class MyDayItemDetailCount
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Encore.BL.Interface.Prescription
+{
+    public interface IAccessoryPrescription
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Encore.BL.Security
+{
+    public class UserManagement
+    {
+    }
+}

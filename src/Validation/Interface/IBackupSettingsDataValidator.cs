@@ -1,0 +1,6 @@
+namespace Encore.BL.Validation.Interface
+{
+    public interface IBackupSettingsDataValidator
+    {
+    }
+}

@@ -521,7 +521,7 @@ namespace Encore.BL
 
         public bool CompanyNoteExists(int companyId, Guid noteGuid)
         {
-            return this.iacda.CompanyReminderExists(companyId, noteGuid);
+            return this.iacda.CompanyNoteExists(companyId, noteGuid);
         }
 
         public bool CompanyInteractionExists(int companyId, Guid interactionGuid)

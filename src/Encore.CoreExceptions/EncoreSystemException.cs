@@ -1,6 +1,12 @@
 namespace Encore.CoreExceptions
 {
-    public class EncoreSystemException : System.Exception
+    /// <summary>
+    /// A system-level failure of the product, such as an account that could not be created.
+    /// </summary>
+    public class EncoreSystemException : EncoreException
     {
+        public EncoreSystemException(string message) : base(message) { }
+
+        public EncoreSystemException(string message, System.Exception innerException) : base(message, innerException) { }
     }
 }

@@ -1,8 +1,16 @@
 namespace Encore.DataContainers
 {
+    /// <summary>
+    /// The country a company ships to. CA and Canada are one value under two names (company
+    /// records use the code, the signed-in identity the name), so either name compares equal.
+    /// </summary>
     public enum Country
     {
-        CA,
-        US
+        None = 0,
+        US = 1,
+        CA = 2,
+        Canada = CA,
+        GB = 3,
+        DE = 4
     }
 }

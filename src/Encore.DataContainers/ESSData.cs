@@ -1,6 +1,9 @@
 namespace Encore.DataContainers
 {
-    public class ESSData
+    /// <summary>
+    /// An Epworth Sleepiness Scale questionnaire filled in by a patient.
+    /// </summary>
+    public class ESSData : InteractionData
     {
     }
 }

@@ -1,6 +1,12 @@
 namespace Encore.DataContainers
 {
-    public class EncoreListItem
+    /// <summary>
+    /// An item of a user-maintained list, with its sort order and External ID.
+    /// </summary>
+    public class EncoreListItem : GenericListItem
     {
+        public int SortOrder { get; set; }
+
+        public string ExternalId { get; set; }
     }
 }

@@ -1,6 +1,9 @@
 namespace Encore.DataContainers
 {
-    public class FOSQData
+    /// <summary>
+    /// A Functional Outcomes of Sleep Questionnaire filled in by a patient.
+    /// </summary>
+    public class FOSQData : InteractionData
     {
     }
 }

@@ -1,6 +1,9 @@
 namespace Encore.DataContainers
 {
-    public class FollowUpFormData
+    /// <summary>
+    /// A follow-up form filled in for a patient.
+    /// </summary>
+    public class FollowUpFormData : InteractionData
     {
     }
 }

@@ -1,6 +1,13 @@
 namespace Encore.DataContainers
 {
-    public class PatientActiveData
+    /// <summary>
+    /// The interaction recorded when a patient is activated.
+    /// </summary>
+    public class PatientActiveData : InteractionData
     {
+        public PatientActiveData()
+        {
+            this.InteractionType = InteractionTypes.PatientActive;
+        }
     }
 }

@@ -1,6 +1,13 @@
 namespace Encore.DataContainers
 {
-    public class PatientInactiveData
+    /// <summary>
+    /// The interaction recorded when a patient is inactivated.
+    /// </summary>
+    public class PatientInactiveData : InteractionData
     {
+        public PatientInactiveData()
+        {
+            this.InteractionType = InteractionTypes.PatientInactive;
+        }
     }
 }

@@ -1,6 +1,9 @@
 namespace Encore.DataContainers
 {
-    public class ShortFOSQData
+    /// <summary>
+    /// A short Functional Outcomes of Sleep Questionnaire filled in by a patient.
+    /// </summary>
+    public class ShortFOSQData : InteractionData
     {
     }
 }

@@ -1,6 +1,11 @@
 namespace Encore.DataContainers.Entity
 {
-    public class UserFieldDefinitionEntity
+    /// <summary>
+    /// The kind of record a user-defined field belongs to.
+    /// </summary>
+    public enum UserFieldDefinitionEntity
     {
+        Physician,
+        SleepLab
     }
 }

@@ -1,0 +1,207 @@
+// Stands in for the SQL Server data tier (Encore.DAL.SQLServer): the drop-down lists and the
+// user-maintained lists, read from and saved to the tables of the in-memory database.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Encore.DAL.Interface;
+using Encore.DataContainers;
+using Encore.DataContainers.BusinessUnits;
+using Encore.DataContainers.Communications;
+using Encore.DataContainers.People;
+using Encore.DataContainers.Security;
+
+namespace Encore.DAL.SQLServer
+{
+    /// <summary>
+    /// Drop-down lists: the principal's company lists (contact types and reasons, insurance
+    /// providers, clinicians), every physician and sleep lab, reference lists, a user's patients
+    /// and a company's reminder groups.
+    /// </summary>
+    public class ListDataAccess : IListDataAccess
+    {
+        private static Database Db
+        {
+            get { return Database.Current; }
+        }
+
+        private static int CurrentCompanyId
+        {
+            get
+            {
+                EncoreIdentity identity = Thread.CurrentPrincipal == null ? null : Thread.CurrentPrincipal.Identity as EncoreIdentity;
+                return identity == null ? 0 : identity.CompanyId;
+            }
+        }
+
+        private static string FullName(string lastName, string firstName)
+        {
+            return lastName + ", " + firstName;
+        }
+
+        private static IList<GenericListItem> CompanyList(List<Database.ListItemRow> table)
+        {
+            int companyId = CurrentCompanyId;
+            return table.Where(r => r.CompanyId == companyId)
+                .OrderBy(r => r.SortOrder).ThenBy(r => r.Description, StringComparer.OrdinalIgnoreCase)
+                .Select(r => new GenericListItem(r.Id, r.Description))
+                .ToList();
+        }
+
+        public IList<GenericListItem> GetContactTypeList()
+        {
+            return CompanyList(Db.ContactTypes);
+        }
+
+        public IList<GenericListItem> GetContactReasonList()
+        {
+            return CompanyList(Db.ContactReasons);
+        }
+
+        public IList<GenericListItem> GetInsuranceProviders()
+        {
+            int companyId = CurrentCompanyId;
+            return Db.InsuranceProviders.Where(r => r.CompanyId == companyId)
+                .OrderBy(r => r.Name, StringComparer.OrdinalIgnoreCase)
+                .Select(r => new GenericListItem(r.Id, r.Name))
+                .ToList();
+        }
+
+        public IList<GenericListItem> GetClinicians()
+        {
+            int companyId = CurrentCompanyId;
+            return Db.Clinicians.Where(r => r.CompanyId == companyId)
+                .Select(r => new GenericListItem(r.Id, FullName(r.LastName, r.FirstName)))
+                .OrderBy(i => i.DataValue, StringComparer.OrdinalIgnoreCase)
+                .ToList();
+        }
+
+        private static IList<GenericListItem> PhysicianItems(IEnumerable<Database.PhysicianRow> rows)
+        {
+            return rows.Select(r => new GenericListItem(r.Id, FullName(r.LastName, r.FirstName)))
+                .OrderBy(i => i.DataValue, StringComparer.OrdinalIgnoreCase)
+                .ToList();
+        }
+
+        public IList<GenericListItem> GetPhysicians()
+        {
+            return PhysicianItems(Db.Physicians);
+        }
+
+        public IList<GenericListItem> GetPhysicians(int companyId)
+        {
+            return PhysicianItems(Db.Physicians.Where(r => r.CompanyId == companyId));
+        }
+
+        public IList<GenericListItem> GetGenderList()
+        {
+            return Db.Genders.Select(g => new GenericListItem(g.DataID, g.DataValue)).ToList();
+        }
+
+        public IList<GenericListItem> GetMaritalStatusList()
+        {
+            return Db.MaritalStatuses.Select(g => new GenericListItem(g.DataID, g.DataValue)).ToList();
+        }
+
+        /// <summary>The patients assigned to the user, as "Last, First".</summary>
+        public IList<GenericListItem> GetPatientsByUser(int uid)
+        {
+            return Db.UserPatients.Where(a => a.UserId == uid)
+                .Select(a => Db.Patients.FirstOrDefault(p => p.Id == a.PatientId))
+                .Where(p => p != null)
+                .Select(p => new GenericListItem(p.Id, FullName(p.Patient.AssociatedPerson.LastName, p.Patient.AssociatedPerson.FirstName)))
+                .OrderBy(i => i.DataValue, StringComparer.OrdinalIgnoreCase)
+                .ToList();
+        }
+
+        private static bool IsSleepLab(Office office)
+        {
+            return office.Type == OfficeTypes.SleepLab || office.Type == OfficeTypes.FullServiceSleepLab;
+        }
+
+        public List<GenericListItem> GetSleepLabs()
+        {
+            return Db.Offices.Where(IsSleepLab)
+                .OrderBy(o => o.Name, StringComparer.OrdinalIgnoreCase)
+                .Select(o => new GenericListItem(o.Id, o.Name))
+                .ToList();
+        }
+
+        public IList<Physician> GetAllPhysiciansForCompanyList(string username)
+        {
+            int companyId = UserDataAccess.CompanyIdOfUser(username);
+            return Db.Physicians.Where(r => r.CompanyId == companyId).Select(AppConfigDataAccess.ToPhysician).ToList();
+        }
+
+        public List<Physician> GetCompletePhysicians()
+        {
+            return Db.Physicians.Select(AppConfigDataAccess.ToPhysician).ToList();
+        }
+
+        public List<Office> GetCompleteSleepLabs()
+        {
+            return Db.Offices.Where(IsSleepLab)
+                .OrderBy(o => o.Name, StringComparer.OrdinalIgnoreCase)
+                .Select(OfficeDataAccess.ReadOffice)
+                .ToList();
+        }
+
+        public IList<ReminderGroup> GetReminderGroupsByCompany(int companyId)
+        {
+            return Db.ReadReminderGroups(companyId);
+        }
+
+        /// <summary>
+        /// Saves the item to the row with its DataID in the list of the type: contact types and
+        /// reasons take its value, External ID and sort order, insurance providers and sleep labs
+        /// (Center) its value and External ID, physicians its External ID.
+        /// </summary>
+        public void SetListItem(EncoreListItem item, ListTypes listType)
+        {
+            switch (listType)
+            {
+                case ListTypes.ContactType:
+                case ListTypes.ContactReason:
+                    List<Database.ListItemRow> table = listType == ListTypes.ContactType ? Db.ContactTypes : Db.ContactReasons;
+                    int index = Find(table.FindIndex(r => r.Id == item.DataID), item, listType);
+                    Database.ListItemRow listRow = Database.Copy(table[index]);
+                    listRow.Description = item.DataValue;
+                    listRow.ExternalId = item.ExternalId;
+                    listRow.SortOrder = item.SortOrder;
+                    table[index] = listRow;
+                    break;
+                case ListTypes.InsuranceProvider:
+                    index = Find(Db.InsuranceProviders.FindIndex(r => r.Id == item.DataID), item, listType);
+                    Database.InsuranceProviderRow provider = Database.Copy(Db.InsuranceProviders[index]);
+                    provider.Name = item.DataValue;
+                    provider.ExternalId = item.ExternalId;
+                    Db.InsuranceProviders[index] = provider;
+                    break;
+                case ListTypes.Physician:
+                    index = Find(Db.Physicians.FindIndex(r => r.Id == item.DataID), item, listType);
+                    Database.PhysicianRow physician = Database.Copy(Db.Physicians[index]);
+                    physician.ExternalId = item.ExternalId;
+                    Db.Physicians[index] = physician;
+                    break;
+                case ListTypes.Center:
+                    index = Find(Db.Offices.FindIndex(o => o.Id == item.DataID && IsSleepLab(o)), item, listType);
+                    Office lab = Database.Copy(Db.Offices[index]);
+                    lab.Name = item.DataValue;
+                    lab.ExternalId = item.ExternalId;
+                    Db.Offices[index] = lab;
+                    break;
+                default:
+                    throw new ArgumentException("The " + listType + " list is not saved through the list data access.", "listType");
+            }
+        }
+
+        private static int Find(int index, EncoreListItem item, ListTypes listType)
+        {
+            if (index < 0)
+            {
+                throw new ArgumentException("The " + listType + " list has no item with the id " + item.DataID + ".", "item");
+            }
+            return index;
+        }
+    }
+}

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Configuration;
 using Encore.BL;
+using Encore.DAL.Interface;
 using Encore.DAL.SQLServer;
 using Encore.DataContainers;
 using Encore.DataContainers.BusinessUnits;
@@ -60,6 +61,17 @@ namespace Encore.BL.Tests
             physician.AssociatedPerson.FirstName = "Ann";
             physician.AssociatedPerson.LastName = lastName;
             return physician;
+        }
+
+        private static int NewPatient(int dmeOfficeId, int sleepLabId, int sleepDoctorId)
+        {
+            Patient patient = new Patient();
+            patient.AssociatedPerson.FirstName = "Pat";
+            patient.AssociatedPerson.LastName = Unique("Patient");
+            patient.DmeOffice = new Office { Id = dmeOfficeId };
+            patient.SleepLab = new Office { Id = sleepLabId };
+            patient.SleepDoc.AssociatedPerson.Id = sleepDoctorId;
+            return ((IPatientDataAccess)DIContext.GetObject("PatientDataAccess")).InsertPatient(patient);
         }
 
         private static Office NewLab(string externalId, bool toBeRegistered)
@@ -198,6 +210,10 @@ namespace Encore.BL.Tests
             this.facade.GetClinicianByGuid(this.companyId, found);
             Assert.Equal("Head Nurse", found.AssociatedPerson.LastName);
 
+            int patientId = NewPatient(this.officeId, 0, id);
+            this.facade.TransferPhysicianAssignments(id, registered.AssociatedPerson.Id);
+            Assert.Equal(registered.AssociatedPerson.Id, Database.Current.Patients.Single(r => r.Id == patientId).SleepDoctorId);
+
             this.facade.RemovePhysician(id);
             Assert.Null(this.facade.GetPhysician(id));
         }
@@ -216,11 +232,14 @@ namespace Encore.BL.Tests
             Physician physician = NewPhysician("Practice", null);
             physician.GroupPractice = new Office { Id = labId };
             this.facade.AddUnregisteredPhysician(physician);
-            Assert.Equal(1, this.facade.GetSleepLabAssociations(new SleepLabDependancies { SleepLabId = labId }).PhysicianCount);
+            NewPatient(this.officeId, labId, 0);
+            SleepLabDependancies before = this.facade.GetSleepLabAssociations(new SleepLabDependancies { SleepLabId = labId });
+            Assert.Equal(new[] { 1, 1 }, new[] { before.PatientCount, before.PhysicianCount });
 
             this.facade.TransferSleepLabAssignments(labId, other.Id);
-            Assert.Equal(0, this.facade.GetSleepLabAssociations(new SleepLabDependancies { SleepLabId = labId }).PhysicianCount);
-            Assert.Equal(1, this.facade.GetSleepLabAssociations(new SleepLabDependancies { SleepLabId = other.Id }).PhysicianCount);
+            SleepLabDependancies after = this.facade.GetSleepLabAssociations(new SleepLabDependancies { SleepLabId = labId });
+            SleepLabDependancies moved = this.facade.GetSleepLabAssociations(new SleepLabDependancies { SleepLabId = other.Id });
+            Assert.Equal(new[] { 0, 0, 1, 1 }, new[] { after.PatientCount, after.PhysicianCount, moved.PatientCount, moved.PhysicianCount });
 
             Office renamed = this.facade.GetSleepLab(labId);
             renamed.Name = "Renamed lab";
@@ -366,7 +385,7 @@ namespace Encore.BL.Tests
             Assert.True(this.facade.SaveEntitySettings(office).IsValid);
 
             EntitySettings all = this.facade.GetEntitySettings(nhs, EntityHierarchyLevel.Office, labOffice, true);
-            Assert.Equal(new[] { EntityHierarchyLevel.Office, EntityHierarchyLevel.Company, EntityHierarchyLevel.Application }, all.Select(s => s.Level));
+            Assert.Equal(new[] { EntityHierarchyLevel.Office, EntityHierarchyLevel.Company, EntityHierarchyLevel.Application }, all.Select(s => s.Level).ToArray());
             Assert.False(all.GetSettingByDefinition(EntitySettingDefinitions.UseNHSNumber).GetValue<bool>());
             Assert.True(this.facade.GetEntitySettingsInEffectForCompany(EntitySettingDefinitions.OneAsMany(EntitySettingDefinitions.PCMAcceptConnections), this.companyId)
                 .GetSettingByDefinition(EntitySettingDefinitions.PCMAcceptConnections).GetValue<bool>());
@@ -379,6 +398,31 @@ namespace Encore.BL.Tests
             EntitySettings wrongType = new EntitySettings();
             wrongType.Add(new EntitySetting(EntitySettingDefinitions.UseNHSNumber, EntityHierarchyLevel.Company, this.companyId, "yes"));
             Assert.Equal("EntitySettingsVR_ValueInvalid", this.facade.SaveEntitySettings(wrongType).Single().Key);
+        }
+
+        [Fact]
+        public void PatientSetting_FallsBackToItsOfficeThenItsCompanyThenTheDefault()
+        {
+            int patientId = NewPatient(this.officeId, 0, 0);
+            var nhs = EntitySettingDefinitions.OneAsMany(EntitySettingDefinitions.UseNHSNumber);
+            Func<EntitySetting> inEffect = () => this.facade.GetEntitySettingsInEffectForPatient(nhs, patientId).GetSettingByDefinition(EntitySettingDefinitions.UseNHSNumber);
+            Assert.Equal(EntityHierarchyLevel.Application, inEffect().Level);
+
+            var expected = new[]
+            {
+                Tuple.Create(EntityHierarchyLevel.Company, this.companyId, true),
+                Tuple.Create(EntityHierarchyLevel.Office, this.officeId, false),
+                Tuple.Create(EntityHierarchyLevel.Patient, patientId, true)
+            };
+            foreach (var level in expected)
+            {
+                EntitySettings settings = new EntitySettings();
+                settings.Add(new EntitySetting(EntitySettingDefinitions.UseNHSNumber, level.Item1, level.Item2, level.Item3));
+                this.facade.SaveEntitySettings(settings);
+                Assert.Equal(level.Item1, inEffect().Level);
+                Assert.Equal(level.Item3, inEffect().GetValue<bool>());
+            }
+            Assert.Equal(4, this.facade.GetEntitySettings(nhs, EntityHierarchyLevel.Patient, patientId, true).Count());
         }
 
         [Fact]

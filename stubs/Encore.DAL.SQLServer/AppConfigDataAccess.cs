@@ -465,8 +465,8 @@ namespace Encore.DAL.SQLServer
         #region Entity settings
 
         /// <summary>
-        /// The entity and its ancestors, nearest first: patient, its office, that office's company;
-        /// Application (entity 0) last.
+        /// The entity and its ancestors, nearest first: patient, its (DME) office, that office's
+        /// company (the patient's own company when it has no office); Application (entity 0) last.
         /// </summary>
         private static List<KeyValuePair<EntityHierarchyLevel, int>> Lineage(EntityHierarchyLevel level, int entityId)
         {
@@ -485,7 +485,8 @@ namespace Encore.DAL.SQLServer
                 if (entityId != 0)
                 {
                     lineage.Add(new KeyValuePair<EntityHierarchyLevel, int>(level, entityId));
-                    companyId = CompanyOfOffice(entityId);
+                    int officeCompanyId = CompanyOfOffice(entityId);
+                    companyId = officeCompanyId != 0 ? officeCompanyId : companyId;
                 }
                 entityId = companyId;
                 level = EntityHierarchyLevel.Company;

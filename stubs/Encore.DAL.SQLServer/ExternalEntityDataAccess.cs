@@ -51,6 +51,11 @@ namespace Encore.DAL.SQLServer
         /// <summary>The id of the company with the GUID, or 0.</summary>
         public int GetExternalCompanyIdByGuid(Guid companyGuid)
         {
+            return CompanyIdByGuid(companyGuid);
+        }
+
+        private static int CompanyIdByGuid(Guid companyGuid)
+        {
             Database.CompanyAccountRow row = Db.CompanyAccounts.FirstOrDefault(a => a.CompanyGuid == companyGuid);
             return row == null ? 0 : row.CompanyId;
         }
@@ -96,7 +101,7 @@ namespace Encore.DAL.SQLServer
         private static Database.AuthorizationRow Authorization(Guid companyGuid, Guid officeGuid)
         {
             Office office = Db.Offices.FirstOrDefault(o => o.OfficeGuid == officeGuid);
-            int companyId = new ExternalEntityDataAccess().GetExternalCompanyIdByGuid(companyGuid);
+            int companyId = CompanyIdByGuid(companyGuid);
             return office == null || companyId == 0 ? null : Authorization(companyId, office.Id);
         }
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Encore.DAL.Interface;
 using Encore.DataContainers;
-using Encore.DataContainers.BusinessUnits;
 using Encore.DataContainers.People;
 
 namespace Encore.DAL.SQLServer
@@ -80,21 +79,14 @@ namespace Encore.DAL.SQLServer
             return Db.Users
                 .Where(u => u.OfficeId == officeId && u.HasStatus(userStatus) && PassesRule(u, ruleExpression))
                 .OrderBy(u => u.LastName, StringComparer.OrdinalIgnoreCase).ThenBy(u => u.FirstName, StringComparer.OrdinalIgnoreCase)
-                .Select(ToProfile)
+                .Select(u => u.ToProfile())
                 .ToList();
         }
 
         /// <summary>The login and its person built from a Users row.</summary>
         internal static UserPersonProfile ToProfile(UserRow user)
         {
-            EncoreUser person = new EncoreUser
-            {
-                Id = user.Id, GUID = user.Guid, Title = user.Title, FirstName = user.FirstName,
-                MiddleName = user.MiddleName, LastName = user.LastName, Roles = new List<EncoreRoleType>(user.Roles)
-            };
-            Office office = OfficeDataAccess.OfficeRow(user.OfficeId);
-            person.PersonsOffice = office == null ? null : OfficeDataAccess.ReadOffice(office);
-            return new UserPersonProfile { Username = user.UserName, Status = user.Status, WhoAmI = person };
+            return user.ToProfile();
         }
     }
 }

@@ -319,6 +319,23 @@ namespace Encore.BL.Tests
         }
 
         [Fact]
+        public void CompanyRecordChecks_AnswerForTheirOwnKindOfRecord()
+        {
+            int otherCompany = NewCompany();
+            Reminder reminder = new Reminder { ReminderText = "Call", DueDate = DateTime.Today };
+            ((IReminderDataAccess)DIContext.GetObject("ReminderDataAccess")).InsertReminder(reminder, "someone", this.companyId);
+            Guid reminderGuid = Database.Current.Reminders.Single(r => r.ReminderId == reminder.ReminderId).ReminderGuid;
+            InteractionData interaction = new InteractionData { PatientID = NewPatient(this.officeId, 0, 0) };
+            ((IPatientDataAccess)DIContext.GetObject("PatientDataAccess")).AddInteraction(interaction, "someone", this.companyId);
+
+            Assert.True(this.facade.CompanyReminderExists(this.companyId, reminderGuid));
+            Assert.False(this.facade.CompanyReminderExists(otherCompany, reminderGuid));
+            Assert.False(this.facade.CompanyNoteExists(this.companyId, reminderGuid));
+            Assert.True(this.facade.CompanyInteractionExists(this.companyId, interaction.InteractionGUID));
+            Assert.False(this.facade.CompanyInteractionExists(otherCompany, interaction.InteractionGUID));
+        }
+
+        [Fact]
         public void SetCompanyBackupSettings_SavesOnlyValidSettings()
         {
             ValidationResults invalid = this.facade.SetCompanyBackupSettings(new BackupSettingsData { CompanyId = this.companyId, BackupLocation = "", BackupHour = 24, RetentionDays = 7 });

@@ -286,7 +286,11 @@ namespace Encore.BL.Tests
             Assert.Equal(new[] { clinician.UserName }, OfficeFacade.Factory().GetUsersByOffice(officeId, EncoreRoleType.DMEClinician).Select(u => u.Username));
             Assert.Equal(2, management.GetUsersByOffice(officeId, EncoreRoleType.DMEClinician).Count);
             Assert.Equal(new[] { deleted.UserName }, management.GetUsersByOffice(officeId, UserStatus.DELETED).Select(u => u.Username));
-            Assert.Equal(new[] { clinician.LastName + ", " + clinician.FirstName }, ListFacade.Factory().GetDMEClinicians(officeId, "%Title% %LastName%, %FirstName%").Select(i => i.DataValue));
+            ListFacade lists = ListFacade.Factory();
+            Assert.Equal(new[] { clinician.LastName + ", " + clinician.FirstName }, lists.GetDMEClinicians(officeId, "%Title% %LastName%, %FirstName%").Select(i => i.DataValue));
+            List<GenericListItem> byRole = lists.GetDMEClinicians("%FirstName% %LastName%").ToList();
+            Assert.Contains(byRole, i => i.DataID == clinician.Id && i.DataValue == clinician.FirstName + " " + clinician.LastName);
+            Assert.DoesNotContain(byRole, i => i.DataID == deleted.Id);
         }
 
         [Fact]

@@ -238,9 +238,9 @@ namespace Encore.BL.Tests
             Assert.Equal("Created", Db.ReferralResults.Single(r => r.PassPhrase == phrase && r.InitialUsername == adminUsername).Result);
             DateTime accepted = new DateTime(2024, 5, 6);
             string signature = Unique("sig");
+            TestPrincipal.Set(adminUsername, 0, company.Id, 0, OfficeTypes.DME);
             facade.InsertResupplyAgreement(accepted, signature, LicenseType.ResupplyAgreement, new SRLicenseAgreedUser { UserName = adminUsername, LastName = "Boss" }, "resupply text");
             facade.InsertAgreement(adminUsername, accepted, signature, LicenseType.EndUserLicense, "licence text");
-            TestPrincipal.Set(adminUsername, 0, company.Id, 0, OfficeTypes.DME);
             facade.InsertAgreement(accepted, signature, LicenseType.EndUserLicense, "company licence text");
             List<Database.AgreementRow> agreements = Db.Agreements.Where(a => a.DigitalSignature == signature).ToList();
             Assert.Equal(3, agreements.Count);
@@ -314,7 +314,7 @@ namespace Encore.BL.Tests
 
             Assert.Equal(new[] { lab.Id }, facade.GetExternalOfficesByFilter(OfficeTypes.SleepLab, OfficeSearchType.Name, prefix).Select(o => o.Id));
             Assert.Equal(new[] { dme.Id }, facade.GetExternalOfficesByFilter(OfficeTypes.DME, OfficeSearchType.City, "shelby").Where(o => o.Name.StartsWith(prefix)).Select(o => o.Id));
-            Assert.Empty(facade.GetExternalOfficesByFilter(OfficeTypes.DME, OfficeSearchType.City, "Springfield").Where(o => o.Name.StartsWith(prefix)));
+            Assert.DoesNotContain(facade.GetExternalOfficesByFilter(OfficeTypes.DME, OfficeSearchType.City, "Springfield"), o => o.Name.StartsWith(prefix));
 
             int companyId = lab.ParentCompany.Id;
             Db.Physicians.Add(new Database.PhysicianRow { Id = Db.NextIdentity("Persons"), Guid = Guid.NewGuid(), CompanyId = companyId, FirstName = "Reg", LastName = "Istered", IsRegistered = true });

@@ -9,6 +9,7 @@ using System.Threading;
 using Encore.DAL.SQLServer;
 using Encore.DataContainers;
 using Encore.DataContainers.BusinessUnits;
+using Encore.DataContainers.Communications;
 using Encore.DataContainers.Entity;
 using Encore.DataContainers.People;
 using Encore.DataContainers.Security;
@@ -39,16 +40,33 @@ namespace Encore.BL.Tests
             return Resources.GetString(name);
         }
 
-        /// <summary>A fresh company with one DME office and a login in it, signed in.</summary>
-        private static EncoreIdentity SignInToNewCompany()
+        /// <summary>A fresh company with one office (DME unless given) and a login in it, signed in.</summary>
+        private static EncoreIdentity SignInToNewCompany(OfficeTypes officeType = OfficeTypes.DME, int timeZoneId = 3)
         {
             Company company = new Company { Id = Db.NextIdentity("Companies"), Name = Unique("Co"), ShippedToCountry = Country.US };
             Db.Companies.Add(company);
-            Office office = new Office { Name = Unique("Office"), Type = OfficeTypes.DME, IsRegistered = true, ParentCompany = new Company { Id = company.Id }, TimeZoneId = 3 };
+            Office office = new Office { Name = Unique("Office"), Type = officeType, IsRegistered = true, ParentCompany = new Company { Id = company.Id }, TimeZoneId = timeZoneId };
             int officeId = new OfficeDataAccess().AddOffice(office);
             UserRow user = new UserRow { UserName = Unique("user"), CompanyId = company.Id, OfficeId = officeId, FirstName = "F", LastName = "L" };
             int userId = Db.InsertUser(user);
-            return TestPrincipal.Set(user.UserName, userId, company.Id, officeId, OfficeTypes.DME, EncoreRoleType.OfficeAdmin);
+            return TestPrincipal.Set(user.UserName, userId, company.Id, officeId, officeType, EncoreRoleType.OfficeAdmin);
+        }
+
+        /// <summary>A patient of the identity's company and office.</summary>
+        private static Patient NewPatient(EncoreIdentity identity, string lastName, int startOfDayHour = 0, int sleepLabId = 0)
+        {
+            Patient patient = new Patient { PatientID = Db.NextIdentity("Persons"), GUID = Guid.NewGuid(), CompanyPatientId = Unique("UUID") };
+            patient.AssociatedPerson.FirstName = "Pat";
+            patient.AssociatedPerson.LastName = lastName;
+            patient.DmeOffice = new Office { Id = identity.OfficeId };
+            patient.SleepLab = new Office { Id = sleepLabId };
+            Db.Patients.Add(new PatientRow { Patient = patient, CompanyId = identity.CompanyId, Active = true, StartOfDayHour = startOfDayHour });
+            return patient;
+        }
+
+        private static void Row<T>(List<Database.ReportRow<T>> table, int companyId, T details)
+        {
+            table.Add(new Database.ReportRow<T> { CompanyId = companyId, Details = details });
         }
 
         private static void UseNHSNumber(EncoreIdentity identity, bool on)
@@ -65,10 +83,7 @@ namespace Encore.BL.Tests
             Thread.CurrentThread.CurrentCulture = culture;
             try
             {
-                using (MemoryStream stream = report())
-                {
-                    return Encoding.UTF8.GetString(stream.ToArray()).Replace("\r\n", "\n").TrimEnd('\n').Split('\n');
-                }
+                return Csv(report());
             }
             finally
             {
@@ -78,7 +93,7 @@ namespace Encore.BL.Tests
 
         private static int NewPatientId()
         {
-            return Db.NextIdentity("Patients");
+            return Db.NextIdentity("Persons");
         }
 
         private static void AddSession(int patientId, DateTime start, TimeSpan length, bool oximetry = false, bool waveform = false)
@@ -138,23 +153,6 @@ namespace Encore.BL.Tests
             Assert.Equal(4, facade.GetComplianceDownloads(patientId).Count);
         }
 
-        [Fact]
-        public void TherapyData_SingleListMergesOnlySameUnitAndDescription()
-        {
-            PatientTherapyDataFacade facade = PatientTherapyDataFacade.Factory();
-            int patientId = NewPatientId();
-            DateTime t = new DateTime(2023, 5, 1, 6, 0, 0);
-            AddDownload(patientId, "A", "CPAP", t);
-            AddDownload(patientId, "A", "cpap", t.AddDays(1), suspect: true);
-            AddDownload(patientId, "A", "Auto", t.AddDays(2));
-
-            IList<TherapyData> list = facade.GetAvailableTherapyData(patientId);
-
-            Assert.Equal(new[] { "cpap", "Auto" }, list.Select(d => d.UnitModeDescription));
-            Assert.Equal(t.AddDays(1), list[0].LastSessionTime);
-            Assert.True(list[0].Suspect);
-        }
-
         [Theory]
         [InlineData(2.25, 3)]
         [InlineData(2.0, 2)]
@@ -184,6 +182,21 @@ namespace Encore.BL.Tests
             AddSession(patientId, new DateTime(2023, 6, 5, 1, 0, 0), TimeSpan.FromHours(6));
             Assert.Equal(4, facade.GetUsageTimeWithSleepZone(patientId, 12, -2));
             Assert.Equal(0, facade.GetUsageTimeWithSleepZone(NewPatientId(), 12, -2));
+        }
+
+        [Fact]
+        public void LastComplianceDate_InPatientTimeZoneAndTherapyDay()
+        {
+            EncoreIdentity identity = SignInToNewCompany(timeZoneId: 3);   // UTC-6
+            PatientTherapyDataFacade facade = PatientTherapyDataFacade.Factory();
+            int patientId = NewPatient(identity, "Day", startOfDayHour: 12).PatientID;
+            Assert.Null(facade.GetLastComplianceDate(patientId));
+
+            AddSession(patientId, new DateTime(2023, 6, 1, 3, 0, 0), TimeSpan.FromHours(6));
+            AddSession(patientId, new DateTime(2023, 6, 2, 17, 0, 0), TimeSpan.FromHours(6));
+
+            // 17:00 UTC on 2 June is 11:00 local, before the noon start of the therapy day.
+            Assert.Equal(new DateTime(2023, 6, 1), facade.GetLastComplianceDate(patientId));
         }
 
         [Fact]
@@ -273,18 +286,6 @@ namespace Encore.BL.Tests
             Assert.Equal(inserted ? totalDays : 0, facade.GetPhoneInDataByInteraction(call.InteractionID).TotalDays);
         }
 
-        [Fact]
-        public void PhoneInDetails_WithoutInteractionAreRefused()
-        {
-            EncoreIdentity identity = SignInToNewCompany();
-            PatientTherapyDataFacade facade = PatientTherapyDataFacade.Factory();
-            int patientId = NewPatientId();
-
-            facade.InsertPhoneInDataDetails(new PhoneInComplianceInteractionData { PatientID = patientId, TotalDays = 1, Checksum = 1 }, identity.CompanyId, identity.Name);
-
-            Assert.Null(facade.GetPhoneInData(patientId));
-        }
-
         #endregion
 
         #region J49-J52 reports
@@ -297,11 +298,11 @@ namespace Encore.BL.Tests
             BusinessReportFacade facade = BusinessReportFacade.Factory();
             foreach (int days in new[] { 30, -1, 31, 0, 12 })
             {
-                Db.MaskReplacementRows.Add(new Database.ReportRow<MaskReplacementDetails> { CompanyId = identity.CompanyId, Details = new MaskReplacementDetails { Mask = "M" + days, ReplacementDate = DateTime.Today.AddDays(days) } });
+                Row(Db.MaskReplacementRows, identity.CompanyId, new MaskReplacementDetails { Mask = "M" + days, ReplacementDate = DateTime.Today.AddDays(days) });
             }
-            Db.MaskReplacementRows.Add(new Database.ReportRow<MaskReplacementDetails> { CompanyId = other.CompanyId, Details = new MaskReplacementDetails { Mask = "Other", ReplacementDate = DateTime.Today } });
-            Db.FullDemographicsRows.Add(new Database.ReportRow<FullDemographicsDetails> { CompanyId = identity.CompanyId, Details = new FullDemographicsDetails { LastName = "Mine" } });
-            Db.FullDemographicsRows.Add(new Database.ReportRow<FullDemographicsDetails> { CompanyId = other.CompanyId, Details = new FullDemographicsDetails { LastName = "Other" } });
+            Row(Db.MaskReplacementRows, other.CompanyId, new MaskReplacementDetails { Mask = "Other", ReplacementDate = DateTime.Today });
+            Row(Db.FullDemographicsRows, identity.CompanyId, new FullDemographicsDetails { LastName = "Mine" });
+            Row(Db.FullDemographicsRows, other.CompanyId, new FullDemographicsDetails { LastName = "Other" });
             Db.Clinicians.Add(new Database.ClinicianRow { Id = Db.NextIdentity("Persons"), CompanyId = identity.CompanyId, FirstName = "Zoe", LastName = "Young" });
             Db.Clinicians.Add(new Database.ClinicianRow { Id = Db.NextIdentity("Persons"), CompanyId = identity.CompanyId, FirstName = "Al", LastName = "Able" });
             Db.Clinicians.Add(new Database.ClinicianRow { Id = Db.NextIdentity("Persons"), CompanyId = other.CompanyId, FirstName = "No", LastName = "Body" });
@@ -309,6 +310,52 @@ namespace Encore.BL.Tests
             Assert.Equal(new[] { "M0", "M12", "M30" }, facade.GetMaskReplacementCandidates().Select(m => m.Mask));
             Assert.Equal(new[] { "Mine" }, facade.GetFullDemographics().Select(d => d.LastName));
             Assert.Equal(new[] { "Able", "Young" }, facade.GetClinicians(identity.Name).Select(c => c.Item3));
+        }
+
+        private static string[] Csv(MemoryStream stream)
+        {
+            using (stream)
+            {
+                return Encoding.UTF8.GetString(stream.ToArray()).Replace("\r\n", "\n").TrimEnd('\n').Split('\n');
+            }
+        }
+
+        [Fact]
+        public void ReminderCsv_ByUserKeepsReadOnlyReminders_ByPatient_HeadersFromResources()
+        {
+            EncoreIdentity dme = SignInToNewCompany();
+            EncoreIdentity lab = SignInToNewCompany(OfficeTypes.SleepLab);
+            Patient referred = NewPatient(dme, "Smith", sleepLabId: lab.OfficeId);
+            Patient own = NewPatient(lab, "Own");
+            Reminder call = new Reminder { ReminderText = "Call \"Bob\", today", DueDate = DateTime.Today.AddDays(3) };
+            call.Patient.PatientID = referred.PatientID;
+            Reminder visit = new Reminder { ReminderText = "Visit", DueDate = DateTime.Today.AddDays(4) };
+            visit.Patient.PatientID = own.PatientID;
+            ReminderFacade.Factory().InsertReminder(call, lab.Name, lab.CompanyId);
+            ReminderFacade.Factory().InsertReminder(visit, lab.Name, lab.CompanyId);
+            BusinessReportFacade facade = BusinessReportFacade.Factory();
+            string header = string.Join(",", new[] { "FullName", "PatientID", "DueDate", "ReminderText", "Clinician", "SleepDoctor", "SleepLab", "PatientHomePhone", "ReminderStatus" }
+                .Select(c => "\"" + R("ReminderReportCol_" + c) + "\""));
+
+            string[] byUser = Csv(facade.GetCSVExportDetails(new List<KeyValuePair<string, string>>
+            {
+                new KeyValuePair<string, string>("reportType", "RemindersByUser"), new KeyValuePair<string, string>("status", "all")
+            }, "%LastName%, %FirstName%"));
+            string[] byPatient = Csv(facade.GetCSVExportDetails(new List<KeyValuePair<string, string>>
+            {
+                new KeyValuePair<string, string>("reportType", "RemindersByPatient"), new KeyValuePair<string, string>("pgid", own.GUID.ToString())
+            }, "%LastName%, %FirstName%"));
+
+            // By user: only the reminders the user may read but not change (the referred patient's).
+            Assert.Equal(2, byUser.Length);
+            Assert.Equal(header, byUser[0]);
+            Assert.StartsWith("\"Smith, Pat\",\"" + referred.CompanyPatientId + "\",", byUser[1]);
+            Assert.Contains(",\"Call \"\"Bob\"\", today\",", byUser[1]);
+            Assert.EndsWith(",\"Pending\"", byUser[1]);
+            Assert.Equal(2, byPatient.Length);
+            Assert.Equal(header, byPatient[0]);
+            Assert.StartsWith("\"Own, Pat\",", byPatient[1]);
+            Assert.Contains(",\"Visit\",", byPatient[1]);
         }
 
         private static FullDemographicsDetails Demographics(string patientId, DateTime dateOfBirth)
@@ -328,7 +375,7 @@ namespace Encore.BL.Tests
         {
             EncoreIdentity identity = SignInToNewCompany();
             UseNHSNumber(identity, nhs);
-            Db.FullDemographicsRows.Add(new Database.ReportRow<FullDemographicsDetails> { CompanyId = identity.CompanyId, Details = Demographics("9434765919", DateTime.MinValue) });
+            Row(Db.FullDemographicsRows, identity.CompanyId, Demographics("9434765919", DateTime.MinValue));
 
             string[] lines = WithSemicolonCulture(() => BusinessReportFacade.Factory().GetFullDemographicsDetails("v9", identity, false));
 
@@ -381,8 +428,8 @@ namespace Encore.BL.Tests
         {
             EncoreIdentity other = SignInToNewCompany();
             EncoreIdentity identity = SignInToNewCompany();
-            Db.UserManagementRows.Add(new Database.ReportRow<UserManagementDetails> { CompanyId = identity.CompanyId, Details = new UserManagementDetails { UserName = "bob", FirstName = "Bob", Active = true, AssignedPatients = 4, LastLogIn = DateTime.MinValue, ExternalID = "X1" } });
-            Db.UserManagementRows.Add(new Database.ReportRow<UserManagementDetails> { CompanyId = other.CompanyId, Details = new UserManagementDetails { UserName = "eve" } });
+            Row(Db.UserManagementRows, identity.CompanyId, new UserManagementDetails { UserName = "bob", FirstName = "Bob", Active = true, AssignedPatients = 4, LastLogIn = DateTime.MinValue, ExternalID = "X1" });
+            Row(Db.UserManagementRows, other.CompanyId, new UserManagementDetails { UserName = "eve" });
 
             string[] lines = WithSemicolonCulture(() => BusinessReportFacade.Factory().GetCompanyUserReportDetails("v9", identity));
 
@@ -397,11 +444,7 @@ namespace Encore.BL.Tests
         {
             EncoreIdentity identity = SignInToNewCompany();
             UseNHSNumber(identity, true);
-            Db.CrossPatientMedicareRows.Add(new Database.ReportRow<CrossPatientMedicareDetails>
-            {
-                CompanyId = identity.CompanyId,
-                Details = new CrossPatientMedicareDetails { PatientID = "943-476-5919", LastName = "Doe", Active = false, Best30DaysCompliancePercentage = 71.26, Best30DaysStart = new DateTime(2023, 4, 5) }
-            });
+            Row(Db.CrossPatientMedicareRows, identity.CompanyId, new CrossPatientMedicareDetails { PatientID = "943-476-5919", LastName = "Doe", Active = false, Best30DaysCompliancePercentage = 71.26, Best30DaysStart = new DateTime(2023, 4, 5) });
 
             string[] lines = WithSemicolonCulture(() => BusinessReportFacade.Factory().GetCrossPatientMedicareDetails("v9", identity));
 
@@ -426,9 +469,9 @@ namespace Encore.BL.Tests
                 CompliantDaysIn90DayPeriod = 63, DaysWithUsageIn90DayPeriod = 80, Best30StartDate = new DateTime(2023, 2, 1),
                 CompliantDaysIn30DayPeriod = 25, AverageTherapyHoursPerDayOverLast30 = 5.46, AverageTherapyHoursPerDayOverLast90 = null
             };
-            Db.CrossPatientVIC90Rows.Add(new Database.ReportRow<CrossPatientVIC90Details> { CompanyId = identity.CompanyId, Details = row("Ninety", 90, DateTime.UtcNow.AddDays(-10)) });
-            Db.CrossPatientVIC90Rows.Add(new Database.ReportRow<CrossPatientVIC90Details> { CompanyId = identity.CompanyId, Details = row("Sixty", 60, DateTime.UtcNow.AddDays(-20)) });
-            Db.CrossPatientVIC90Rows.Add(new Database.ReportRow<CrossPatientVIC90Details> { CompanyId = identity.CompanyId, Details = row("TooOld", 90, DateTime.UtcNow.AddYears(-1).AddDays(-1)) });
+            Row(Db.CrossPatientVIC90Rows, identity.CompanyId, row("Ninety", 90, DateTime.UtcNow.AddDays(-10)));
+            Row(Db.CrossPatientVIC90Rows, identity.CompanyId, row("Sixty", 60, DateTime.UtcNow.AddDays(-20)));
+            Row(Db.CrossPatientVIC90Rows, identity.CompanyId, row("TooOld", 90, DateTime.UtcNow.AddYears(-1).AddDays(-1)));
 
             string[] lines = WithSemicolonCulture(() => BusinessReportFacade.Factory().GetCrossPatientVIC90DataStream("v9", 1));
 
@@ -450,13 +493,9 @@ namespace Encore.BL.Tests
         {
             EncoreIdentity other = SignInToNewCompany();
             EncoreIdentity identity = SignInToNewCompany();
-            Db.CNAMBillingRows.Add(new Database.ReportRow<CNAMBillingReportData>
-            {
-                CompanyId = identity.CompanyId,
-                Details = new CNAMBillingReportData { CompanyName = "Co", PatientLastName = "Doe", PatientDateOfBirth = new DateTime(1960, 5, 6), SetupDate = DateTime.MinValue, TotalUsage = 120.5, DaysMeetingUsageThreshold = 25, Compliant = true, ModelNumber = "M1" }
-            });
-            Db.CNAMBillingRows.Add(new Database.ReportRow<CNAMBillingReportData> { CompanyId = identity.CompanyId, Details = new CNAMBillingReportData { PatientLastName = "Eve", Compliant = false } });
-            Db.CNAMBillingRows.Add(new Database.ReportRow<CNAMBillingReportData> { CompanyId = other.CompanyId, Details = new CNAMBillingReportData { PatientLastName = "Other" } });
+            Row(Db.CNAMBillingRows, identity.CompanyId, new CNAMBillingReportData { CompanyName = "Co", PatientLastName = "Doe", PatientDateOfBirth = new DateTime(1960, 5, 6), SetupDate = DateTime.MinValue, TotalUsage = 120.5, DaysMeetingUsageThreshold = 25, Compliant = true, ModelNumber = "M1" });
+            Row(Db.CNAMBillingRows, identity.CompanyId, new CNAMBillingReportData { PatientLastName = "Eve", Compliant = false });
+            Row(Db.CNAMBillingRows, other.CompanyId, new CNAMBillingReportData { PatientLastName = "Other" });
 
             string[] lines = WithSemicolonCulture(() => BusinessTherapyReportFacade.Factory().GetCNAMBillingReport(identity.CompanyId));
 

@@ -24,12 +24,12 @@ namespace Encore.BL
 
         /// <summary>
         /// The MyDay node type under which the signed-in user's office sees its devices: the sleep
-        /// lab view for sleep lab offices (full-service ones included), the office view otherwise.
+        /// lab view for sleep lab offices, the office view otherwise (as the MyDay tree tells them apart).
         /// </summary>
         public MyDayNavItemType GetMyDayOfficeNavItemType()
         {
             EncoreIdentity identity = (EncoreIdentity)Thread.CurrentPrincipal.Identity;
-            if (identity.OfficeType == OfficeTypes.SleepLab || identity.OfficeType == OfficeTypes.FullServiceSleepLab)
+            if (identity.OfficeType == OfficeTypes.SleepLab)
             {
                 return MyDayNavItemType.DEVICES_SLEEPLAB;
             }

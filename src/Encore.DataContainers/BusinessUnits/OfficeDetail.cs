@@ -20,8 +20,6 @@ namespace Encore.DataContainers.BusinessUnits
 
         public OfficeTypes OfficeType { get; set; }
 
-        public bool IsRegistered { get; set; }
-
         public Address Address { get; set; }
 
         public int TimeZoneId { get; set; }

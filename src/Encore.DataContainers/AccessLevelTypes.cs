@@ -1,12 +1,11 @@
 namespace Encore.DataContainers
 {
     /// <summary>
-    /// The access a user has on a patient (and the reminders of that patient).
+    /// The access a user has on a patient and its reminders: none, or read.
     /// </summary>
     public enum AccessLevelTypes
     {
         None = 0,
-        Read = 1,
-        ReadWrite = 2
+        Read = 1
     }
 }

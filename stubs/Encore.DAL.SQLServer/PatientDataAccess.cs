@@ -158,8 +158,8 @@ namespace Encore.DAL.SQLServer
         }
 
         /// <summary>
-        /// What the user may do with the patient: users of the patient's company read and write;
-        /// users assigned to the patient, and users of the patient's sleep lab, read; others nothing.
+        /// Whether the user may read the patient: users of the patient's company, users assigned to
+        /// the patient and users of the patient's sleep lab may; others may not.
         /// </summary>
         private static AccessLevelTypes Access(string userName, PatientRow row)
         {
@@ -168,11 +168,8 @@ namespace Encore.DAL.SQLServer
             {
                 return AccessLevelTypes.None;
             }
-            if (user.CompanyId == row.CompanyId)
-            {
-                return AccessLevelTypes.ReadWrite;
-            }
-            if (Db.UserPatients.Any(a => a.PatientId == row.Id && a.UserId == user.Id) ||
+            if (user.CompanyId == row.CompanyId ||
+                Db.UserPatients.Any(a => a.PatientId == row.Id && a.UserId == user.Id) ||
                 (user.OfficeId != 0 && OfficeId(row.Patient.SleepLab) == user.OfficeId))
             {
                 return AccessLevelTypes.Read;

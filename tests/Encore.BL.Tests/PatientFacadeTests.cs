@@ -182,7 +182,7 @@ namespace Encore.BL.Tests
             Assert.Equal(-6, demographics.TimeZoneOffset);
             Assert.Equal(clinician.Id, demographics.ClinicianID);
             Assert.Equal(patient.SleepDoc.AssociatedPerson.Id, Facade.GetSleepDoctorByPatientId(patient.PatientID).AssociatedPerson.Id);
-            Assert.Equal(AccessLevelTypes.ReadWrite, Facade.GetUserAccessLevelByPatientID(user.UserName, patient.PatientID));
+            Assert.Equal(AccessLevelTypes.Read, Facade.GetUserAccessLevelByPatientID(user.UserName, patient.PatientID));
             Assert.Equal(14, Facade.GetPatientStartOfDayHour(patient.PatientID));
             int hour = 0; double offset = 0; string clinicianName = null;
             Facade.GetPatientDetailsForNotifications(patient.PatientID, ref hour, ref offset, ref clinicianName);

@@ -17,11 +17,11 @@ namespace Encore.BL.Tests
         public void FilterRemindersWithAccessLevels_KeepsOnlyTheExactAccessLevel()
         {
             Reminder readable = new Reminder { ReminderId = 1 };
-            Reminder writable = new Reminder { ReminderId = 2 };
+            Reminder hidden = new Reminder { ReminderId = 2 };
             IList<AccessLevelCarrier<Reminder>> carriers = new List<AccessLevelCarrier<Reminder>>
             {
                 new AccessLevelCarrier<Reminder>(readable, AccessLevelTypes.Read),
-                new AccessLevelCarrier<Reminder>(writable, AccessLevelTypes.ReadWrite)
+                new AccessLevelCarrier<Reminder>(hidden, AccessLevelTypes.None)
             };
 
             IList<Reminder> filtered = ReminderFacade.FilterRemindersWithAccessLevels(carriers, AccessLevelTypes.Read);

@@ -101,7 +101,7 @@ namespace Encore.BL.Tests
 
             IList<AccessLevelCarrier<Reminder>> mine = facade.GetRemindersByUser(me.Name, Status.All, PatientSearchType.LastName);
             Assert.Equal(new[] { call.ReminderId, visit.ReminderId, done.ReminderId }, Ids(mine.Select(c => c.Carried)));
-            Assert.All(mine, c => Assert.Equal(AccessLevelTypes.ReadWrite, c.AccessLevel));
+            Assert.All(mine, c => Assert.Equal(AccessLevelTypes.Read, c.AccessLevel));
             Assert.Equal(new[] { call.ReminderId }, Ids(facade.GetRemindersByUser(me.Name, Status.All, ReminderSearchFilters.AllActive, "sm", PatientSearchType.LastName, 1, 10, "DueDate", "Ascending", out pages).Select(c => c.Carried)));
             Assert.Equal(new[] { done.ReminderId }, Ids(facade.GetRemindersByUser(me.Name, Status.All, ReminderSearchFilters.DueDate, "", PatientSearchType.LastName, 2, 2, "DueDate", "Descending", out pages).Select(c => c.Carried)));
             Assert.Equal(2, pages);

@@ -321,7 +321,7 @@ namespace Encore.BL.Tests
         }
 
         [Fact]
-        public void ReminderCsv_ByUserKeepsReadOnlyReminders_ByPatient_HeadersFromResources()
+        public void ReminderCsv_ByUserAndByPatient_HeadersFromResources()
         {
             EncoreIdentity dme = SignInToNewCompany();
             EncoreIdentity lab = SignInToNewCompany(OfficeTypes.SleepLab);
@@ -346,12 +346,13 @@ namespace Encore.BL.Tests
                 new KeyValuePair<string, string>("reportType", "RemindersByPatient"), new KeyValuePair<string, string>("pgid", own.GUID.ToString())
             }, "%LastName%, %FirstName%"));
 
-            // By user: only the reminders the user may read but not change (the referred patient's).
-            Assert.Equal(2, byUser.Length);
+            // By user: every reminder of the user that the user may read.
+            Assert.Equal(3, byUser.Length);
             Assert.Equal(header, byUser[0]);
-            Assert.StartsWith("\"Smith, Pat\",\"" + referred.CompanyPatientId + "\",", byUser[1]);
-            Assert.Contains(",\"Call \"\"Bob\"\", today\",", byUser[1]);
-            Assert.EndsWith(",\"Pending\"", byUser[1]);
+            string referredLine = byUser.Single(l => l.StartsWith("\"Smith, Pat\",\"" + referred.CompanyPatientId + "\","));
+            Assert.Contains(",\"Call \"\"Bob\"\", today\",", referredLine);
+            Assert.EndsWith(",\"Pending\"", referredLine);
+            Assert.Contains(byUser, l => l.StartsWith("\"Own, Pat\","));
             Assert.Equal(2, byPatient.Length);
             Assert.Equal(header, byPatient[0]);
             Assert.StartsWith("\"Own, Pat\",", byPatient[1]);

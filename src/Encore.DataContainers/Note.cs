@@ -10,6 +10,8 @@ namespace Encore.DataContainers
     {
         public int NoteID { get; set; }
 
+        public Guid NoteGUID { get; set; }
+
         public int PatientID { get; set; }
 
         public NoteType Type { get; set; }

@@ -878,9 +878,10 @@ namespace Encore.DAL.SQLServer
             return Db.Reminders.Any(r => r.CompanyId == companyId && r.ReminderGuid == reminderGuid);
         }
 
+        /// <summary>Whether a patient of the company has a note with the GUID.</summary>
         public bool CompanyNoteExists(int companyId, Guid noteGuid)
         {
-            return false; // PATIENT TABLE PENDING
+            return Db.Notes.Any(n => n.NoteGUID == noteGuid && PatientDataAccess.Row(n.PatientID)?.CompanyId == companyId);
         }
 
         public bool CompanyInteractionExists(int companyId, Guid interactionGuid)

@@ -216,6 +216,10 @@ namespace Encore.DAL.SQLServer
                 return contact.OfficeId;
             }
             int officeId = UserDataAccess.OfficeIdOfPerson(personId);
+            if (officeId == 0)
+            {
+                officeId = UserDataAccess.OfficeIdOfPatient(personId);
+            }
             if (officeId != 0)
             {
                 return officeId;

@@ -777,6 +777,7 @@ namespace Encore.DAL.SQLServer
         public void AddNote(Note note)
         {
             note.NoteID = Db.NextIdentity("Notes");
+            note.NoteGUID = Guid.NewGuid();
             if (note.CreatedDate == default(DateTime))
             {
                 note.CreatedDate = DateTime.UtcNow;

@@ -327,10 +327,14 @@ namespace Encore.BL.Tests
             Guid reminderGuid = Database.Current.Reminders.Single(r => r.ReminderId == reminder.ReminderId).ReminderGuid;
             InteractionData interaction = new InteractionData { PatientID = NewPatient(this.officeId, 0, 0) };
             ((IPatientDataAccess)DIContext.GetObject("PatientDataAccess")).AddInteraction(interaction, "someone", this.companyId);
+            Note note = new Note { PatientID = interaction.PatientID, Text = "Seen" };
+            ((IPatientDataAccess)DIContext.GetObject("PatientDataAccess")).AddNote(note);
 
             Assert.True(this.facade.CompanyReminderExists(this.companyId, reminderGuid));
             Assert.False(this.facade.CompanyReminderExists(otherCompany, reminderGuid));
             Assert.False(this.facade.CompanyNoteExists(this.companyId, reminderGuid));
+            Assert.True(this.facade.CompanyNoteExists(this.companyId, note.NoteGUID));
+            Assert.False(this.facade.CompanyNoteExists(otherCompany, note.NoteGUID));
             Assert.True(this.facade.CompanyInteractionExists(this.companyId, interaction.InteractionGUID));
             Assert.False(this.facade.CompanyInteractionExists(otherCompany, interaction.InteractionGUID));
         }

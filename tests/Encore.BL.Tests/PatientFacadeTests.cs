@@ -181,6 +181,7 @@ namespace Encore.BL.Tests
             Assert.Equal(Db.Offices.Single(o => o.Id == officeId).Name, demographics.FacilityName);
             Assert.Equal(-6, demographics.TimeZoneOffset);
             Assert.Equal(clinician.Id, demographics.ClinicianID);
+            Assert.Equal(demographics.FacilityName, Facade.GetPatientSummary(patient.PatientID).FacilityName);
             Assert.Equal(patient.SleepDoc.AssociatedPerson.Id, Facade.GetSleepDoctorByPatientId(patient.PatientID).AssociatedPerson.Id);
             Assert.Equal(AccessLevelTypes.Read, Facade.GetUserAccessLevelByPatientID(user.UserName, patient.PatientID));
             Assert.Equal(14, Facade.GetPatientStartOfDayHour(patient.PatientID));

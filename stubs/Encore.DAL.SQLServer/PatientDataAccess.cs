@@ -114,12 +114,20 @@ namespace Encore.DAL.SQLServer
             return copy;
         }
 
-        /// <summary>The stored patient as a caller gets it: a copy, its offices read from Offices.</summary>
+        /// <summary>
+        /// The stored patient as a caller gets it: a copy, its offices read from Offices, its clinician,
+        /// sleep doctor and PCP from the users and physicians.
+        /// </summary>
         private static Patient Read(PatientRow row)
         {
             Patient patient = Clone(row.Patient);
             patient.DmeOffice = ReadOffice(patient.DmeOffice);
             patient.SleepLab = ReadOffice(patient.SleepLab);
+            PatientDataAccess people = new PatientDataAccess();
+            patient.PrimaryClinician = people.GetClinicianByPatientID(row.Id) ?? patient.PrimaryClinician;
+            patient.SleepDoc = people.GetSleepDoctorByPatientId(row.Id) ?? patient.SleepDoc;
+            Database.PhysicianRow pcp = Db.Physicians.FirstOrDefault(p => p.Id == row.PcpId);
+            patient.Pcp = pcp == null ? patient.Pcp : AppConfigDataAccess.ToPhysician(pcp);
             return patient;
         }
 

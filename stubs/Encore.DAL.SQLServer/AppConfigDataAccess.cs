@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Encore.DAL.Interface;
 using Encore.DataContainers;
 using Encore.DataContainers.BusinessUnits;
@@ -28,19 +27,9 @@ namespace Encore.DAL.SQLServer
             get { return Database.Current; }
         }
 
-        private static EncoreIdentity CurrentIdentity
-        {
-            get { return Thread.CurrentPrincipal == null ? null : Thread.CurrentPrincipal.Identity as EncoreIdentity; }
-        }
-
-        private static int CurrentCompanyId
-        {
-            get { return CurrentIdentity == null ? 0 : CurrentIdentity.CompanyId; }
-        }
-
         private static string CurrentUserName
         {
-            get { return CurrentIdentity == null ? null : CurrentIdentity.Name; }
+            get { return Database.CurrentIdentity == null ? null : Database.CurrentIdentity.Name; }
         }
 
         private static bool Same(string a, string b)
@@ -115,7 +104,7 @@ namespace Encore.DAL.SQLServer
         public int GetContactTypeByDescription(string contactTypeDescription)
         {
             Guid guid;
-            return ByDescription(Db.ContactTypes, contactTypeDescription, CurrentCompanyId, out guid);
+            return ByDescription(Db.ContactTypes, contactTypeDescription, Database.CurrentCompanyId, out guid);
         }
 
         public int GetContactTypeByDescription(string contactTypeDescription, string userName, int companyId, out Guid contactTypeGUID)
@@ -125,7 +114,7 @@ namespace Encore.DAL.SQLServer
 
         public int AddContactType(string contactTypeDescription)
         {
-            return AddListItem(Db.ContactTypes, "ContactTypes", contactTypeDescription, null, 0, CurrentUserName, CurrentCompanyId);
+            return AddListItem(Db.ContactTypes, "ContactTypes", contactTypeDescription, null, 0, CurrentUserName, Database.CurrentCompanyId);
         }
 
         public int AddContactType(string contactTypeDescription, string userName, int companyId)
@@ -135,7 +124,7 @@ namespace Encore.DAL.SQLServer
 
         public int AddContactType(ContactTypeData ct)
         {
-            return AddListItem(Db.ContactTypes, "ContactTypes", ct.Description, ct.ExternalId, ct.SortOrder, CurrentUserName, CurrentCompanyId);
+            return AddListItem(Db.ContactTypes, "ContactTypes", ct.Description, ct.ExternalId, ct.SortOrder, CurrentUserName, Database.CurrentCompanyId);
         }
 
         public int AddContactType(ContactTypeData ct, string userName, int companyId)
@@ -166,7 +155,7 @@ namespace Encore.DAL.SQLServer
         public int GetContactReasonByDescription(string contactReasonDescription)
         {
             Guid guid;
-            return ByDescription(Db.ContactReasons, contactReasonDescription, CurrentCompanyId, out guid);
+            return ByDescription(Db.ContactReasons, contactReasonDescription, Database.CurrentCompanyId, out guid);
         }
 
         public int GetContactReasonByDescription(string contactReasonDescription, string userName, int companyId, out Guid contactReasonGUID)
@@ -176,7 +165,7 @@ namespace Encore.DAL.SQLServer
 
         public int AddContactReason(string contactReasonDescription)
         {
-            return AddListItem(Db.ContactReasons, "ContactReasons", contactReasonDescription, null, 0, CurrentUserName, CurrentCompanyId);
+            return AddListItem(Db.ContactReasons, "ContactReasons", contactReasonDescription, null, 0, CurrentUserName, Database.CurrentCompanyId);
         }
 
         public int AddContactReason(string contactReasonDescription, string userName, int companyId)
@@ -186,7 +175,7 @@ namespace Encore.DAL.SQLServer
 
         public int AddContactReason(ContactReasonData cr)
         {
-            return AddListItem(Db.ContactReasons, "ContactReasons", cr.Description, cr.ExternalId, cr.SortOrder, CurrentUserName, CurrentCompanyId);
+            return AddListItem(Db.ContactReasons, "ContactReasons", cr.Description, cr.ExternalId, cr.SortOrder, CurrentUserName, Database.CurrentCompanyId);
         }
 
         public int AddContactReason(ContactReasonData cr, string userName, int companyId)
@@ -240,7 +229,7 @@ namespace Encore.DAL.SQLServer
             {
                 Id = Db.NextIdentity("InsuranceProviders"),
                 Guid = NewGuid(ip.Guid),
-                CompanyId = CurrentCompanyId,
+                CompanyId = Database.CurrentCompanyId,
                 Name = ip.Name,
                 ExternalId = ip.ExternalId
             };
@@ -302,7 +291,7 @@ namespace Encore.DAL.SQLServer
             {
                 Id = Db.NextIdentity("Persons"),
                 Guid = NewGuid(physician.AssociatedPerson.GUID),
-                CompanyId = CurrentCompanyId
+                CompanyId = Database.CurrentCompanyId
             };
             SetPhysicianFields(row, physician);
             Db.Physicians.Add(row);
@@ -394,7 +383,7 @@ namespace Encore.DAL.SQLServer
             {
                 Id = Db.NextIdentity("Persons"),
                 Guid = NewGuid(clinician.AssociatedPerson.GUID),
-                CompanyId = CurrentCompanyId,
+                CompanyId = Database.CurrentCompanyId,
                 FirstName = clinician.AssociatedPerson.FirstName,
                 LastName = clinician.AssociatedPerson.LastName,
                 ExternalId = clinician.ExternalId
@@ -657,7 +646,7 @@ namespace Encore.DAL.SQLServer
         {
             Office row = OfficeDataAccess.ReadOffice(sleepLab);
             int companyId = OfficeDataAccess.CompanyIdOf(sleepLab);
-            row.ParentCompany = new Company { Id = companyId != 0 ? companyId : CurrentCompanyId };
+            row.ParentCompany = new Company { Id = companyId != 0 ? companyId : Database.CurrentCompanyId };
             row.Id = Db.NextIdentity("Offices");
             row.OfficeGuid = NewGuid(sleepLab.OfficeGuid);
             row.Type = IsSleepLab(sleepLab) ? sleepLab.Type : OfficeTypes.SleepLab;
@@ -791,7 +780,7 @@ namespace Encore.DAL.SQLServer
             {
                 return UserDataAccess.CompanyIdOfUser(userName);
             }
-            return CurrentIdentity != null && Same(CurrentIdentity.Name, userName) ? CurrentIdentity.CompanyId : 0;
+            return Database.CurrentIdentity != null && Same(Database.CurrentIdentity.Name, userName) ? Database.CurrentIdentity.CompanyId : 0;
         }
 
         /// <summary>Every login of the company must change its password at the next login.</summary>

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Encore.DAL.Interface;
 using Encore.DataContainers.CustomQuestionnaire;
 using Encore.DataContainers.Security;
@@ -22,15 +21,6 @@ namespace Encore.DAL.SQLServer
             get { return Database.Current; }
         }
 
-        private static int CurrentCompanyId
-        {
-            get
-            {
-                EncoreIdentity identity = Thread.CurrentPrincipal == null ? null : Thread.CurrentPrincipal.Identity as EncoreIdentity;
-                return identity == null ? 0 : identity.CompanyId;
-            }
-        }
-
         /// <summary>The template's questions in their order.</summary>
         public IList<CustomQuestion> GetTemplateQuestions(int questionnaireTemplateID)
         {
@@ -42,7 +32,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>The templates of the signed-in user's company, by name.</summary>
         public IList<CustomQuestionnaire> GetQuestionnaireTemplates()
         {
-            return OfCompany(CurrentCompanyId).ToList();
+            return OfCompany(Database.CurrentCompanyId).ToList();
         }
 
         /// <summary>
@@ -59,7 +49,7 @@ namespace Encore.DAL.SQLServer
                 customQuestionnaire.Version = 1;
                 if (customQuestionnaire.CompanyId == 0)
                 {
-                    customQuestionnaire.CompanyId = CurrentCompanyId;
+                    customQuestionnaire.CompanyId = Database.CurrentCompanyId;
                 }
                 Db.QuestionnaireTemplates.Add(Database.Copy(customQuestionnaire));
             }

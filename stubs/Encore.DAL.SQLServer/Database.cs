@@ -5,6 +5,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
+using Encore.DataContainers.Security;
 
 namespace Encore.DAL.SQLServer
 {
@@ -21,6 +23,18 @@ namespace Encore.DAL.SQLServer
 
         private static readonly MethodInfo memberwiseClone =
             typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// <summary>The identity of the signed-in user (the thread principal's), or null.</summary>
+        public static EncoreIdentity CurrentIdentity
+        {
+            get { return Thread.CurrentPrincipal == null ? null : Thread.CurrentPrincipal.Identity as EncoreIdentity; }
+        }
+
+        /// <summary>The signed-in user's company id, or 0 when no EncoreIdentity is signed in.</summary>
+        public static int CurrentCompanyId
+        {
+            get { return CurrentIdentity == null ? 0 : CurrentIdentity.CompanyId; }
+        }
 
         /// <summary>The next identity value of a table, as an IDENTITY(1,1) column gives it.</summary>
         public int NextIdentity(string table)

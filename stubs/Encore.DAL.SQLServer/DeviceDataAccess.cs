@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Encore.DAL.Interface;
 using Encore.DataContainers;
 using Encore.DataContainers.Prescription;
@@ -251,7 +250,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>Adds a catalogue item in the company of the signed-in user; returns its new ID.</summary>
         private static int Insert(EquipmentType type, string description, string externalId, int sortOrder, bool deleted)
         {
-            EncoreIdentity identity = Thread.CurrentPrincipal == null ? null : Thread.CurrentPrincipal.Identity as EncoreIdentity;
+            EncoreIdentity identity = Database.CurrentIdentity;
             EquipmentData row = new EquipmentData
             {
                 ID = Db.NextIdentity("Equipment"),

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Web.UI.WebControls;
 using Encore.DAL.Interface.CoreServices;
 using Encore.DataContainers;
@@ -27,12 +26,6 @@ namespace Encore.DAL.SQLServer
             get { return Database.Current; }
         }
 
-        private static int PrincipalCompanyId()
-        {
-            EncorePrincipal principal = Thread.CurrentPrincipal as EncorePrincipal;
-            return principal == null ? 0 : principal.EncoreIdentity.CompanyId;
-        }
-
         /// <summary>True when the text is empty or the value contains it (case ignored).</summary>
         private static bool Matches(string value, string searchText)
         {
@@ -42,7 +35,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>Other companies whose name contains the text, by name.</summary>
         public IList<CompanySearchResult> GetExternalCompanies(string searchText)
         {
-            int own = PrincipalCompanyId();
+            int own = Database.CurrentCompanyId;
             return Db.Companies.Where(c => c.Id != own && Matches(c.Name, searchText))
                 .OrderBy(c => c.Name, StringComparer.OrdinalIgnoreCase)
                 .Select(c => new CompanySearchResult { Company = OfficeDataAccess.CopyCompany(c) }).ToList();
@@ -63,7 +56,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>Registered offices of the type of other companies whose searched field contains the text, by name.</summary>
         public List<Office> GetExternalOfficesByFilter(OfficeTypes officeType, OfficeSearchType searchType, string searchText)
         {
-            int own = PrincipalCompanyId();
+            int own = Database.CurrentCompanyId;
             return Db.Offices
                 .Where(o => o.Type == officeType && o.IsRegistered && OfficeDataAccess.CompanyIdOf(o) != own)
                 .Where(o => Matches(Field(o, searchType), searchText))
@@ -94,7 +87,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>The signed-in user's company's authorization of the office (active or not), or null.</summary>
         private static Database.AuthorizationRow Authorization(int companyId, int officeId)
         {
-            int own = PrincipalCompanyId();
+            int own = Database.CurrentCompanyId;
             return Db.Authorizations.FirstOrDefault(a => a.CompanyId == own && a.AuthorizedCompanyId == companyId && a.AuthorizedOfficeId == officeId);
         }
 
@@ -111,7 +104,7 @@ namespace Encore.DAL.SQLServer
             Database.AuthorizationRow row = Authorization(authorizedCompanyId, authorizedOfficeId);
             if (row == null)
             {
-                row = new Database.AuthorizationRow { CompanyId = PrincipalCompanyId(), AuthorizedCompanyId = authorizedCompanyId, AuthorizedOfficeId = authorizedOfficeId };
+                row = new Database.AuthorizationRow { CompanyId = Database.CurrentCompanyId, AuthorizedCompanyId = authorizedCompanyId, AuthorizedOfficeId = authorizedOfficeId };
                 Db.Authorizations.Add(row);
             }
             row.AccessLevel = accessLevelId;
@@ -171,7 +164,7 @@ namespace Encore.DAL.SQLServer
 
         private static List<AuthorizedCompany> ActiveAuthorizations(string searchText)
         {
-            int own = PrincipalCompanyId();
+            int own = Database.CurrentCompanyId;
             List<AuthorizedCompany> found = new List<AuthorizedCompany>();
             foreach (Database.AuthorizationRow row in Db.Authorizations.Where(a => a.CompanyId == own && a.Active))
             {
@@ -202,7 +195,7 @@ namespace Encore.DAL.SQLServer
 
         public void DeleteRegisteredPhysicianMapping(int physicianId)
         {
-            int own = PrincipalCompanyId();
+            int own = Database.CurrentCompanyId;
             Db.RegisteredPhysicianMappings.RemoveAll(m => m.CompanyId == own && m.MappedId == physicianId);
         }
 
@@ -213,14 +206,14 @@ namespace Encore.DAL.SQLServer
 
         public void DeleteRegisteredSleepLabMapping(int sleeplabId)
         {
-            int own = PrincipalCompanyId();
+            int own = Database.CurrentCompanyId;
             Db.RegisteredSleepLabMappings.RemoveAll(m => m.CompanyId == own && m.MappedId == sleeplabId);
         }
 
         /// <summary>Puts the registered entity on the signed-in user's company's list, once.</summary>
         private static void AddMapping(List<Database.MappingRow> table, int id)
         {
-            int own = PrincipalCompanyId();
+            int own = Database.CurrentCompanyId;
             if (!table.Any(m => m.CompanyId == own && m.MappedId == id))
             {
                 table.Add(new Database.MappingRow { CompanyId = own, MappedId = id });

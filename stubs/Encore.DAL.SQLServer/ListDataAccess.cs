@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Encore.DAL.Interface;
 using Encore.DataContainers;
 using Encore.DataContainers.BusinessUnits;
@@ -25,15 +24,6 @@ namespace Encore.DAL.SQLServer
             get { return Database.Current; }
         }
 
-        private static int CurrentCompanyId
-        {
-            get
-            {
-                EncoreIdentity identity = Thread.CurrentPrincipal == null ? null : Thread.CurrentPrincipal.Identity as EncoreIdentity;
-                return identity == null ? 0 : identity.CompanyId;
-            }
-        }
-
         private static string FullName(string lastName, string firstName)
         {
             return lastName + ", " + firstName;
@@ -41,7 +31,7 @@ namespace Encore.DAL.SQLServer
 
         private static IList<GenericListItem> CompanyList(List<Database.ListItemRow> table)
         {
-            int companyId = CurrentCompanyId;
+            int companyId = Database.CurrentCompanyId;
             return table.Where(r => r.CompanyId == companyId)
                 .OrderBy(r => r.SortOrder).ThenBy(r => r.Description, StringComparer.OrdinalIgnoreCase)
                 .Select(r => new GenericListItem(r.Id, r.Description))
@@ -60,7 +50,7 @@ namespace Encore.DAL.SQLServer
 
         public IList<GenericListItem> GetInsuranceProviders()
         {
-            int companyId = CurrentCompanyId;
+            int companyId = Database.CurrentCompanyId;
             return Db.InsuranceProviders.Where(r => r.CompanyId == companyId)
                 .OrderBy(r => r.Name, StringComparer.OrdinalIgnoreCase)
                 .Select(r => new GenericListItem(r.Id, r.Name))
@@ -69,7 +59,7 @@ namespace Encore.DAL.SQLServer
 
         public IList<GenericListItem> GetClinicians()
         {
-            int companyId = CurrentCompanyId;
+            int companyId = Database.CurrentCompanyId;
             return Db.Clinicians.Where(r => r.CompanyId == companyId)
                 .Select(r => new GenericListItem(r.Id, FullName(r.LastName, r.FirstName)))
                 .OrderBy(i => i.DataValue, StringComparer.OrdinalIgnoreCase)

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Threading;
 using Encore.DAL.Interface;
 using Encore.DataContainers;
 using Encore.DataContainers.BusinessUnits;
@@ -26,16 +25,6 @@ namespace Encore.DAL.SQLServer
         private static Database Db
         {
             get { return Database.Current; }
-        }
-
-        private static EncoreIdentity CurrentIdentity
-        {
-            get { return Thread.CurrentPrincipal == null ? null : Thread.CurrentPrincipal.Identity as EncoreIdentity; }
-        }
-
-        private static int CurrentCompanyId
-        {
-            get { return CurrentIdentity == null ? 0 : CurrentIdentity.CompanyId; }
         }
 
         #region Row helpers
@@ -223,7 +212,7 @@ namespace Encore.DAL.SQLServer
 
         public int InsertPatient(Patient patient)
         {
-            return InsertPatient(patient, CurrentIdentity == null ? null : CurrentIdentity.Name, 0);
+            return InsertPatient(patient, Database.CurrentIdentity == null ? null : Database.CurrentIdentity.Name, 0);
         }
 
         /// <summary>
@@ -244,7 +233,7 @@ namespace Encore.DAL.SQLServer
             if (companyId == 0)
             {
                 Office office = OfficeDataAccess.OfficeRow(OfficeId(patient.DmeOffice));
-                companyId = office != null ? OfficeDataAccess.CompanyIdOf(office) : CurrentCompanyId;
+                companyId = office != null ? OfficeDataAccess.CompanyIdOf(office) : Database.CurrentCompanyId;
             }
             PatientRow row = new PatientRow { CompanyId = companyId, Active = true, CreatedBy = userName };
             Fill(row, patient);
@@ -445,7 +434,7 @@ namespace Encore.DAL.SQLServer
 
         public void AssignPatientToUser(int patientId, int userId)
         {
-            AssignPatientToUser(patientId, userId, CurrentIdentity == null ? null : CurrentIdentity.Name);
+            AssignPatientToUser(patientId, userId, Database.CurrentIdentity == null ? null : Database.CurrentIdentity.Name);
         }
 
         public void AssignPatientToUser(int patientId, int userId, string userName)
@@ -513,7 +502,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>The patients of the signed-in user's company.</summary>
         public IList<GenericListItem> GetPatientsAssignedToCompany()
         {
-            int companyId = CurrentCompanyId;
+            int companyId = Database.CurrentCompanyId;
             return ListItems(Db.Patients.Where(r => r.CompanyId == companyId));
         }
 
@@ -538,7 +527,7 @@ namespace Encore.DAL.SQLServer
         /// </summary>
         private static IEnumerable<PatientRow> ListRows(PatientSearchType searchType, FilterType filterType, string filterValue)
         {
-            int companyId = CurrentCompanyId;
+            int companyId = Database.CurrentCompanyId;
             return Db.Patients.Where(r => r.CompanyId == companyId &&
                 (filterType == FilterType.All || r.Active == (filterType == FilterType.Active)) &&
                 (String.IsNullOrEmpty(filterValue) || (SearchField(r, searchType) ?? "").StartsWith(filterValue, StringComparison.OrdinalIgnoreCase)));
@@ -643,7 +632,7 @@ namespace Encore.DAL.SQLServer
         public IList<PhysicianSearchResult> GetPatientPhysicianSearchResults(string filterValue, int page, int resultsPerPage,
             string orderBy, string sortOrder, out int pageCount)
         {
-            int companyId = CurrentCompanyId;
+            int companyId = Database.CurrentCompanyId;
             List<PhysicianSearchResult> found = Db.Physicians
                 .Where(p => p.CompanyId == companyId && (Contains(p.LastName, filterValue) || Contains(p.FirstName, filterValue)))
                 .Select(p => new PhysicianSearchResult
@@ -924,7 +913,7 @@ namespace Encore.DAL.SQLServer
                 TemplateVersion = template.Version,
                 InteractionDate = utcQuestionnaireStartDateTime,
                 InteractionCompanyID = row.CompanyId,
-                CreatedByPersonID = CurrentIdentity == null ? 0 : CurrentIdentity.UserId
+                CreatedByPersonID = Database.CurrentIdentity == null ? 0 : Database.CurrentIdentity.UserId
             };
             AddInteraction(interaction);
             Db.QuestionnaireResponses.Add(new Database.QuestionnaireResponseRow

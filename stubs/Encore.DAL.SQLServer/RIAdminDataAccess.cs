@@ -50,12 +50,6 @@ namespace Encore.DAL.SQLServer
             return Db.Companies.FirstOrDefault(c => c.SoldToCompanyId == soldToCompanyID && c.ShipToCompanyId == shipToCompanyID);
         }
 
-        private static int PrincipalCompanyId()
-        {
-            EncorePrincipal principal = Thread.CurrentPrincipal as EncorePrincipal;
-            return principal == null ? 0 : principal.EncoreIdentity.CompanyId;
-        }
-
         private static UserRow UserRowOf(string username)
         {
             return Db.Users.FirstOrDefault(u => Same(u.UserName, username));
@@ -240,7 +234,7 @@ namespace Encore.DAL.SQLServer
             UserRow user = UserRowOf(userName);
             Database.AgreementRow row = new Database.AgreementRow
             {
-                Id = Db.NextIdentity("Agreements"), UserName = userName, CompanyId = user == null ? PrincipalCompanyId() : user.CompanyId,
+                Id = Db.NextIdentity("Agreements"), UserName = userName, CompanyId = user == null ? Database.CurrentCompanyId : user.CompanyId,
                 DateAccepted = dateAccepted, DigitalSignature = digitalSignature, AgreementType = agreementType, AgreementText = agreementText
             };
             Db.Agreements.Add(row);

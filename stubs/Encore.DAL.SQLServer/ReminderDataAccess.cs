@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Threading;
 using Encore.DAL.Interface;
 using Encore.DataContainers;
 using Encore.DataContainers.Communications;
@@ -23,16 +22,6 @@ namespace Encore.DAL.SQLServer
         private static Database Db
         {
             get { return Database.Current; }
-        }
-
-        private static EncoreIdentity CurrentIdentity
-        {
-            get { return Thread.CurrentPrincipal == null ? null : Thread.CurrentPrincipal.Identity as EncoreIdentity; }
-        }
-
-        private static int CurrentCompanyId
-        {
-            get { return CurrentIdentity == null ? 0 : CurrentIdentity.CompanyId; }
         }
 
         #region Reminders
@@ -102,8 +91,8 @@ namespace Encore.DAL.SQLServer
         /// <summary>Inserts the reminder for the signed-in user and company.</summary>
         public void InsertReminder(Reminder reminder)
         {
-            EncoreIdentity identity = CurrentIdentity;
-            InsertReminder(reminder, identity == null ? null : identity.Name, CurrentCompanyId);
+            EncoreIdentity identity = Database.CurrentIdentity;
+            InsertReminder(reminder, identity == null ? null : identity.Name, Database.CurrentCompanyId);
         }
 
         /// <summary>Inserts the reminder for the user and company, setting its ReminderId.</summary>
@@ -188,7 +177,7 @@ namespace Encore.DAL.SQLServer
             if (reminderGroup.ReminderGroupID == 0 || index < 0)
             {
                 row = new Database.ReminderGroupRow { ReminderGroupID = Db.NextIdentity("ReminderGroups") };
-                row.CompanyId = reminderGroup.CompanyId != 0 ? reminderGroup.CompanyId : CurrentCompanyId;
+                row.CompanyId = reminderGroup.CompanyId != 0 ? reminderGroup.CompanyId : Database.CurrentCompanyId;
                 Db.ReminderGroups.Add(row);
                 index = Db.ReminderGroups.Count - 1;
             }
@@ -220,7 +209,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>The number of default reminder groups of the signed-in user's company.</summary>
         public int GetReminderGroupDefaultsCount()
         {
-            int companyId = CurrentCompanyId;
+            int companyId = Database.CurrentCompanyId;
             return Db.ReminderGroups.Count(g => g.CompanyId == companyId && g.IsDefault);
         }
 
@@ -234,7 +223,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>Every reminder group of the signed-in user's company with its templates.</summary>
         public IList<ReminderGroup> GetAllReminderGroupsAndTemplates()
         {
-            return Db.ReadReminderGroups(CurrentCompanyId);
+            return Db.ReadReminderGroups(Database.CurrentCompanyId);
         }
 
         public bool IsReminderGroupDefaultPresentForCompany()

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Encore.DAL.Interface.Settings;
 using Encore.DataContainers.Security;
 using Encore.DataContainers.Settings;
@@ -20,11 +19,6 @@ namespace Encore.DAL.SQLServer
         private static Database Db
         {
             get { return Database.Current; }
-        }
-
-        private static EncoreIdentity Identity
-        {
-            get { return Thread.CurrentPrincipal == null ? null : Thread.CurrentPrincipal.Identity as EncoreIdentity; }
         }
 
         private static GridSettings Copy(GridSettings settings)
@@ -56,7 +50,7 @@ namespace Encore.DAL.SQLServer
 
         public IList<UserDefinedFieldsInfo> GetUserDefindedFieldsForGridSettings()
         {
-            int companyId = Identity == null ? 0 : Identity.CompanyId;
+            int companyId = Database.CurrentIdentity == null ? 0 : Database.CurrentIdentity.CompanyId;
             return Db.UserDefinedFields
                 .Where(f => f.CompanyId == companyId && !string.IsNullOrEmpty(f.Label))
                 .Select(f => new UserDefinedFieldsInfo { Field = f.Field, Label = f.Label, UniqueID = f.UniqueID })
@@ -70,7 +64,7 @@ namespace Encore.DAL.SQLServer
 
         public GridView GetDefaultGridView(string gridName)
         {
-            int userId = Identity == null ? 0 : Identity.UserId;
+            int userId = Database.CurrentIdentity == null ? 0 : Database.CurrentIdentity.UserId;
             List<GridView> defaults = Db.GridViews
                 .Where(v => v.IsDefault && v.Settings != null && string.Equals(v.Settings.Name, gridName, StringComparison.OrdinalIgnoreCase))
                 .ToList();

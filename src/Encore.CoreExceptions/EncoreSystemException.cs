@@ -5,8 +5,6 @@ namespace Encore.CoreExceptions
     /// </summary>
     public class EncoreSystemException : EncoreException
     {
-        public EncoreSystemException(string message) : base(message) { }
-
         public EncoreSystemException(string message, System.Exception innerException) : base(message, innerException) { }
     }
 }

@@ -5,8 +5,6 @@ namespace Encore.Exception
     /// </summary>
     public class DataAccessException : System.Exception
     {
-        public DataAccessException(string message) : base(message) { }
-
         public DataAccessException(string message, System.Exception innerException) : base(message, innerException) { }
     }
 }

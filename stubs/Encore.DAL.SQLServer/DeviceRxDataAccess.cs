@@ -43,6 +43,7 @@ namespace Encore.DAL.SQLServer.Prescription
             return rx.ID;
         }
 
+        /// <summary>Nothing to release: the in-memory database holds no connection.</summary>
         public void Dispose()
         {
         }

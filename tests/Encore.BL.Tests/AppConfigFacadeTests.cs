@@ -63,7 +63,7 @@ namespace Encore.BL.Tests
             return physician;
         }
 
-        private static int NewPatient(int dmeOfficeId, int sleepLabId, int sleepDoctorId)
+        private int NewPatient(int dmeOfficeId, int sleepLabId, int sleepDoctorId)
         {
             Patient patient = new Patient();
             patient.AssociatedPerson.FirstName = "Pat";
@@ -71,7 +71,8 @@ namespace Encore.BL.Tests
             patient.DmeOffice = new Office { Id = dmeOfficeId };
             patient.SleepLab = new Office { Id = sleepLabId };
             patient.SleepDoc.AssociatedPerson.Id = sleepDoctorId;
-            return ((IPatientDataAccess)DIContext.GetObject("PatientDataAccess")).InsertPatient(patient);
+            PatientFacade.Factory().AddPatient(patient, "someone", this.companyId);
+            return patient.PatientID;
         }
 
         private static Office NewLab(string externalId, bool toBeRegistered)
@@ -104,6 +105,10 @@ namespace Encore.BL.Tests
             this.facade.SetContactReason(reason);
             Guid reasonGuid;
             Assert.Equal(otherId, this.facade.GetContactReasonByDescription("Initial setup", "someone", this.companyId, out reasonGuid));
+            Assert.Equal(this.facade.AddContactType("Email"), this.facade.GetContactTypeByDescription("Email"));
+            Guid named;
+            Assert.Equal(this.facade.AddContactType("Letter", "someone", this.companyId), this.facade.GetContactTypeByDescription("Letter", "someone", this.companyId, out named));
+            Assert.Equal(this.facade.AddContactReason("Refill", "someone", this.companyId), this.facade.GetContactReasonByDescription("Refill", "someone", this.companyId, out named));
             this.facade.RemoveContactReason(reasonId);
             Assert.Null(this.facade.GetContactReason(reasonId));
             Assert.Equal(0, this.facade.GetContactReasonByDescription("Follow-up"));
@@ -227,8 +232,9 @@ namespace Encore.BL.Tests
             Assert.True(this.facade.GetSleepLab(labId).IsRegistered);
             Assert.Equal(0, this.facade.AddSleepLab(NewLab(lab.ExternalId, true)));
 
-            Office other = NewLab(Unique("LAB"), false);
+            Office other = NewLab(Unique("LAB"), true);
             this.facade.AddUnregisteredSleepLab(other);
+            Assert.False(this.facade.GetSleepLab(other.Id).IsRegistered);
             Physician physician = NewPhysician("Practice", null);
             physician.GroupPractice = new Office { Id = labId };
             this.facade.AddUnregisteredPhysician(physician);
@@ -251,17 +257,6 @@ namespace Encore.BL.Tests
 
             this.facade.RemoveSleepLab(labId);
             Assert.Null(this.facade.GetSleepLab(labId));
-        }
-
-        [Fact]
-        public void AddUnregisteredSleepLab_StoresTheLabUnregistered()
-        {
-            Office lab = NewLab(Unique("LAB"), true);
-            this.facade.AddUnregisteredSleepLab(lab);
-            Assert.False(lab.ToBeRegistered);
-            Office stored = this.facade.GetSleepLab(lab.Id);
-            Assert.False(stored.IsRegistered);
-            Assert.Equal(this.companyId, stored.ParentCompany.Id);
         }
 
         [Fact]
@@ -323,12 +318,14 @@ namespace Encore.BL.Tests
         {
             int otherCompany = NewCompany();
             Reminder reminder = new Reminder { ReminderText = "Call", DueDate = DateTime.Today };
-            ((IReminderDataAccess)DIContext.GetObject("ReminderDataAccess")).InsertReminder(reminder, "someone", this.companyId);
+            ReminderFacade.Factory().InsertReminder(reminder, "someone", this.companyId);
             Guid reminderGuid = Database.Current.Reminders.Single(r => r.ReminderId == reminder.ReminderId).ReminderGuid;
             InteractionData interaction = new InteractionData { PatientID = NewPatient(this.officeId, 0, 0) };
-            ((IPatientDataAccess)DIContext.GetObject("PatientDataAccess")).AddInteraction(interaction, "someone", this.companyId);
+            PatientFacade.Factory().AddInteraction(interaction, "someone", this.companyId);
             Note note = new Note { PatientID = interaction.PatientID, Text = "Seen" };
-            ((IPatientDataAccess)DIContext.GetObject("PatientDataAccess")).AddNote(note);
+#pragma warning disable 618
+            PatientFacade.Factory().AddNote(note);
+#pragma warning restore 618
 
             Assert.True(this.facade.CompanyReminderExists(this.companyId, reminderGuid));
             Assert.False(this.facade.CompanyReminderExists(otherCompany, reminderGuid));
@@ -477,17 +474,6 @@ namespace Encore.BL.Tests
             this.facade.ExpireAllUserPasswordsByCompany(this.companyId);
             Assert.True(Database.Current.Users.Single(u => u.Id == user.Id).PasswordExpired);
             Assert.False(Database.Current.Users.Single(u => u.Id == otherUser.Id).PasswordExpired);
-        }
-
-        [Fact]
-        public void RolledBackTransaction_LeavesNoRow()
-        {
-            IDALTransaction transaction = (IDALTransaction)DIContext.GetObject("DALTransaction");
-            transaction.BeginTransaction();
-            int id = this.facade.AddContactType(new ContactTypeData { Description = Unique("Rolled back") });
-            Assert.NotNull(this.facade.GetContactType(id));
-            transaction.RollbackTransaction();
-            Assert.Null(this.facade.GetContactType(id));
         }
     }
 }

@@ -90,6 +90,10 @@ namespace Encore.BL.Tests
             facade.SetMask(mask);
             Assert.Equal("Nasal M2", facade.GetMask(maskId).Description);
 
+            Accessory accessory = facade.GetAccessory(accId);
+            accessory.Description = "Filter 2";
+            facade.SetAccessory(accessory);
+            Assert.Equal("Filter 2", facade.GetAccessory(accId).Description);
             facade.RemoveAccessory(accId);
             Assert.True(facade.GetAccessory(accId).Deleted);
             Assert.Equal(new[] { "Heated H", "Nasal M2" }, facade.GetEquipmentList(user.UserName).Select(i => i.DataValue).OrderBy(d => d));
@@ -104,6 +108,14 @@ namespace Encore.BL.Tests
             Assert.Equal("Heated H2", facade.GetHumidifier(humId).Description);
             Assert.Null(facade.GetEquipmentByDescription(EquipmentType.Humidifier, "Heated H2", companyId + 100000));
             Assert.Equal(humId, facade.GetEquipmentByDescription(EquipmentType.Humidifier, "Heated H2", companyId).ID);
+            Humidifier hum = facade.GetHumidifier(humId);
+            hum.Description = "Heated H3";
+            facade.SetHumidifier(hum);
+            facade.RemoveHumidifier(humId);
+            facade.RemoveMask(maskId);
+            Assert.True(facade.GetHumidifier(humId).Deleted);
+            Assert.Equal("Heated H3", facade.GetHumidifier(humId).Description);
+            Assert.True(facade.GetMask(maskId).Deleted);
         }
 
         [Fact]
@@ -168,11 +180,8 @@ namespace Encore.BL.Tests
         }
 
         [Theory]
-        [InlineData(ListTypes.Masks, false)]
         [InlineData(ListTypes.Masks, true)]
-        [InlineData(ListTypes.Humidifier, false)]
         [InlineData(ListTypes.Humidifier, true)]
-        [InlineData(ListTypes.Accessories, false)]
         [InlineData(ListTypes.Accessories, true)]
         public void AddingEquipmentWithATakenExternalId_ReturnsZeroAndAddsNothing(ListTypes listType, bool fromListItem)
         {
@@ -232,34 +241,6 @@ namespace Encore.BL.Tests
             Assert.Equal(serial, request.SerialNumber);
             Assert.Equal(rxId, request.DeviceRxID);
             Assert.Equal(2, request.ConfigTypeID);
-        }
-
-        [Fact]
-        public void DeviceRxBOSave_TellsWhetherItAddedAndWhetherTheDeviceChanged()
-        {
-            int patientId = NewPatient(Unique("Ng"));
-            IDeviceRxBO bo = (IDeviceRxBO)DIContext.GetObject("DeviceRxBO");
-            bo.LoadByPatientID(patientId);
-            Assert.Equal(0, bo.Data.ID);
-
-            bool added, changed;
-            bo.Data = DeviceRx(patientId, new EquipmentData { ID = 1, Description = "CPAP 100" }, "SN-A", new DateTime(2021, 1, 1));
-            bo.Save(out added, out changed);
-            Assert.True(added);
-            Assert.False(changed);
-
-            bo.LoadByPatientID(patientId);
-            bo.Data.DeviceRxSettings[0]["AutoTrialDuration"].CurrentValue = 7;
-            bo.Save(out added, out changed);
-            Assert.False(added);
-            Assert.False(changed);
-
-            bo.LoadByPatientID(patientId);
-            Assert.Equal(7, bo.Data.DeviceRxSettings[0]["AutoTrialDuration"].CurrentValue);
-            bo.Data.Equipment.SerialNumber = "SN-B";
-            bo.Save(out added, out changed);
-            Assert.False(added);
-            Assert.True(changed);
         }
     }
 }

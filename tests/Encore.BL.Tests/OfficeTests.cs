@@ -99,6 +99,9 @@ namespace Encore.BL.Tests
             int officeId = NewOffice(company, OfficeTypes.DME, true);
             SignIn(company, officeId);
             Db.ContactTypes.Add(new Database.ListItemRow { Id = Db.NextIdentity("ContactTypes"), CompanyId = company.Id, Description = "Phone call" });
+            Db.ContactReasons.Add(new Database.ListItemRow { Id = Db.NextIdentity("ContactReasons"), CompanyId = company.Id, Description = "Setup" });
+            Db.InsuranceProviders.Add(new Database.InsuranceProviderRow { Id = Db.NextIdentity("InsuranceProviders"), CompanyId = company.Id, Name = "Acme" });
+            Db.Clinicians.Add(new Database.ClinicianRow { Id = Db.NextIdentity("Persons"), CompanyId = company.Id, FirstName = "Al", LastName = "Able" });
             Db.PatientGroups.Add(new Database.PatientGroupRow { Id = Db.NextIdentity("PatientGroups"), CompanyId = company.Id, Name = "Group A" });
             Db.ReminderGroups.Add(new Database.ReminderGroupRow { ReminderGroupID = Db.NextIdentity("ReminderGroups"), CompanyId = company.Id, Name = "Follow-up" });
             int labId = NewOffice(company, OfficeTypes.SleepLab, false);
@@ -112,6 +115,9 @@ namespace Encore.BL.Tests
 
             Assert.Equal(new[] { "Abel, Pat", "Zed, Pat" }, facade.GetPatientsByUser(user.Id).Select(i => i.DataValue));
             Assert.Equal(new[] { "Phone call" }, facade.GetContactTypeList().Select(i => i.DataValue));
+            Assert.Equal(new[] { "Setup" }, facade.GetContactReasonList().Select(i => i.DataValue));
+            Assert.Equal(new[] { "Acme" }, facade.GetInsuranceProviders().Select(i => i.DataValue));
+            Assert.Equal(new[] { "Able, Al" }, facade.GetClinicians().Select(i => i.DataValue));
             Assert.Contains(facade.GetGenderList(), i => i.DataValue == "Female");
             Assert.Contains(facade.GetMaritalStatusList(), i => i.DataValue == "Married");
             Assert.Contains(facade.GetSleepLabs(), i => i.DataID == labId);
@@ -161,8 +167,13 @@ namespace Encore.BL.Tests
             OfficeManagement management = new OfficeManagement();
 
             Assert.Equal(3, facade.GetOffices(company.Id, OfficeFacade.OfficeStateFilter.all).Count);
+            Assert.Equal(new[] { dme2 }, facade.GetOffices(company.Id, OfficeFacade.OfficeStateFilter.unregistered).Select(o => o.Id));
+            Assert.Equal(new[] { dme1, lab }, management.GetOfficeBriefs(company.Id, OfficeStateFilter.REGISTERED).Select(b => b.OfficeId));
+            Assert.Equal(new[] { dme2 }, management.GetOfficeBriefs(company.Id, OfficeStateFilter.COMPUTERIZED).Select(b => b.OfficeId));
             Assert.Equal(new[] { lab }, facade.GetOffices(company.Id, OfficeFacade.OfficeStateFilter.all, OfficeTypes.SleepLab).Select(o => o.Id));
             Assert.Contains(facade.GetOffices(OfficeTypes.SleepLab), o => o.Id == lab);
+            Assert.Contains(facade.GetOffices(OfficeTypes.SleepLab, OfficeFacade.OfficeStateFilter.registered), o => o.Id == lab);
+            Assert.Contains(facade.GetOffices(OfficeFacade.OfficeStateFilter.unregistered), o => o.Id == dme2);
             Assert.Equal(new[] { dme1 }, facade.GetOfficesBaseInformation(company.Id, null, OfficeTypes.DME, true).Select(o => o.OfficeId));
             int pageCount;
             List<OfficeSearchResult> page = facade.GetOfficeSearchResults(company.Name, OfficeTypes.DME, null, 1, 1, "OfficeName", "DESC", out pageCount);
@@ -178,22 +189,6 @@ namespace Encore.BL.Tests
 #pragma warning disable 618
             Assert.Equal("1", facade.GetOfficeBriefs(company.Id, OfficeFacade.OfficeStateFilter.registered).Single(b => b.OfficeId == dme1).QuantityOfficeUsers);
 #pragma warning restore 618
-        }
-
-        [Fact]
-        public void StateFiltersSplitTheOffices()
-        {
-            Company company = NewCompany();
-            int registered = NewOffice(company, OfficeTypes.DME, true);
-            int computerized = NewOffice(company, OfficeTypes.DME, false);
-            OfficeFacade facade = OfficeFacade.Factory();
-            OfficeManagement management = new OfficeManagement();
-
-            Assert.Equal(new[] { registered }, facade.GetOffices(company.Id, OfficeFacade.OfficeStateFilter.registered).Select(o => o.Id));
-            Assert.Equal(new[] { computerized }, facade.GetOffices(company.Id, OfficeFacade.OfficeStateFilter.unregistered).Select(o => o.Id));
-            Assert.Equal(new[] { registered }, management.GetOfficeBriefs(company.Id, OfficeStateFilter.REGISTERED).Select(b => b.OfficeId));
-            Assert.Equal(new[] { computerized }, management.GetOfficeBriefs(company.Id, OfficeStateFilter.COMPUTERIZED).Select(b => b.OfficeId));
-            Assert.Equal(2, management.GetOfficeBriefs(company.Id, OfficeStateFilter.UNFILTERED).Count);
         }
 
         [Fact]

@@ -115,6 +115,12 @@ namespace Encore.BL.Tests
             Assert.Contains(Db.EntitySettingValues, r => r.Level == EntityHierarchyLevel.Patient && r.EntityId == patient.PatientID);
             Assert.Contains(Db.UserPatients, a => a.PatientId == patient.PatientID && a.UserId == clinician.Id);
             Assert.Single(Facade.GetPatientDetail(patient.PatientID, user.UserName).PatientGroups);
+            identity.IsPatientGroupFilterEnabled = false;
+            Assert.Same(identity, System.Threading.Thread.CurrentPrincipal.Identity);
+            Assert.Equal(0, ((Encore.DAL.Interface.IPatientDataAccess)Encore.DI.DIContext.GetObject("PatientDataAccess")).GetPatientDetail(patient.PatientID, user.UserName).PatientGroups.Count);
+            Assert.False(((Encore.DataContainers.Security.EncoreIdentity)System.Threading.Thread.CurrentPrincipal.Identity).IsPatientGroupFilterEnabled);
+            Assert.Equal(new string[0], Facade.GetPatientDetail(patient.PatientID, user.UserName).PatientGroups.Select(g => g.Name + g.ID));
+            Assert.Empty(Facade.GetPatientDetail(patient.PatientID, user.UserName).PatientGroups);
 
             Patient imported = NewPatient();
             Facade.AddPatient(imported, user.UserName, company.Id);
@@ -185,6 +191,9 @@ namespace Encore.BL.Tests
             Assert.Equal(patient.SleepDoc.AssociatedPerson.Id, Facade.GetSleepDoctorByPatientId(patient.PatientID).AssociatedPerson.Id);
             Assert.Equal(AccessLevelTypes.Read, Facade.GetUserAccessLevelByPatientID(user.UserName, patient.PatientID));
             Assert.Equal(14, Facade.GetPatientStartOfDayHour(patient.PatientID));
+            Assert.Equal(-6, Facade.GetPatientTimeZone(patient.PatientID).TimeZoneOffset);
+            Assert.Equal(AccessLevelTypes.Read, Facade.GetPatientDetailWAccessLvl(patient.PatientID, user.UserName).AccessLevel);
+            Assert.Equal(new[] { patient.PatientID }, Facade.GetPatientsAssignedToPhysician(patient.SleepDoc.AssociatedPerson.Id).Select(i => i.DataID));
             int hour = 0; double offset = 0; string clinicianName = null;
             Facade.GetPatientDetailsForNotifications(patient.PatientID, ref hour, ref offset, ref clinicianName);
             Assert.Equal(clinician.UserName, clinicianName);
@@ -198,6 +207,7 @@ namespace Encore.BL.Tests
             Patient a = AddPatient(prefix + "a");
             Patient b = AddPatient(prefix + "b");
             Facade.InactivatePatient(b.PatientID);
+            Assert.Empty(Facade.GetInteractionReportsByPatient(b.PatientID));
             int count;
 
             IList<PatientUsage> page = Facade.GetPatientList(PatientSearchType.LastName, FilterType.All, prefix, 1, 1, "FullName", "Descending", out count);
@@ -259,8 +269,10 @@ namespace Encore.BL.Tests
             Assert.True(Facade.AddContactWithValidation(new ContactData { PatientID = patient.PatientID, ContactTypeID = 1 }).IsValid);
             ContactData imported = new ContactData { PatientID = patient.PatientID, ContactTypeID = 2 };
             Facade.AddPatientContact(imported, user.UserName, company.Id);
+            Facade.AddPatientContact(new ContactData { PatientID = patient.PatientID, ContactTypeID = 3 });
+            Facade.AddPatientContact(new ContactData { PatientID = patient.PatientID, ContactTypeID = 4 }, company.Id);
 
-            Assert.Equal(2, Facade.GetContactsByPatient(patient.PatientID).Count);
+            Assert.Equal(4, Facade.GetContactsByPatient(patient.PatientID).Count);
             Assert.Equal(user.Id, Facade.GetContactsByPatient(patient.PatientID, imported.InteractionID).Single().CreatedByPersonID);
         }
 
@@ -290,11 +302,14 @@ namespace Encore.BL.Tests
             Patient patient = AddPatient();
             FOSQData fosq = new FOSQData { PatientID = patient.PatientID };
             Facade.AddFOSQ(fosq);
-            Facade.AddShortFOSQ(new ShortFOSQData { PatientID = patient.PatientID });
+            ShortFOSQData shortFosq = new ShortFOSQData { PatientID = patient.PatientID };
+            Facade.AddShortFOSQ(shortFosq);
             Facade.AddESS(new ESSData { PatientID = patient.PatientID });
             Facade.AddFollowUp(new FollowUpFormData { PatientID = patient.PatientID });
             Assert.Single(Facade.GetFOSQuestionnaires(patient.PatientID, fosq.InteractionID));
             Assert.Empty(Facade.GetESSQuestionnaires(patient.PatientID, fosq.InteractionID));
+            Assert.Single(Facade.GetESSQuestionnaires(patient.PatientID));
+            Assert.Single(Facade.GetShortFOSQuestionnaires(patient.PatientID, shortFosq.InteractionID));
             Assert.Single(Facade.GetFollowUpQuestionnaires(patient.PatientID));
 
             CustomQuestionnaire template = new CustomQuestionnaire { QuestionnaireTemplateID = Db.NextIdentity("QuestionnaireTemplates"), Name = Unique("T"), Version = 2, Active = true, CompanyId = company.Id };
@@ -309,6 +324,7 @@ namespace Encore.BL.Tests
             Assert.Equal(CustomQuestionnaireSaveStatus.TemplateNotFound, Facade.SaveQuestionnaireResponses(-1, patient.PatientID, questions, DateTime.UtcNow));
 
             CustomQuestionnaireInteractionData saved = Facade.GetCustomQuestionnaires(patient.PatientID).Single();
+            Assert.Single(Facade.GetCustomQuestionnaires(patient.PatientID, saved.InteractionID));
             CustomQuestionnaireInteractionData info;
             Facade.GetQuestionnaireResponsesByInteraction(saved.InteractionID, out questions, out info);
             Assert.Equal("yes", questions.Single().Answer);
@@ -327,7 +343,7 @@ namespace Encore.BL.Tests
                 png = stream.ToArray();
             }
 
-            Facade.SetPatientPhoto(patient.PatientID, png);
+            Facade.SetPatientPhoto(patient.PatientID, png, user.UserName, company.Id);
 
             using (Image stored = Image.FromStream(new MemoryStream((byte[])Facade.GetPatientPhoto(patient.PatientID))))
             {
@@ -348,6 +364,7 @@ namespace Encore.BL.Tests
             Assert.Equal(patient.CompanyPatientId, Facade.GetPatientUUIDByPatientId(patient.PatientID));
             Assert.Equal(patient.PatientID, Facade.GetPatientIDByGuid(Facade.GetPatientGUIDByID(patient.PatientID)));
             Assert.False(Facade.DoesPatientGuidExistByCompany(patient.GUID, company.Id + 1000));
+            Assert.True(Facade.GetPatientByGUID(patient.GUID));
             Db.ComplianceVICs.Add(new Database.ComplianceRow<ComplianceVICInteractionData> { InteractionId = 987654, PatientId = patient.PatientID });
             Assert.Equal(patient.PatientID, Facade.GetPatientIDByInteractionID(987654));
         }

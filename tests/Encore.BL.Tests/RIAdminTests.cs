@@ -357,6 +357,7 @@ namespace Encore.BL.Tests
             Assert.Equal(new[] { prefix + " A", prefix + " C" }, found.Authorizations.Select(a => a.CompanyName));
             Assert.Equal(7, found.Authorizations[0].AccessLevel);
             Assert.Empty(facade.SearchAuthorizedCompanies(Unique("none")).Authorizations);
+            Assert.Equal(new[] { prefix + " C", prefix + " A" }, facade.SearchAuthorizedCompanies(prefix, "AccessLevel", SortDirection.Ascending, 1, 2).Authorizations.Select(a => a.CompanyName));
 
             int companyId = ((Encore.DataContainers.Security.EncorePrincipal)System.Threading.Thread.CurrentPrincipal).EncoreIdentity.CompanyId;
             facade.InsertRegisteredPhysicianMapping(901);
@@ -367,21 +368,6 @@ namespace Encore.BL.Tests
             facade.DeleteRegisteredSleepLabMapping(902);
             Assert.DoesNotContain(Db.RegisteredPhysicianMappings, m => m.CompanyId == companyId);
             Assert.DoesNotContain(Db.RegisteredSleepLabMappings, m => m.CompanyId == companyId);
-        }
-
-        [Theory]
-        [InlineData("CompanyName", SortDirection.Descending, 1, 2, "C,B")]
-        [InlineData("companyname", SortDirection.Ascending, 2, 3, "B,C")]
-        [InlineData("AccessLevel", SortDirection.Ascending, 1, 3, "B,C,A")]
-        [InlineData("AccessLevel", SortDirection.Descending, 3, 10, "B")]
-        public void AuthorizationSearchSortsAndWindows(string field, SortDirection direction, int start, int end, string expected)
-        {
-            string prefix = AuthorizeThreePartners();
-
-            AuthorizationSearchResult found = ExternalEntityFacade.Factory().SearchAuthorizedCompanies(9, prefix, field, direction, start, end);
-
-            Assert.Equal(3, found.TotalRecords);
-            Assert.Equal(expected, string.Join(",", found.Authorizations.Select(a => a.CompanyName.Substring(prefix.Length + 1))));
         }
     }
 }

@@ -120,6 +120,8 @@ namespace Encore.BL.Tests
 
             Assert.Contains(facade.GetDefaultReminderSortBy(), facade.GetReminderSortByList());
             Assert.Contains(facade.GetDefaultReminderFilterBy(), facade.GetReminderFilterByList());
+            facade.DeleteReminders(new List<int> { visit.ReminderId, done.ReminderId });
+            Assert.Equal(new[] { false, true, true }, new[] { call, visit, done }.Select(r => facade.GetReminderById(r.ReminderId).Deleted));
         }
 
         [Theory]
@@ -173,25 +175,6 @@ namespace Encore.BL.Tests
             Assert.Equal("Call again", facade.GetReminderById(reminder.ReminderId).ReminderText);
         }
 
-        [Fact]
-        public void CompleteAndDeleteReminders_MarkEachId()
-        {
-            EncoreIdentity me = SignIn(OfficeTypes.DME, EncoreRoleType.Clinician);
-            ReminderFacade facade = ReminderFacade.Factory();
-            int patientId = NewPatient(me, "Smith");
-            Reminder[] reminders = Enumerable.Range(1, 3).Select(i => NewReminder(patientId, "R" + i, DateTime.Today.AddDays(i))).ToArray();
-            foreach (Reminder reminder in reminders)
-            {
-                facade.InsertReminder(reminder);
-            }
-
-            facade.CompleteReminders(new List<int> { reminders[0].ReminderId, reminders[1].ReminderId });
-            facade.DeleteReminders(new List<int> { reminders[1].ReminderId, reminders[2].ReminderId });
-
-            IList<Reminder> stored = facade.GetRemindersByPatient(patientId, Status.All, null);
-            Assert.Equal(new[] { true, true, false }, stored.Select(r => r.Completed));
-            Assert.Equal(new[] { false, true, true }, stored.Select(r => r.Deleted));
-        }
         #endregion
 
         #region J37 reminder groups

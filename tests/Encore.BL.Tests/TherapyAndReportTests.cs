@@ -151,6 +151,15 @@ namespace Encore.BL.Tests
             Assert.Equal(new[] { t, t.AddDays(1), t.AddDays(2), t }, raw.Select(d => d.LastSessionTime));
 
             Assert.Equal(4, facade.GetComplianceDownloads(patientId).Count);
+
+            int other = NewPatientId();
+            AddDownload(other, "A", "cpap", t);
+            AddDownload(other, "A", "CPAP", t.AddDays(1), suspect: true);
+            AddDownload(other, "A", "Bi-Level", t.AddDays(2));
+            IList<TherapyData> merged = facade.GetAvailableTherapyData(other);
+            Assert.Equal(new[] { "CPAP", "Bi-Level" }, merged.Select(d => d.UnitModeDescription));
+            Assert.Equal(new[] { t.AddDays(1), t.AddDays(2) }, merged.Select(d => d.LastSessionTime));
+            Assert.True(merged[0].Suspect);
         }
 
         [Theory]
@@ -252,7 +261,9 @@ namespace Encore.BL.Tests
             Assert.Equal(new[] { "A" }, facade.GetComplianceVIC90DataCurrentAndPreviousByInteraction(patientId, older.InteractionID).Select(v => v.VIC90Code));
 
             PhoneInComplianceInteractionData phoneIn = new PhoneInComplianceInteractionData { PatientID = patientId, InteractionDate = day, TotalDays = 30 };
-            facade.InsertPhoneInData(phoneIn, "clinician");
+#pragma warning disable 618
+            facade.InsertPhoneInData(phoneIn);
+#pragma warning restore 618
             Assert.Equal(30, facade.GetPhoneInDataByInteraction(phoneIn.InteractionID).TotalDays);
             Assert.Equal(phoneIn.InteractionID, facade.GetPhoneInData(patientId).InteractionID);
             Assert.Equal(patientId, PatientFacade.Factory().GetPatientIDByInteractionID(phoneIn.InteractionID));

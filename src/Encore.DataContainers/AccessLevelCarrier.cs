@@ -5,10 +5,6 @@ namespace Encore.DataContainers
     /// </summary>
     public class AccessLevelCarrier<T>
     {
-        public AccessLevelCarrier()
-        {
-        }
-
         public AccessLevelCarrier(T carried, AccessLevelTypes accessLevel)
         {
             this.Carried = carried;

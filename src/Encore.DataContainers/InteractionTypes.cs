@@ -6,7 +6,6 @@ namespace Encore.DataContainers
     public enum InteractionTypes
     {
         Undefined = 0,
-        Compliance = 1,
         PhoneIn = 2,
         VIC = 3,
         VIC90 = 4,

@@ -1,4 +1,3 @@
-using System;
 using Encore.DAL.Publisher;
 using Encore.DAL.SQLServer;
 
@@ -12,11 +11,7 @@ namespace Encore.BL.Infrastructure
     {
         public void Publish(object publishedEvent)
         {
-            if (publishedEvent == null)
-            {
-                throw new System.ArgumentNullException("publishedEvent");
-            }
-            Database.Current.PublishedEvents.Add(new Database.PublishedEventRow { Event = publishedEvent, PublishedAt = DateTime.UtcNow });
+            new EventDataAccess().InsertEvent(publishedEvent);
         }
     }
 }

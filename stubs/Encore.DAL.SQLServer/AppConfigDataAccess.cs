@@ -589,7 +589,7 @@ namespace Encore.DAL.SQLServer
 
         #region Sleep labs and offices
 
-        private static bool IsSleepLab(Office office)
+        internal static bool IsSleepLab(Office office)
         {
             return office.Type == OfficeTypes.SleepLab || office.Type == OfficeTypes.FullServiceSleepLab;
         }

@@ -1,6 +1,6 @@
 // Stands in for the SQL Server data tier (Encore.DAL.SQLServer): the business report data access
 // (mask replacement, demographics, dispensing, company users, Medicare, VIC90, clinicians),
-// reading the report tables of the in-memory database.
+// reading the report tables and, for company users, the Users table of the in-memory database.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,15 +53,29 @@ namespace Encore.DAL.SQLServer
                     && interactionIDs.Contains(r.InteractionId)
                     && (!currentPrescription || r.CurrentPrescription)
                     && r.Details.RxDate >= startDate && r.Details.RxDate < endDate)
-                .Select(r => Database.CopyRow(r.Details))
+                .Select(r => Database.Copy(r.Details))
                 .OrderBy(d => d.LastName).ThenBy(d => d.FirstName).ThenBy(d => d.RxDate)
                 .ToList();
         }
 
+        /// <summary>
+        /// The logins of the user's company, by user name: names, office, status, active (active
+        /// status and not locked) and the number of patients assigned to each.
+        /// </summary>
         public IList<UserManagementDetails> GetUserManagementReportList(string userName)
         {
-            return Rows(Db.UserManagementRows, CompanyOf(userName))
-                .OrderBy(d => d.UserName, StringComparer.OrdinalIgnoreCase)
+            int companyId = CompanyOf(userName);
+            return Db.Users
+                .Where(u => companyId != 0 && u.CompanyId == companyId)
+                .OrderBy(u => u.UserName, StringComparer.OrdinalIgnoreCase)
+                .Select(u => new UserManagementDetails
+                {
+                    UserName = u.UserName, FirstName = u.FirstName, LastName = u.LastName,
+                    OfficeName = OfficeDataAccess.OfficeRow(u.OfficeId)?.Name,
+                    Status = u.HasStatus(UserStatus.Deleted) ? "Deleted" : "Active",
+                    Active = u.HasStatus(UserStatus.Active) && !u.Locked,
+                    AssignedPatients = Db.UserPatients.Count(a => a.UserId == u.Id)
+                })
                 .ToList();
         }
 
@@ -102,7 +116,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>Copies of the rows of a company (none for company 0).</summary>
         private static IEnumerable<T> Rows<T>(List<Database.ReportRow<T>> table, int companyId) where T : class
         {
-            return table.Where(r => companyId != 0 && r.CompanyId == companyId).Select(r => Database.CopyRow(r.Details));
+            return table.Where(r => companyId != 0 && r.CompanyId == companyId).Select(r => Database.Copy(r.Details));
         }
     }
 }

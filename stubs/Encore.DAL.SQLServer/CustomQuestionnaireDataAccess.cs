@@ -96,7 +96,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>The active templates of the patient's company, by name.</summary>
         public IList<CustomQuestionnaire> GetActiveTemplates(int patientID)
         {
-            PatientRow patient = Db.Patients.FirstOrDefault(p => p.Id == patientID);
+            PatientRow patient = PatientDataAccess.Row(patientID);
             if (patient == null)
             {
                 return new List<CustomQuestionnaire>();

@@ -18,7 +18,8 @@ namespace Encore.DAL.SQLServer
         /// <summary>
         /// The back-office side of a company (one row a company at most): its GUID, the CSR who
         /// last changed it, whether it is active, its country code and locale. A company without a
-        /// row is active; RIAdminDataAccess.Account adds the row on first need.
+        /// row is active and has no GUID; a company inserted gets its row, and the back-office
+        /// writes (RIAdminDataAccess.Account) add it on first need.
         /// </summary>
         public List<CompanyAccountRow> CompanyAccounts = new List<CompanyAccountRow>();
 

@@ -28,16 +28,9 @@ namespace Encore.DAL.SQLServer
         public List<ReportRow<CrossPatientMedicareDetails>> CrossPatientMedicareRows = new List<ReportRow<CrossPatientMedicareDetails>>();
         /// <summary>VIC90 report rows; filtered on Details.InteractionDate.</summary>
         public List<ReportRow<CrossPatientVIC90Details>> CrossPatientVIC90Rows = new List<ReportRow<CrossPatientVIC90Details>>();
-        public List<ReportRow<UserManagementDetails>> UserManagementRows = new List<ReportRow<UserManagementDetails>>();
         public List<ReportRow<CNAMBillingReportData>> CNAMBillingRows = new List<ReportRow<CNAMBillingReportData>>();
         /// <summary>Dispensing report rows; filtered on Details.RxDate, OfficeId, InteractionId and CurrentPrescription.</summary>
         public List<DispensingRow> DispensingRows = new List<DispensingRow>();
-
-        /// <summary>A field-by-field copy of a row, so a reader's changes never reach the table.</summary>
-        public static T CopyRow<T>(T row) where T : class
-        {
-            return row == null ? null : (T)memberwiseClone.Invoke(row, null);
-        }
 
         public class ExcludedDayRow
         {

@@ -46,7 +46,8 @@ namespace Encore.DAL.SQLServer
         }
 
         /// <summary>
-        /// A copy of every table, each row copied field by field, and of the identity counters.
+        /// A copy of every table, each row copied field by field. The identity counters are not
+        /// part of it: as in SQL Server, an identity value once handed out is never given again.
         /// </summary>
         public object TakeSnapshot()
         {
@@ -61,14 +62,13 @@ namespace Encore.DAL.SQLServer
                 }
                 snapshot[table] = copy;
             }
-            return new object[] { snapshot, new Dictionary<string, int>(identities) };
+            return snapshot;
         }
 
-        /// <summary>Puts every table and identity counter back as a snapshot holds them.</summary>
+        /// <summary>Puts every table back as a snapshot holds it; the identity counters keep going.</summary>
         public void RestoreSnapshot(object snapshot)
         {
-            object[] parts = (object[])snapshot;
-            foreach (KeyValuePair<FieldInfo, object> table in (Dictionary<FieldInfo, object>)parts[0])
+            foreach (KeyValuePair<FieldInfo, object> table in (Dictionary<FieldInfo, object>)snapshot)
             {
                 IList rows = (IList)table.Key.GetValue(this);
                 rows.Clear();
@@ -77,7 +77,6 @@ namespace Encore.DAL.SQLServer
                     rows.Add(row);
                 }
             }
-            identities = new Dictionary<string, int>((Dictionary<string, int>)parts[1]);
         }
 
         private IEnumerable<FieldInfo> Tables()

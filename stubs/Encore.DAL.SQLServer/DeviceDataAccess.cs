@@ -25,17 +25,17 @@ namespace Encore.DAL.SQLServer
 
         public IList<GenericListItem> GetMasks(int patientID)
         {
-            return Catalogue(CompanyOfPatient(patientID), EquipmentType.Mask);
+            return Catalogue(PatientDataAccess.CompanyIdOfPatient(patientID), EquipmentType.Mask);
         }
 
         public IList<GenericListItem> GetHumidifiers(int patientID)
         {
-            return Catalogue(CompanyOfPatient(patientID), EquipmentType.Humidifier);
+            return Catalogue(PatientDataAccess.CompanyIdOfPatient(patientID), EquipmentType.Humidifier);
         }
 
         public IList<GenericListItem> GetOtherAccessories(int patientID)
         {
-            return Catalogue(CompanyOfPatient(patientID), EquipmentType.Accessory);
+            return Catalogue(PatientDataAccess.CompanyIdOfPatient(patientID), EquipmentType.Accessory);
         }
 
         /// <summary>The patients with a device, mask, humidifier or accessory prescription of the equipment.</summary>
@@ -45,7 +45,7 @@ namespace Encore.DAL.SQLServer
                 .Concat(Db.MaskPrescriptions.Where(p => OfEquipment(p.Equipment, deviceId)).Select(p => p.PatientID))
                 .Concat(Db.HumidifierPrescriptions.Where(p => OfEquipment(p.Equipment, deviceId)).Select(p => p.PatientID))
                 .Concat(Db.AccessoryPrescriptions.Where(p => OfEquipment(p.Equipment, deviceId)).Select(p => p.PatientID));
-            return patients.Distinct().OrderBy(id => id).Select(id => new GenericListItem(id, NameOfPatient(id))).ToList();
+            return patients.Distinct().OrderBy(id => id).Select(id => new GenericListItem(id, PatientDataAccess.NameOfPatient(id))).ToList();
         }
 
         public IList<GenericListItem> GetUnitModes()
@@ -187,7 +187,7 @@ namespace Encore.DAL.SQLServer
         public int DoesDeviceSerialExist(string serialNumber, int patientCompanyId)
         {
             return Db.DeviceRxs.Where(r => r.Equipment != null && r.Equipment.SerialNumber == serialNumber && serialNumber != null)
-                .Select(r => r.PatientID).Distinct().Count(p => CompanyOfPatient(p) == patientCompanyId);
+                .Select(r => r.PatientID).Distinct().Count(p => PatientDataAccess.CompanyIdOfPatient(p) == patientCompanyId);
         }
 
         /// <summary>Adds the equipment as it is given (type, company and all) and sets its new ID on it.</summary>
@@ -213,10 +213,7 @@ namespace Encore.DAL.SQLServer
 
         public bool ExternalIDExists(string externalID, int listTypeID, string username)
         {
-            EquipmentType? type = TypeOfList(listTypeID);
-            int companyID = CompanyOfUser(username);
-            // As in SQL, a NULL External ID equals nothing.
-            return externalID != null && Db.Equipment.Any(e => e.EquipmentType == type && e.CompanyID == companyID && !e.Deleted && e.ExternalId == externalID);
+            return new AppConfigDataAccess().ExternalIDExists(externalID, listTypeID, username);
         }
 
         private static EquipmentType? TypeOfList(int listTypeID)
@@ -303,18 +300,6 @@ namespace Encore.DAL.SQLServer
         private static int CompanyOfUser(string username)
         {
             return UserDataAccess.CompanyIdOfUser(username);
-        }
-
-        private static int CompanyOfPatient(int patientID)
-        {
-            PatientRow row = PatientDataAccess.Row(patientID);
-            return row == null ? 0 : row.CompanyId;
-        }
-
-        private static string NameOfPatient(int patientID)
-        {
-            PatientRow row = PatientDataAccess.Row(patientID);
-            return row == null ? null : PatientDataAccess.FullName(row);
         }
     }
 }

@@ -26,17 +26,11 @@ namespace Encore.DAL.SQLServer
             get { return Database.Current; }
         }
 
-        /// <summary>True when the text is empty or the value contains it (case ignored).</summary>
-        private static bool Matches(string value, string searchText)
-        {
-            return string.IsNullOrEmpty(searchText) || (value != null && value.IndexOf(searchText, StringComparison.OrdinalIgnoreCase) >= 0);
-        }
-
         /// <summary>Other companies whose name contains the text, by name.</summary>
         public IList<CompanySearchResult> GetExternalCompanies(string searchText)
         {
             int own = Database.CurrentCompanyId;
-            return Db.Companies.Where(c => c.Id != own && Matches(c.Name, searchText))
+            return Db.Companies.Where(c => c.Id != own && Database.Contains(c.Name, searchText))
                 .OrderBy(c => c.Name, StringComparer.OrdinalIgnoreCase)
                 .Select(c => new CompanySearchResult { Company = OfficeDataAccess.CopyCompany(c) }).ToList();
         }
@@ -59,7 +53,7 @@ namespace Encore.DAL.SQLServer
             int own = Database.CurrentCompanyId;
             return Db.Offices
                 .Where(o => o.Type == officeType && o.IsRegistered && OfficeDataAccess.CompanyIdOf(o) != own)
-                .Where(o => Matches(Field(o, searchType), searchText))
+                .Where(o => Database.Contains(Field(o, searchType), searchText))
                 .OrderBy(o => o.Name, StringComparer.OrdinalIgnoreCase)
                 .Select(OfficeDataAccess.ReadOffice).ToList();
         }
@@ -151,12 +145,9 @@ namespace Encore.DAL.SQLServer
                 throw new ArgumentException("Authorizations cannot be sorted by " + orderbyField + ".", "orderbyField");
             }
             List<AuthorizedCompany> found = ActiveAuthorizations(searchText);
-            IComparer<object> comparer = Comparer<object>.Create((a, b) => a is string || b is string
-                ? StringComparer.OrdinalIgnoreCase.Compare(a as string, b as string)
-                : Comparer<object>.Default.Compare(a, b));
             IEnumerable<AuthorizedCompany> sorted = sortDirection == SortDirection.Descending
-                ? found.OrderByDescending(a => field.GetValue(a, null), comparer)
-                : found.OrderBy(a => field.GetValue(a, null), comparer);
+                ? found.OrderByDescending(a => field.GetValue(a, null), Database.SortComparer)
+                : found.OrderBy(a => field.GetValue(a, null), Database.SortComparer);
             int start = Math.Max(recordStart, 1);
             List<AuthorizedCompany> window = sorted.Skip(start - 1).Take(Math.Max(recordEnd - start + 1, 0)).ToList();
             return new AuthorizationSearchResult { Authorizations = window, TotalRecords = found.Count };
@@ -170,17 +161,18 @@ namespace Encore.DAL.SQLServer
             {
                 Company company = Db.Companies.FirstOrDefault(c => c.Id == row.AuthorizedCompanyId);
                 Office office = OfficeDataAccess.OfficeRow(row.AuthorizedOfficeId);
+                Database.CompanyAccountRow account = Db.CompanyAccounts.FirstOrDefault(a => a.CompanyId == row.AuthorizedCompanyId);
                 AuthorizedCompany item = new AuthorizedCompany
                 {
                     CompanyId = row.AuthorizedCompanyId,
-                    CompanyGuid = RIAdminDataAccess.Account(row.AuthorizedCompanyId).CompanyGuid,
+                    CompanyGuid = account == null ? Guid.Empty : account.CompanyGuid,
                     CompanyName = company == null ? null : company.Name,
                     OfficeId = row.AuthorizedOfficeId,
                     OfficeGuid = office == null ? Guid.Empty : office.OfficeGuid,
                     OfficeName = office == null ? null : office.Name,
                     AccessLevel = row.AccessLevel
                 };
-                if (Matches(item.CompanyName, searchText) || Matches(item.OfficeName, searchText))
+                if (Database.Contains(item.CompanyName, searchText) || Database.Contains(item.OfficeName, searchText))
                 {
                     found.Add(item);
                 }

@@ -97,21 +97,16 @@ namespace Encore.DAL.SQLServer
         public IList<GenericListItem> GetPatientsByUser(int uid)
         {
             return Db.UserPatients.Where(a => a.UserId == uid)
-                .Select(a => Db.Patients.FirstOrDefault(p => p.Id == a.PatientId))
+                .Select(a => PatientDataAccess.Row(a.PatientId))
                 .Where(p => p != null)
                 .Select(p => new GenericListItem(p.Id, FullName(p.Patient.AssociatedPerson.LastName, p.Patient.AssociatedPerson.FirstName)))
                 .OrderBy(i => i.DataValue, StringComparer.OrdinalIgnoreCase)
                 .ToList();
         }
 
-        private static bool IsSleepLab(Office office)
-        {
-            return office.Type == OfficeTypes.SleepLab || office.Type == OfficeTypes.FullServiceSleepLab;
-        }
-
         public List<GenericListItem> GetSleepLabs()
         {
-            return Db.Offices.Where(IsSleepLab)
+            return Db.Offices.Where(AppConfigDataAccess.IsSleepLab)
                 .OrderBy(o => o.Name, StringComparer.OrdinalIgnoreCase)
                 .Select(o => new GenericListItem(o.Id, o.Name))
                 .ToList();
@@ -130,7 +125,7 @@ namespace Encore.DAL.SQLServer
 
         public List<Office> GetCompleteSleepLabs()
         {
-            return Db.Offices.Where(IsSleepLab)
+            return Db.Offices.Where(AppConfigDataAccess.IsSleepLab)
                 .OrderBy(o => o.Name, StringComparer.OrdinalIgnoreCase)
                 .Select(OfficeDataAccess.ReadOffice)
                 .ToList();
@@ -142,39 +137,21 @@ namespace Encore.DAL.SQLServer
         }
 
         /// <summary>
-        /// Saves the item to the row with its DataID in the list of the type: contact types and
-        /// reasons take its value, External ID and sort order, insurance providers and sleep labs
-        /// (Center) its value and External ID, physicians its External ID.
+        /// Saves the item to the row with its DataID in the list of the type: sleep labs (Center)
+        /// take its value and External ID, physicians its External ID.
         /// </summary>
         public void SetListItem(EncoreListItem item, ListTypes listType)
         {
             switch (listType)
             {
-                case ListTypes.ContactType:
-                case ListTypes.ContactReason:
-                    List<Database.ListItemRow> table = listType == ListTypes.ContactType ? Db.ContactTypes : Db.ContactReasons;
-                    int index = Find(table.FindIndex(r => r.Id == item.DataID), item, listType);
-                    Database.ListItemRow listRow = Database.Copy(table[index]);
-                    listRow.Description = item.DataValue;
-                    listRow.ExternalId = item.ExternalId;
-                    listRow.SortOrder = item.SortOrder;
-                    table[index] = listRow;
-                    break;
-                case ListTypes.InsuranceProvider:
-                    index = Find(Db.InsuranceProviders.FindIndex(r => r.Id == item.DataID), item, listType);
-                    Database.InsuranceProviderRow provider = Database.Copy(Db.InsuranceProviders[index]);
-                    provider.Name = item.DataValue;
-                    provider.ExternalId = item.ExternalId;
-                    Db.InsuranceProviders[index] = provider;
-                    break;
                 case ListTypes.Physician:
-                    index = Find(Db.Physicians.FindIndex(r => r.Id == item.DataID), item, listType);
+                    int index = Find(Db.Physicians.FindIndex(r => r.Id == item.DataID), item, listType);
                     Database.PhysicianRow physician = Database.Copy(Db.Physicians[index]);
                     physician.ExternalId = item.ExternalId;
                     Db.Physicians[index] = physician;
                     break;
                 case ListTypes.Center:
-                    index = Find(Db.Offices.FindIndex(o => o.Id == item.DataID && IsSleepLab(o)), item, listType);
+                    index = Find(Db.Offices.FindIndex(o => o.Id == item.DataID && AppConfigDataAccess.IsSleepLab(o)), item, listType);
                     Office lab = Database.Copy(Db.Offices[index]);
                     lab.Name = item.DataValue;
                     lab.ExternalId = item.ExternalId;

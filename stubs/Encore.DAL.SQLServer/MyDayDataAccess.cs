@@ -68,8 +68,7 @@ namespace Encore.DAL.SQLServer
                 default: key = p => p.PatientID; break;
             }
             recordCount = rows.Count;
-            int pageCount;
-            return ReminderDataAccess.Page(ReminderDataAccess.SortBy(rows, key, sortOrder, p => p.PatientID), page, pageSize, out pageCount);
+            return Database.Page(ReminderDataAccess.SortBy(rows, key, sortOrder, p => p.PatientID), page, pageSize);
         }
 
         /// <summary>
@@ -99,8 +98,7 @@ namespace Encore.DAL.SQLServer
                 default: key = c => c.ItemID; break;
             }
             recordCount = rows.Count;
-            int pageCount;
-            return ReminderDataAccess.Page(ReminderDataAccess.SortBy(rows, key, sortOrder, c => c.ItemID), page, pageSize, out pageCount);
+            return Database.Page(ReminderDataAccess.SortBy(rows, key, sortOrder, c => c.ItemID), page, pageSize);
         }
 
         /// <summary>The number of the user's items of each type for the patient, one row a type.</summary>

@@ -115,19 +115,7 @@ namespace Encore.DAL.SQLServer
                 .FirstOrDefault(p => string.Equals(p.Name, column, StringComparison.OrdinalIgnoreCase))
                 ?? typeof(OfficeSearchResult).GetProperty("OfficeName");
             Func<OfficeSearchResult, object> key = r => property.GetValue(r, null);
-            IComparer<object> comparer = Comparer<object>.Create((a, b) =>
-                a is string || b is string ? StringComparer.OrdinalIgnoreCase.Compare(a as string, b as string) : Comparer<object>.Default.Compare(a, b));
-            return descending ? rows.OrderByDescending(key, comparer) : rows.OrderBy(key, comparer);
-        }
-
-        /// <summary>The rows of a 1-based page; a page size of 0 or less gives every row.</summary>
-        private static List<OfficeSearchResult> Page(IEnumerable<OfficeSearchResult> rows, int page, int pageSize)
-        {
-            if (pageSize <= 0)
-            {
-                return rows.ToList();
-            }
-            return rows.Skip((Math.Max(page, 1) - 1) * pageSize).Take(pageSize).ToList();
+            return descending ? rows.OrderByDescending(key, Database.SortComparer) : rows.OrderBy(key, Database.SortComparer);
         }
 
         public List<OfficeSearchResult> GetOfficeSearchResults(string filterValue, OfficeTypes officeType, bool? registered, int page, int resultsPerPage, string orderBy, string sortOrder, out int pageCount)
@@ -135,16 +123,10 @@ namespace Encore.DAL.SQLServer
             List<OfficeSearchResult> found = Db.Offices
                 .Where(o => o.Type == officeType && (!registered.HasValue || o.IsRegistered == registered.Value))
                 .Select(ToSearchResult)
-                .Where(r => string.IsNullOrEmpty(filterValue) || Contains(r.OfficeName, filterValue) || Contains(r.ExternalId, filterValue) || Contains(r.CompanyName, filterValue))
+                .Where(r => string.IsNullOrEmpty(filterValue) || Database.Contains(r.OfficeName, filterValue) || Database.Contains(r.ExternalId, filterValue) || Database.Contains(r.CompanyName, filterValue))
                 .ToList();
-            pageCount = resultsPerPage <= 0 ? (found.Count > 0 ? 1 : 0) : (found.Count + resultsPerPage - 1) / resultsPerPage;
-            bool descending = sortOrder != null && sortOrder.StartsWith("desc", StringComparison.OrdinalIgnoreCase);
-            return Page(Sort(found, orderBy, descending), page, resultsPerPage);
-        }
-
-        private static bool Contains(string text, string part)
-        {
-            return text != null && text.IndexOf(part, StringComparison.OrdinalIgnoreCase) >= 0;
+            pageCount = Database.PageCount(found.Count, resultsPerPage);
+            return Database.Page(Sort(found, orderBy, Database.Descending(sortOrder)), page, resultsPerPage);
         }
 
         public List<OfficeSearchResult> GetOfficeSearchResultsOfSameType(int officeID, int companyId, bool registered, OfficeTypes officeType, int page, int pageSize, GridView view, out int results)
@@ -155,7 +137,7 @@ namespace Encore.DAL.SQLServer
                 .ToList();
             results = found.Count;
             string column = view == null ? null : view.Columns.Select(c => c.ColumnName).FirstOrDefault();
-            return Page(Sort(found, column, false), page, pageSize);
+            return Database.Page(Sort(found, column, false), page, pageSize);
         }
 
         public List<OfficeBrief> GetOfficeBriefs(OfficeStateFilter stateFilter)
@@ -345,9 +327,9 @@ namespace Encore.DAL.SQLServer
         }
 
         /// <summary>
-        /// Inserts the office for its parent company (the company too when it has no id yet),
-        /// marks the company's account wizard completed and keeps the person as the office's
-        /// contact with the locale.
+        /// Inserts the office for its parent company (the company and its back-office account too
+        /// when it has no id yet), marks the company's account wizard completed and keeps a copy
+        /// of the person as the office's contact with the locale.
         /// </summary>
         public void IsertCoFromWizard(Person person, Office office, int LCID)
         {
@@ -356,6 +338,7 @@ namespace Encore.DAL.SQLServer
             {
                 company.Id = Db.NextIdentity("Companies");
                 Db.Companies.Add(CopyCompany(company));
+                Db.CompanyAccounts.Add(new Database.CompanyAccountRow { CompanyId = company.Id, CompanyGuid = Guid.NewGuid(), Active = true });
             }
             int index = Db.Companies.FindIndex(c => c.Id == company.Id);
             if (index < 0)
@@ -376,7 +359,7 @@ namespace Encore.DAL.SQLServer
             {
                 person.GUID = Guid.NewGuid();
             }
-            Db.OfficeContacts.Add(new Database.OfficeContactRow { Person = person, OfficeId = office.Id, LCID = LCID });
+            Db.OfficeContacts.Add(new Database.OfficeContactRow { Person = Database.Copy(person), OfficeId = office.Id, LCID = LCID });
         }
 
         public IList<EncoreTimeZone> GetTimeZones()

@@ -78,14 +78,14 @@ namespace Encore.DAL.SQLServer
         /// <summary>A copy of a patient with its person, offices, clinician and physicians copied too.</summary>
         private static Patient Clone(Patient patient)
         {
-            Patient copy = Database.CopyRow(patient);
-            copy.AssociatedPerson = Database.CopyRow(patient.AssociatedPerson);
-            copy.DmeOffice = Database.CopyRow(patient.DmeOffice);
-            copy.SleepLab = Database.CopyRow(patient.SleepLab);
-            copy.PrimaryClinician = Database.CopyRow(patient.PrimaryClinician);
+            Patient copy = Database.Copy(patient);
+            copy.AssociatedPerson = ClonePerson(patient.AssociatedPerson);
+            copy.DmeOffice = Database.Copy(patient.DmeOffice);
+            copy.SleepLab = Database.Copy(patient.SleepLab);
+            copy.PrimaryClinician = Database.Copy(patient.PrimaryClinician);
             if (copy.PrimaryClinician != null)
             {
-                copy.PrimaryClinician.AssociatedPerson = Database.CopyRow(patient.PrimaryClinician.AssociatedPerson);
+                copy.PrimaryClinician.AssociatedPerson = ClonePerson(patient.PrimaryClinician.AssociatedPerson);
             }
             copy.SleepDoc = ClonePhysician(patient.SleepDoc);
             copy.Pcp = ClonePhysician(patient.Pcp);
@@ -95,10 +95,30 @@ namespace Encore.DAL.SQLServer
 
         private static Physician ClonePhysician(Physician physician)
         {
-            Physician copy = Database.CopyRow(physician);
+            Physician copy = Database.Copy(physician);
             if (copy != null)
             {
-                copy.AssociatedPerson = Database.CopyRow(physician.AssociatedPerson);
+                copy.AssociatedPerson = ClonePerson(physician.AssociatedPerson);
+                copy.GroupPractice = Database.Copy(physician.GroupPractice);
+            }
+            return copy;
+        }
+
+        /// <summary>A copy of a person with its office and contact methods copied too.</summary>
+        private static Person ClonePerson(Person person)
+        {
+            Person copy = Database.Copy(person);
+            if (copy != null)
+            {
+                copy.PersonsOffice = Database.Copy(person.PersonsOffice);
+                if (person.ContactMethods != null)
+                {
+                    copy.ContactMethods = new ContactMethodCollection();
+                    foreach (ContactMethodTypes type in Enum.GetValues(typeof(ContactMethodTypes)))
+                    {
+                        copy.ContactMethods.SetValue(type, person.ContactMethods.GetValue(type));
+                    }
+                }
             }
             return copy;
         }
@@ -179,31 +199,6 @@ namespace Encore.DAL.SQLServer
             return rows.OrderBy(FullName, StringComparer.OrdinalIgnoreCase)
                 .Select(r => new GenericListItem(r.Id, FullName(r)))
                 .ToList();
-        }
-
-        private static bool Descending(string sortOrder)
-        {
-            return sortOrder != null &&
-                (sortOrder.StartsWith("desc", StringComparison.OrdinalIgnoreCase));
-        }
-
-        private static List<T> Page<T>(IEnumerable<T> rows, int page, int pageSize)
-        {
-            if (pageSize <= 0)
-            {
-                return rows.ToList();
-            }
-            return rows.Skip((Math.Max(page, 1) - 1) * pageSize).Take(pageSize).ToList();
-        }
-
-        private static int PageCount(int count, int pageSize)
-        {
-            return pageSize <= 0 ? 1 : (int)((count + (long)pageSize - 1) / pageSize);
-        }
-
-        private static bool Contains(string text, string part)
-        {
-            return String.IsNullOrEmpty(part) || (text != null && text.IndexOf(part, StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
         #endregion
@@ -365,7 +360,7 @@ namespace Encore.DAL.SQLServer
             UserRow user = Db.Users.FirstOrDefault(u => u.Id == row.ClinicianId);
             if (user != null)
             {
-                return new ClinicalUser { AssociatedPerson = UserDataAccess.ToProfile(user).WhoAmI };
+                return new ClinicalUser { AssociatedPerson = user.ToProfile().WhoAmI };
             }
             Database.ClinicianRow clinician = Db.Clinicians.FirstOrDefault(c => c.Id == row.ClinicianId);
             if (clinician == null)
@@ -554,7 +549,7 @@ namespace Encore.DAL.SQLServer
                 case "usagepercent": key = u => u.UsagePercent; break;
                 default: key = u => u.FullName.ToUpperInvariant(); break;
             }
-            return Descending(sortOrder) ? rows.OrderByDescending(key) : rows.OrderBy(key);
+            return Database.Descending(sortOrder) ? rows.OrderByDescending(key) : rows.OrderBy(key);
         }
 
         public IList<PatientUsage> GetPatientList(PatientSearchType searchType, FilterType filterType, string filterValue,
@@ -564,7 +559,7 @@ namespace Encore.DAL.SQLServer
                 .Select(r => new PatientUsage { PatientID = r.Id, FullName = FullName(r), UsageDays = r.UsageDays, UsagePercent = r.UsagePercent })
                 .ToList();
             recordCount = rows.Count;
-            return Page(SortUsage(rows, orderBy, sortOrder), page, resultsPerPage);
+            return Database.Page(SortUsage(rows, orderBy, sortOrder), page, resultsPerPage);
         }
 
         public IList<PatientUsage> GetPatientList(PatientSearchType searchType, FilterType filterType, string filterValue,
@@ -573,7 +568,7 @@ namespace Encore.DAL.SQLServer
             IList<PatientUsage> rows = GetPatientList(searchType, filterType, filterValue, page, resultsPerPage, orderBy, sortOrder, out recordCount);
             if (calculatePageCount)
             {
-                pageCount = PageCount(recordCount, resultsPerPage);
+                pageCount = Database.PageCount(recordCount, resultsPerPage);
             }
             return rows;
         }
@@ -621,7 +616,7 @@ namespace Encore.DAL.SQLServer
             {
                 results = found.Count;
             }
-            return Page(found, page, pageSize).Select(r => new PatientSearchResults
+            return Database.Page(found, page, pageSize).Select(r => new PatientSearchResults
             {
                 PatientID = r.Id, FirstName = r.Patient.AssociatedPerson.FirstName, LastName = r.Patient.AssociatedPerson.LastName,
                 CompanyPatientId = r.Patient.CompanyPatientId, Active = r.Active
@@ -634,32 +629,32 @@ namespace Encore.DAL.SQLServer
         {
             int companyId = Database.CurrentCompanyId;
             List<PhysicianSearchResult> found = Db.Physicians
-                .Where(p => p.CompanyId == companyId && (Contains(p.LastName, filterValue) || Contains(p.FirstName, filterValue)))
+                .Where(p => p.CompanyId == companyId && (Database.Contains(p.LastName, filterValue) || Database.Contains(p.FirstName, filterValue)))
                 .Select(p => new PhysicianSearchResult
                 {
                     PhysicianID = p.Id,
                     FullName = p.LastName + ", " + p.FirstName,
                     PatientCount = Db.Patients.Count(r => r.SleepDoctorId == p.Id || r.PcpId == p.Id)
                 }).ToList();
-            pageCount = PageCount(found.Count, resultsPerPage);
+            pageCount = Database.PageCount(found.Count, resultsPerPage);
             Func<PhysicianSearchResult, object> key;
             if (String.Equals(orderBy, "PatientCount", StringComparison.OrdinalIgnoreCase)) key = p => p.PatientCount;
             else key = p => p.FullName.ToUpperInvariant();
-            return Page(Descending(sortOrder) ? found.OrderByDescending(key) : found.OrderBy(key), page, resultsPerPage);
+            return Database.Page(Database.Descending(sortOrder) ? found.OrderByDescending(key) : found.OrderBy(key), page, resultsPerPage);
         }
 
         public IList<PatientGroup> GetPatientGroupSearchResults(int companyId, string filterValue, int page, int resultsPerPage,
             string orderBy, string sortOrder, out int pageCount)
         {
             List<PatientGroup> found = Db.PatientGroups
-                .Where(g => g.CompanyId == companyId && Contains(g.Name, filterValue))
+                .Where(g => g.CompanyId == companyId && Database.Contains(g.Name, filterValue))
                 .Select(g => new PatientGroup { ID = g.Id, Name = g.Name, Description = g.Description })
                 .ToList();
-            pageCount = PageCount(found.Count, resultsPerPage);
+            pageCount = Database.PageCount(found.Count, resultsPerPage);
             Func<PatientGroup, string> key;
             if (String.Equals(orderBy, "Description", StringComparison.OrdinalIgnoreCase)) key = g => (g.Description ?? "").ToUpperInvariant();
             else key = g => (g.Name ?? "").ToUpperInvariant();
-            return Page(Descending(sortOrder) ? found.OrderByDescending(key) : found.OrderBy(key), page, resultsPerPage);
+            return Database.Page(Database.Descending(sortOrder) ? found.OrderByDescending(key) : found.OrderBy(key), page, resultsPerPage);
         }
 
         /// <summary>The patients the user may see whose downloads or device prescriptions name the serial number.</summary>
@@ -692,7 +687,7 @@ namespace Encore.DAL.SQLServer
             {
                 interactionData.InteractionDate = DateTime.UtcNow;
             }
-            Db.Interactions.Add(Database.CopyRow(interactionData));
+            Db.Interactions.Add(Database.Copy(interactionData));
         }
 
         /// <summary>Stores the interaction for the company, recorded by the user when no recorder is set.</summary>
@@ -718,7 +713,7 @@ namespace Encore.DAL.SQLServer
             return Db.Interactions.OfType<T>()
                 .Where(i => i.PatientID == patientId && (interactionId == null || i.InteractionID == interactionId))
                 .OrderByDescending(i => i.InteractionDate).ThenByDescending(i => i.InteractionID)
-                .Select(Database.CopyRow)
+                .Select(Database.Copy)
                 .ToList();
         }
 
@@ -730,12 +725,12 @@ namespace Encore.DAL.SQLServer
 
         public PatientActiveData GetPatientActivationInteraction(int interactionID)
         {
-            return Database.CopyRow(Db.Interactions.OfType<PatientActiveData>().FirstOrDefault(i => i.InteractionID == interactionID));
+            return Database.Copy(Db.Interactions.OfType<PatientActiveData>().FirstOrDefault(i => i.InteractionID == interactionID));
         }
 
         public PatientInactiveData GetPatientDeActivationInteraction(int interactionID)
         {
-            return Database.CopyRow(Db.Interactions.OfType<PatientInactiveData>().FirstOrDefault(i => i.InteractionID == interactionID));
+            return Database.Copy(Db.Interactions.OfType<PatientInactiveData>().FirstOrDefault(i => i.InteractionID == interactionID));
         }
 
         public bool AddContact(ContactData contact)
@@ -779,7 +774,7 @@ namespace Encore.DAL.SQLServer
             {
                 note.CreatedDate = DateTime.UtcNow;
             }
-            Note row = Database.CopyRow(note);
+            Note row = Database.Copy(note);
             row.Author = note.Author == null ? null : new Person { Id = note.Author.Id };
             ClinicianNote clinicianNote = row as ClinicianNote;
             if (clinicianNote != null && clinicianNote.Recipient != null)
@@ -796,7 +791,7 @@ namespace Encore.DAL.SQLServer
                 .OrderByDescending(n => n.CreatedDate).ThenByDescending(n => n.NoteID)
                 .Select(n =>
                 {
-                    Note note = Database.CopyRow(n);
+                    Note note = Database.Copy(n);
                     note.Author = n.Author == null ? null : new Person { Id = n.Author.Id };
                     ClinicianNote clinicianNote = note as ClinicianNote;
                     if (clinicianNote != null && clinicianNote.Recipient != null)
@@ -879,7 +874,7 @@ namespace Encore.DAL.SQLServer
 
         private static CustomQuestionnaire Template(int questionnaireTemplateID)
         {
-            return Database.CopyRow(Db.QuestionnaireTemplates.FirstOrDefault(t => t.QuestionnaireTemplateID == questionnaireTemplateID));
+            return Database.Copy(Db.QuestionnaireTemplates.FirstOrDefault(t => t.QuestionnaireTemplateID == questionnaireTemplateID));
         }
 
         /// <summary>The template's questions; its name and version (null and 0 for an unknown template).</summary>
@@ -919,16 +914,16 @@ namespace Encore.DAL.SQLServer
             Db.QuestionnaireResponses.Add(new Database.QuestionnaireResponseRow
             {
                 InteractionId = interaction.InteractionID,
-                Questions = questions.Select(Database.CopyRow).ToList()
+                Questions = questions.Select(Database.Copy).ToList()
             });
             return CustomQuestionnaireSaveStatus.Success;
         }
 
         public void GetQuestionnaireResponsesByInteraction(int interactionID, out List<CustomQuestion> questions, out CustomQuestionnaireInteractionData questionnaireInteractionInfo)
         {
-            questionnaireInteractionInfo = Database.CopyRow(Db.Interactions.OfType<CustomQuestionnaireInteractionData>().FirstOrDefault(i => i.InteractionID == interactionID));
+            questionnaireInteractionInfo = Database.Copy(Db.Interactions.OfType<CustomQuestionnaireInteractionData>().FirstOrDefault(i => i.InteractionID == interactionID));
             Database.QuestionnaireResponseRow row = Db.QuestionnaireResponses.FirstOrDefault(r => r.InteractionId == interactionID);
-            questions = row == null ? new List<CustomQuestion>() : row.Questions.Select(Database.CopyRow).ToList();
+            questions = row == null ? new List<CustomQuestion>() : row.Questions.Select(Database.Copy).ToList();
         }
 
         #endregion

@@ -106,7 +106,7 @@ namespace Encore.DAL.SQLServer
 
         public PatientCompliance GetPatientCompliance(int patientId)
         {
-            return Database.CopyRow(Db.PatientComplianceSummaries.FirstOrDefault(c => c.PatientID == patientId));
+            return Database.Copy(Db.PatientComplianceSummaries.FirstOrDefault(c => c.PatientID == patientId));
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>Records a phone-in interaction; an InteractionID of 0 gets a new interaction, its id set on picd.</summary>
         public void InsertPhoneInData(PhoneInComplianceInteractionData picd, string userName)
         {
-            picd.InteractionID = NewInteraction(picd.InteractionID, InteractionTypes.PhoneIn, picd.PatientID, picd.InteractionDate, userName);
+            picd.InteractionID = NewInteraction(picd.InteractionID, InteractionTypes.PhoneIn, picd.PatientID, picd.InteractionDate, userName, 0);
             Store(Db.PhoneIns, picd, picd.InteractionID, picd.PatientID, 0, userName, false);
         }
 
@@ -162,28 +162,28 @@ namespace Encore.DAL.SQLServer
         /// <summary>Records a VIC interaction; an InteractionID of 0 gets a new interaction, its id set on the data.</summary>
         public void InsertComplianceVICData(ComplianceVICInteractionData complianceVICdata, string userName)
         {
-            complianceVICdata.InteractionID = NewInteraction(complianceVICdata.InteractionID, InteractionTypes.VIC, complianceVICdata.PatientID, complianceVICdata.InteractionDate, userName);
+            complianceVICdata.InteractionID = NewInteraction(complianceVICdata.InteractionID, InteractionTypes.VIC, complianceVICdata.PatientID, complianceVICdata.InteractionDate, userName, 0);
             Store(Db.ComplianceVICs, complianceVICdata, complianceVICdata.InteractionID, complianceVICdata.PatientID, 0, userName, false);
         }
 
         /// <summary>Records a VIC90 interaction, which is complete as recorded.</summary>
         public void InsertComplianceVIC90Data(ComplianceVIC90InteractionData complianceVIC90data, string userName)
         {
-            complianceVIC90data.InteractionID = NewInteraction(complianceVIC90data.InteractionID, InteractionTypes.VIC90, complianceVIC90data.PatientID, complianceVIC90data.InteractionDate, userName);
+            complianceVIC90data.InteractionID = NewInteraction(complianceVIC90data.InteractionID, InteractionTypes.VIC90, complianceVIC90data.PatientID, complianceVIC90data.InteractionDate, userName, 0);
             Store(Db.ComplianceVIC90s, complianceVIC90data, complianceVIC90data.InteractionID, complianceVIC90data.PatientID, 0, userName, true);
         }
 
         /// <summary>Stores the details of a phone-in interaction (in place of its data) and marks it complete.</summary>
         public void InsertPhoneInDataDetails(PhoneInComplianceInteractionData picd, int companyID, string userName)
         {
-            picd.InteractionID = NewInteraction(picd.InteractionID, InteractionTypes.PhoneIn, picd.PatientID, picd.InteractionDate, userName);
+            picd.InteractionID = NewInteraction(picd.InteractionID, InteractionTypes.PhoneIn, picd.PatientID, picd.InteractionDate, userName, companyID);
             Store(Db.PhoneIns, picd, picd.InteractionID, picd.PatientID, companyID, userName, true);
         }
 
         /// <summary>Stores the details of a VIC interaction (in place of its data) and marks it complete.</summary>
         public void InsertComplianceVICDetails(ComplianceVICInteractionData civd, int companyID, string userName)
         {
-            civd.InteractionID = NewInteraction(civd.InteractionID, InteractionTypes.VIC, civd.PatientID, civd.InteractionDate, userName);
+            civd.InteractionID = NewInteraction(civd.InteractionID, InteractionTypes.VIC, civd.PatientID, civd.InteractionDate, userName, companyID);
             Store(Db.ComplianceVICs, civd, civd.InteractionID, civd.PatientID, companyID, userName, true);
         }
 
@@ -221,9 +221,9 @@ namespace Encore.DAL.SQLServer
             int index = rows.FindIndex(r => r.InteractionId == interactionID);
             if (index >= 0)
             {
-                result.Add(Database.CopyRow(rows[index].Data));
+                result.Add(Database.Copy(rows[index].Data));
                 if (index > 0)
-                    result.Add(Database.CopyRow(rows[index - 1].Data));
+                    result.Add(Database.Copy(rows[index - 1].Data));
             }
             return result;
         }
@@ -248,9 +248,9 @@ namespace Encore.DAL.SQLServer
 
         /// <summary>
         /// The given interaction id; for 0, a new interaction of the patient recorded by the user
-        /// (in the patients' Interactions table) and its id.
+        /// (in the patients' Interactions table) and its id. Its company is the one given, else the patient's.
         /// </summary>
-        private static int NewInteraction(int interactionId, InteractionTypes type, int patientId, DateTime date, string userName)
+        private static int NewInteraction(int interactionId, InteractionTypes type, int patientId, DateTime date, string userName, int companyId)
         {
             if (interactionId != 0)
                 return interactionId;
@@ -263,7 +263,7 @@ namespace Encore.DAL.SQLServer
                 InteractionType = type,
                 PatientID = patientId,
                 CreatedByPersonID = user == null ? 0 : user.Id,
-                InteractionCompanyID = user == null ? 0 : user.CompanyId,
+                InteractionCompanyID = companyId != 0 ? companyId : PatientDataAccess.CompanyIdOfPatient(patientId),
                 InteractionDate = date
             };
             Db.Interactions.Add(interaction);
@@ -285,7 +285,7 @@ namespace Encore.DAL.SQLServer
                 CompanyId = companyId != 0 || old == null ? companyId : old.CompanyId,
                 UserName = userName ?? (old == null ? null : old.UserName),
                 DetailsRecorded = details || (old != null && old.DetailsRecorded),
-                Data = Database.CopyRow(data)
+                Data = Database.Copy(data)
             };
 
             if (old == null)
@@ -297,7 +297,7 @@ namespace Encore.DAL.SQLServer
         private static T ByInteraction<T>(List<Database.ComplianceRow<T>> table, int interactionId) where T : class
         {
             Database.ComplianceRow<T> row = table.FirstOrDefault(r => r.InteractionId == interactionId);
-            return row == null ? null : Database.CopyRow(row.Data);
+            return row == null ? null : Database.Copy(row.Data);
         }
 
         private static T Latest<T>(List<Database.ComplianceRow<T>> table, int patientId, Func<Database.ComplianceRow<T>, DateTime> date) where T : class
@@ -306,7 +306,7 @@ namespace Encore.DAL.SQLServer
                 .Where(r => r.PatientId == patientId)
                 .OrderByDescending(date).ThenByDescending(r => r.InteractionId)
                 .FirstOrDefault();
-            return row == null ? null : Database.CopyRow(row.Data);
+            return row == null ? null : Database.Copy(row.Data);
         }
 
         #endregion

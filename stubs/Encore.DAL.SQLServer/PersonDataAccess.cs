@@ -18,7 +18,7 @@ namespace Encore.DAL.SQLServer
             PersonData person = db.Persons.FirstOrDefault(p => p.Id == personId);
             if (person != null)
             {
-                return Database.CopyRow(person);
+                return Database.Copy(person);
             }
             UserRow user = db.Users.FirstOrDefault(u => u.Id == personId);
             return user == null ? null : new PersonData

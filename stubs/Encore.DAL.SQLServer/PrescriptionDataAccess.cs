@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Encore.DAL.Interface.Prescription;
+using Encore.DAL.SQLServer.Prescription;
 using Encore.DataContainers;
 using Encore.DataContainers.Prescription;
 
@@ -15,8 +16,10 @@ namespace Encore.DAL.SQLServer
     {
         public DateTime GetRxDeliveryDate(int patientID)
         {
-            DeviceRxData rx = Database.Current.DeviceRxs.Where(r => r.PatientID == patientID).OrderByDescending(r => r.ID).FirstOrDefault();
-            return rx != null ? rx.DeliveryDate : DateTime.MinValue;
+            using (DeviceRxDataAccess rxs = new DeviceRxDataAccess())
+            {
+                return rxs.LoadByPatientID(patientID).DeliveryDate;
+            }
         }
 
         /// <summary>The patient's device, mask, humidifier and accessory prescriptions of the interaction, by Rx date.</summary>

@@ -33,7 +33,7 @@ namespace Encore.DAL.SQLServer
         }
 
         /// <summary>The back-office row of a company, added (active, with a new GUID) when it has none.</summary>
-        internal static Database.CompanyAccountRow Account(int companyId)
+        private static Database.CompanyAccountRow Account(int companyId)
         {
             Database.CompanyAccountRow row = Db.CompanyAccounts.FirstOrDefault(a => a.CompanyId == companyId);
             if (row == null)
@@ -48,11 +48,6 @@ namespace Encore.DAL.SQLServer
         private static Company CompanyOf(string soldToCompanyID, string shipToCompanyID)
         {
             return Db.Companies.FirstOrDefault(c => c.SoldToCompanyId == soldToCompanyID && c.ShipToCompanyId == shipToCompanyID);
-        }
-
-        private static UserRow UserRowOf(string username)
-        {
-            return Db.Users.FirstOrDefault(u => Same(u.UserName, username));
         }
 
         private static Country CountryOf(string countryCode)
@@ -78,7 +73,7 @@ namespace Encore.DAL.SQLServer
         {
             Db.InsertUser(new UserRow
             {
-                UserName = username, Password = password, CompanyId = companyId, LastName = "Administrator",
+                UserName = username, Password = password, CompanyId = companyId,
                 Roles = new List<EncoreRoleType> { EncoreRoleType.CompanyAdmin }
             });
         }
@@ -95,10 +90,11 @@ namespace Encore.DAL.SQLServer
             return Db.Companies.Any(c => Same(c.Name, companyName));
         }
 
-        /// <summary>False for an unknown company; else the company's active flag.</summary>
+        /// <summary>False for an unknown company; else the company's active flag (true without a back-office row).</summary>
         public bool CompanyActive(int ownedByCompanyID)
         {
-            return Db.Companies.Any(c => c.Id == ownedByCompanyID) && Account(ownedByCompanyID).Active;
+            Database.CompanyAccountRow row = Db.CompanyAccounts.FirstOrDefault(a => a.CompanyId == ownedByCompanyID);
+            return Db.Companies.Any(c => c.Id == ownedByCompanyID) && (row == null || row.Active);
         }
 
         /// <summary>
@@ -231,7 +227,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>Adds an agreement row for the user (the user's company, else the principal's).</summary>
         private static Database.AgreementRow NewAgreement(string userName, DateTime dateAccepted, string digitalSignature, LicenseType agreementType, string agreementText)
         {
-            UserRow user = UserRowOf(userName);
+            UserRow user = UserDataAccess.UserByName(userName);
             Database.AgreementRow row = new Database.AgreementRow
             {
                 Id = Db.NextIdentity("Agreements"), UserName = userName, CompanyId = user == null ? Database.CurrentCompanyId : user.CompanyId,
@@ -244,12 +240,12 @@ namespace Encore.DAL.SQLServer
         /// <summary>Whether any login, of any status, has the user name (case ignored).</summary>
         public bool UserExists(string username)
         {
-            return UserRowOf(username) != null;
+            return UserDataAccess.UserByName(username) != null;
         }
 
         public UserPersonProfile GetUserProfile(string username)
         {
-            UserRow row = UserRowOf(username);
+            UserRow row = UserDataAccess.UserByName(username);
             return row == null ? null : row.ToProfile();
         }
 
@@ -272,7 +268,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>Sets the user's locked flag; an unknown user name changes nothing.</summary>
         public void SetUserLock(string username, bool locked)
         {
-            UserRow row = UserRowOf(username);
+            UserRow row = UserDataAccess.UserByName(username);
             if (row != null)
             {
                 row.Locked = locked;
@@ -282,7 +278,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>Stores the user's new password; an unknown user name changes nothing.</summary>
         public void SetUserPassword(string username, string password)
         {
-            UserRow row = UserRowOf(username);
+            UserRow row = UserDataAccess.UserByName(username);
             if (row != null)
             {
                 row.Password = password;

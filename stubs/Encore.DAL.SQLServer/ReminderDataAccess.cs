@@ -49,7 +49,8 @@ namespace Encore.DAL.SQLServer
                 carriers = carriers.Where(c => (c.Carried.Patient.AssociatedPerson.LastName ?? String.Empty)
                     .StartsWith(searchCriteria, StringComparison.OrdinalIgnoreCase)).ToList();
             }
-            return Page(Sort(carriers, c => c.Carried, orderBy, sortOrder), page, resultsPerPage, out pageCount);
+            pageCount = Database.PageCount(carriers.Count, resultsPerPage);
+            return Database.Page(Sort(carriers, c => c.Carried, orderBy, sortOrder), page, resultsPerPage);
         }
 
         /// <summary>
@@ -66,7 +67,8 @@ namespace Encore.DAL.SQLServer
         public IList<Reminder> GetRemindersByPatient(int patientId, Status status, int page, int resultsPerPage, string sortColumn, string sortDirection, out int pageCount)
         {
             List<Reminder> reminders = RowsOfPatient(patientId, status).Select(r => Read(r, r.UserName)).ToList();
-            return Page(Sort(reminders, r => r, sortColumn, sortDirection), page, resultsPerPage, out pageCount);
+            pageCount = Database.PageCount(reminders.Count, resultsPerPage);
+            return Database.Page(Sort(reminders, r => r, sortColumn, sortDirection), page, resultsPerPage);
         }
 
         public IList<Reminder> GetRemindersByPatient(int patientID, Status statusFilter, DateTime? dueDate)
@@ -303,8 +305,8 @@ namespace Encore.DAL.SQLServer
         }
 
         /// <summary>
-        /// Sorts by DueDate, FullName, PatientID or ReminderText (ascending unless the order is
-        /// Descending); any other column keeps the order of the reminders' ids.
+        /// Sorts by DueDate, FullName, PatientID or ReminderText (descending for an order starting
+        /// with "desc"); any other column keeps the order of the reminders' ids.
         /// </summary>
         private static List<T> Sort<T>(List<T> items, Func<T, Reminder> reminderOf, string column, string direction)
         {
@@ -320,24 +322,13 @@ namespace Encore.DAL.SQLServer
             return SortBy(items, key, direction, i => reminderOf(i).ReminderId);
         }
 
-        /// <summary>Sorts by the key (strings ignoring case), descending when the direction is Descending, ties by the id.</summary>
+        /// <summary>Sorts by the key (strings ignoring case), descending for a direction starting with "desc", ties by the id.</summary>
         internal static List<T> SortBy<T>(List<T> rows, Func<T, object> key, string direction, Func<T, int> id)
         {
-            IComparer<object> comparer = Comparer<object>.Create((a, b) => a is string
-                ? StringComparer.OrdinalIgnoreCase.Compare((string)a, (string)b)
-                : Comparer<object>.Default.Compare(a, b));
-            IOrderedEnumerable<T> sorted = String.Equals(direction, "Descending", StringComparison.OrdinalIgnoreCase)
-                ? rows.OrderByDescending(key, comparer)
-                : rows.OrderBy(key, comparer);
+            IOrderedEnumerable<T> sorted = Database.Descending(direction)
+                ? rows.OrderByDescending(key, Database.SortComparer)
+                : rows.OrderBy(key, Database.SortComparer);
             return sorted.ThenBy(id).ToList();
-        }
-
-        /// <summary>The page (from 1) of the rows, and the number of pages there are.</summary>
-        internal static IList<T> Page<T>(IList<T> rows, int page, int pageSize, out int pageCount)
-        {
-            pageCount = rows.Count == 0 ? 0 : (rows.Count - 1) / pageSize + 1;
-            long skip = (long)(Math.Max(page, 1) - 1) * pageSize;
-            return skip >= rows.Count ? new List<T>() : rows.Skip((int)skip).Take(pageSize).ToList();
         }
 
         private static IList<string> ListValues(string listName)

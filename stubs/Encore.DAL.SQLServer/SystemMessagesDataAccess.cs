@@ -52,7 +52,7 @@ namespace Encore.DAL.SQLServer
         {
             Database.SystemMessageRow row = Current();
             DateTime now = DateTime.Now;
-            if (row == null || now < row.StartDate || now > row.EndDate.AddMinutes(1)
+            if (row == null || now < row.StartDate || now > row.EndDate
                 || Db.SystemMessageAcks.Any(a => a.MessageId == row.Id && a.UserId == userId))
             {
                 return string.Empty;

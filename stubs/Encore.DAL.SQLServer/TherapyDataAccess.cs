@@ -22,7 +22,7 @@ namespace Encore.DAL.SQLServer
         {
             return Db.CNAMBillingRows
                 .Where(r => r.CompanyId == companyID)
-                .Select(r => Database.CopyRow(r.Details))
+                .Select(r => Database.Copy(r.Details))
                 .OrderBy(d => d.PatientLastName).ThenBy(d => d.PatientFirstName)
                 .ToList();
         }

@@ -15,7 +15,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>A copy of the status the device last reported, or null for an unknown serial number.</summary>
         public DeviceStatusDataContainer GetDeviceStatusBySerialNumber(string serialNumber)
         {
-            return Database.CopyRow(Database.Current.DeviceStatuses.LastOrDefault(s => s.SerialNumber == serialNumber));
+            return Database.Copy(Database.Current.DeviceStatuses.LastOrDefault(s => s.SerialNumber == serialNumber));
         }
 
         /// <summary>The end date of the patient's bi-level trial, or DateTime.MinValue when it has none.</summary>

@@ -56,7 +56,7 @@ namespace Encore.DAL.SQLServer
         /// <summary>The DME office of the patient, or 0.</summary>
         internal static int OfficeIdOfPatient(int patientId)
         {
-            PatientRow patient = Db.Patients.FirstOrDefault(p => p.Id == patientId);
+            PatientRow patient = PatientDataAccess.Row(patientId);
             return patient == null || patient.Patient.DmeOffice == null ? 0 : patient.Patient.DmeOffice.Id;
         }
 
@@ -81,12 +81,6 @@ namespace Encore.DAL.SQLServer
                 .OrderBy(u => u.LastName, StringComparer.OrdinalIgnoreCase).ThenBy(u => u.FirstName, StringComparer.OrdinalIgnoreCase)
                 .Select(u => u.ToProfile())
                 .ToList();
-        }
-
-        /// <summary>The login and its person built from a Users row.</summary>
-        internal static UserPersonProfile ToProfile(UserRow user)
-        {
-            return user.ToProfile();
         }
     }
 }

@@ -9,7 +9,6 @@ namespace Zentevik.Obtedex.TherapyDataContainers
     public enum InteractionTypes
     {
         Undefined = 0,
-        Compliance = 1,
         PhoneIn = 2,
         VIC = 3,
         VIC90 = 4,

@@ -440,15 +440,21 @@ namespace Encore.BL.Tests
         {
             EncoreIdentity other = SignInToNewCompany();
             EncoreIdentity identity = SignInToNewCompany();
-            Row(Db.UserManagementRows, identity.CompanyId, new UserManagementDetails { UserName = "bob", FirstName = "Bob", Active = true, AssignedPatients = 4, LastLogIn = DateTime.MinValue, ExternalID = "X1" });
-            Row(Db.UserManagementRows, other.CompanyId, new UserManagementDetails { UserName = "eve" });
+            string bob = Unique("bob");
+            int bobId = Db.InsertUser(new UserRow { UserName = bob, CompanyId = identity.CompanyId, FirstName = "Bob", Locked = true });
+            PatientDataAccess patients = new PatientDataAccess();
+            patients.AssignPatientToUser(NewPatient(identity, "Doe").PatientID, bobId);
+            patients.AssignPatientToUser(NewPatient(identity, "Roe").PatientID, bobId);
+            Db.InsertUser(new UserRow { UserName = Unique("eve"), CompanyId = other.CompanyId });
+            string officeName = Db.Offices.Single(o => o.Id == identity.OfficeId).Name;
 
             string[] lines = WithSemicolonCulture(() => BusinessReportFacade.Factory().GetCompanyUserReportDetails("v9", identity));
 
-            Assert.Equal(3, lines.Length);
+            Assert.Equal(4, lines.Length);
             Assert.StartsWith(R("CompanyUserReportCol_CompanyUserReport") + ";;", lines[0]);
             Assert.StartsWith(R("CompanyUserReportCol_UserName") + ";" + R("CompanyUserReportCol_FirstName") + ";", lines[1]);
-            Assert.Equal("\"bob\";\"Bob\";\"\";\"\";\"\";\"True\";\"\";\"\";\"4\";\"\";\"X1\";", lines[2]);
+            Assert.Equal("\"" + bob + "\";\"Bob\";\"\";\"\";\"Active\";\"False\";\"\";\"\";\"2\";\"\";\"\";", lines[2]);
+            Assert.Equal("\"" + identity.Name + "\";\"F\";\"L\";\"" + officeName + "\";\"Active\";\"True\";\"\";\"\";\"0\";\"\";\"\";", lines[3]);
         }
 
         [Fact]

@@ -27,11 +27,11 @@ namespace Encore.DataContainers.Security
             return this.EncoreIdentity.Roles.Contains(role);
         }
 
-        /// <summary>True when the identity holds the role of that name (either naming style).</summary>
+        /// <summary>True when the identity holds the role of that name (either naming style, as the enum spells it).</summary>
         public bool IsInRole(string role)
         {
             EncoreRoleType parsed;
-            return Enum.TryParse(role, true, out parsed) && IsInRole(parsed);
+            return Enum.TryParse(role, out parsed) && IsInRole(parsed);
         }
     }
 }

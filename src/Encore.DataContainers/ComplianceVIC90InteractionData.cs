@@ -3,7 +3,7 @@ using System;
 namespace Encore.DataContainers
 {
     /// <summary>
-    /// A VIC90 compliance interaction of a patient: the compliance over a coded period.
+    /// A VIC90 compliance interaction of a patient.
     /// </summary>
     public class ComplianceVIC90InteractionData
     {
@@ -12,16 +12,5 @@ namespace Encore.DataContainers
         public int PatientID { get; set; }
 
         public DateTime InteractionDate { get; set; }
-
-        public string VIC90Code { get; set; }
-
-        public DateTime StartDate { get; set; }
-
-        public DateTime EndDate { get; set; }
-
-        public int DaysWithUsage { get; set; }
-
-        /// <summary>Days with at least four hours of usage.</summary>
-        public int CompliantDays { get; set; }
     }
 }

@@ -9,8 +9,6 @@ namespace Encore.DataContainers
         None = 0,
         US = 1,
         CA = 2,
-        Canada = CA,
-        GB = 3,
-        DE = 4
+        Canada = CA
     }
 }

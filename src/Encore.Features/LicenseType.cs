@@ -5,7 +5,5 @@ namespace Encore.Features
     /// </summary>
     public enum LicenseType
     {
-        EndUserLicense,
-        ResupplyAgreement
     }
 }

@@ -347,7 +347,7 @@ namespace Encore.BL.Tests
         [InlineData(Country.US, OfficeTypes.DME, true)]
         [InlineData(Country.CA, OfficeTypes.FullServiceSleepLab, true)]
         [InlineData(Country.US, OfficeTypes.SleepLab, false)]
-        [InlineData(Country.GB, OfficeTypes.DME, false)]
+        [InlineData(Country.None, OfficeTypes.DME, false)]
         public void J32_InsertCoFromWizardEnablesSleepMapperForUsOrCaDmeOrFullServiceLab(Country country, OfficeTypes type, bool enabled)
         {
             Company parent = NewCompany(country);
@@ -409,7 +409,7 @@ namespace Encore.BL.Tests
         [Theory]
         [InlineData(Country.US, OfficeTypes.LocalCare, "Last Name|Referral|Branch|SleepMapperLinked|CMSCompliance")]
         [InlineData(Country.Canada, OfficeTypes.DME, "Last Name|Referral|SleepMapperLinked")]
-        [InlineData(Country.GB, OfficeTypes.DME, "Last Name|Referral")]
+        [InlineData(Country.None, OfficeTypes.DME, "Last Name|Referral")]
         public void J34_GridSettingsRenameAndHideColumns(Country country, OfficeTypes officeType, string expected)
         {
             Company company = NewCompany(country);
@@ -424,7 +424,7 @@ namespace Encore.BL.Tests
         [Fact]
         public void J34_GridViewsDropColumnsNoLongerOfferedAndRenameUserDefinedOnes()
         {
-            Company company = NewCompany(Country.GB);
+            Company company = NewCompany(Country.None);
             Guid udf = Guid.NewGuid();
             string grid = NewGrid(company, udf, Guid.NewGuid());
             SignIn(company, 0, OfficeTypes.DME);

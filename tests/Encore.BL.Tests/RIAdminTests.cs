@@ -239,9 +239,9 @@ namespace Encore.BL.Tests
             DateTime accepted = new DateTime(2024, 5, 6);
             string signature = Unique("sig");
             TestPrincipal.Set(adminUsername, 0, company.Id, 0, OfficeTypes.DME);
-            facade.InsertResupplyAgreement(accepted, signature, LicenseType.ResupplyAgreement, new SRLicenseAgreedUser { UserName = adminUsername, LastName = "Boss" }, "resupply text");
-            facade.InsertAgreement(adminUsername, accepted, signature, LicenseType.EndUserLicense, "licence text");
-            facade.InsertAgreement(accepted, signature, LicenseType.EndUserLicense, "company licence text");
+            facade.InsertResupplyAgreement(accepted, signature, default(LicenseType), new SRLicenseAgreedUser { UserName = adminUsername, LastName = "Boss" }, "resupply text");
+            facade.InsertAgreement(adminUsername, accepted, signature, default(LicenseType), "licence text");
+            facade.InsertAgreement(accepted, signature, default(LicenseType), "company licence text");
             List<Database.AgreementRow> agreements = Db.Agreements.Where(a => a.DigitalSignature == signature).ToList();
             Assert.Equal(3, agreements.Count);
             Assert.All(agreements, a => Assert.Equal(company.Id, a.CompanyId));

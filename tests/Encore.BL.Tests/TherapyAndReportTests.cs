@@ -242,23 +242,23 @@ namespace Encore.BL.Tests
             int patientId = NewPatientId();
             DateTime day = new DateTime(2023, 8, 1);
 
-            ComplianceVICInteractionData vic = new ComplianceVICInteractionData { PatientID = patientId, InteractionDate = day, DaysWithUsage = 20 };
+            ComplianceVICInteractionData vic = new ComplianceVICInteractionData { PatientID = patientId, InteractionDate = day };
             facade.InsertComplianceVICData(vic, "clinician");
             Assert.NotEqual(0, vic.InteractionID);
             Assert.False(facade.IsPatientTherapyInteractionComplete(vic.InteractionID));
-            facade.InsertComplianceVICDetails(new ComplianceVICInteractionData { InteractionID = vic.InteractionID, PatientID = patientId, InteractionDate = day, DaysWithUsage = 25, CompliantDays = 21 }, 1, "clinician");
+            facade.InsertComplianceVICDetails(new ComplianceVICInteractionData { InteractionID = vic.InteractionID, PatientID = patientId, InteractionDate = day.AddDays(1) }, 1, "clinician");
             Assert.True(facade.IsPatientTherapyInteractionComplete(vic.InteractionID));
-            Assert.Equal(21, facade.GetComplianceVICDataByInteraction(vic.InteractionID).CompliantDays);
+            Assert.Equal(day.AddDays(1), facade.GetComplianceVICDataByInteraction(vic.InteractionID).InteractionDate);
             Assert.Equal(vic.InteractionID, facade.GetComplianceVICDataByPatient(patientId).InteractionID);
 
-            ComplianceVIC90InteractionData older = new ComplianceVIC90InteractionData { PatientID = patientId, InteractionDate = day, VIC90Code = "A" };
-            ComplianceVIC90InteractionData newer = new ComplianceVIC90InteractionData { PatientID = patientId, InteractionDate = day.AddDays(90), VIC90Code = "B" };
+            ComplianceVIC90InteractionData older = new ComplianceVIC90InteractionData { PatientID = patientId, InteractionDate = day };
+            ComplianceVIC90InteractionData newer = new ComplianceVIC90InteractionData { PatientID = patientId, InteractionDate = day.AddDays(90) };
             facade.InsertComplianceVIC90Data(newer, "clinician");
             facade.InsertComplianceVIC90Data(older, "clinician");
-            Assert.Equal("B", facade.GetComplianceVIC90DataLatestByPatient(patientId).VIC90Code);
-            Assert.Equal("A", facade.GetComplianceVIC90DataByInteraction(older.InteractionID).VIC90Code);
-            Assert.Equal(new[] { "B", "A" }, facade.GetComplianceVIC90DataCurrentAndPreviousByInteraction(patientId, newer.InteractionID).Select(v => v.VIC90Code));
-            Assert.Equal(new[] { "A" }, facade.GetComplianceVIC90DataCurrentAndPreviousByInteraction(patientId, older.InteractionID).Select(v => v.VIC90Code));
+            Assert.Equal(newer.InteractionID, facade.GetComplianceVIC90DataLatestByPatient(patientId).InteractionID);
+            Assert.Equal(day, facade.GetComplianceVIC90DataByInteraction(older.InteractionID).InteractionDate);
+            Assert.Equal(new[] { newer.InteractionID, older.InteractionID }, facade.GetComplianceVIC90DataCurrentAndPreviousByInteraction(patientId, newer.InteractionID).Select(v => v.InteractionID));
+            Assert.Equal(new[] { older.InteractionID }, facade.GetComplianceVIC90DataCurrentAndPreviousByInteraction(patientId, older.InteractionID).Select(v => v.InteractionID));
 
             PhoneInComplianceInteractionData phoneIn = new PhoneInComplianceInteractionData { PatientID = patientId, InteractionDate = day, TotalDays = 30 };
 #pragma warning disable 618

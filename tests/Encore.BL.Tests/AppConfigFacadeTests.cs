@@ -17,6 +17,7 @@ using Encore.DI;
 using Encore.SqlServer.Contract;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Xunit;
+using static Encore.BL.Tests.TestPrincipal;
 
 namespace Encore.BL.Tests
 {
@@ -32,27 +33,10 @@ namespace Encore.BL.Tests
 
         public AppConfigFacadeTests()
         {
-            this.companyId = NewCompany();
-            this.officeId = NewOffice(this.companyId, OfficeTypes.DME);
+            this.companyId = NewCompany().Id;
+            this.officeId = NewOffice(this.companyId, OfficeTypes.DME, false);
             TestPrincipal.Set("user-" + Guid.NewGuid(), 0, this.companyId, this.officeId, OfficeTypes.DME, EncoreRoleType.CompanyAdmin);
             this.facade = AppConfigFacade.Factory();
-        }
-
-        private static string Unique(string prefix)
-        {
-            return prefix + "-" + Guid.NewGuid();
-        }
-
-        private static int NewCompany()
-        {
-            Company company = new Company { Id = Database.Current.NextIdentity("Companies"), Name = Unique("Company") };
-            Database.Current.Companies.Add(company);
-            return company.Id;
-        }
-
-        private static int NewOffice(int companyId, OfficeTypes type)
-        {
-            return new OfficeDataAccess().AddOffice(new Office { Name = Unique("Office"), Type = type, ParentCompany = new Company { Id = companyId } });
         }
 
         private static Physician NewPhysician(string lastName, string externalId)
@@ -93,7 +77,7 @@ namespace Encore.BL.Tests
             Assert.Equal(typeId, this.facade.GetContactTypeByDescription("Fax", "someone", this.companyId, out typeGuid));
             Assert.NotEqual(Guid.Empty, typeGuid);
             Assert.Equal(2, this.facade.GetContactType(typeId, "someone", this.companyId).SortOrder);
-            Assert.Null(this.facade.GetContactType(typeId, "someone", NewCompany()));
+            Assert.Null(this.facade.GetContactType(typeId, "someone", NewCompany().Id));
             this.facade.RemoveContactType(typeId);
             Assert.Null(this.facade.GetContactType(typeId));
 
@@ -128,7 +112,7 @@ namespace Encore.BL.Tests
                 : this.facade.AddContactReason(new ContactReasonData { Description = "Third", ExternalId = externalId }, "someone", this.companyId);
             Assert.Equal(0, id);
             // Another company may use the same External ID.
-            int otherCompany = NewCompany();
+            int otherCompany = NewCompany().Id;
             id = listType == ListTypes.ContactType
                 ? this.facade.AddContactType(new ContactTypeData { Description = "Fourth", ExternalId = externalId }, "someone", otherCompany)
                 : this.facade.AddContactReason(new ContactReasonData { Description = "Fourth", ExternalId = externalId }, "someone", otherCompany);
@@ -146,7 +130,7 @@ namespace Encore.BL.Tests
             ValidationResults duplicate = this.facade.ValidateAndAddInsuranceProvider(new InsurancePlan { Name = "Other", ExternalId = plan.ExternalId });
             Assert.Equal("errInsuranceProviderExternalIdExists", duplicate.Single().Key);
             this.facade.AddInsuranceProvider(new InsurancePlan { Name = "Other", ExternalId = plan.ExternalId });
-            Assert.Equal(1, Database.Current.InsuranceProviders.Count(r => r.ExternalId == plan.ExternalId));
+            Assert.Equal(1, Db.InsuranceProviders.Count(r => r.ExternalId == plan.ExternalId));
 
             InsurancePlan stored = this.facade.GetInsuranceProvider(plan.Id);
             stored.Name = "Acme Care";
@@ -196,7 +180,7 @@ namespace Encore.BL.Tests
 
             Physician registered = NewPhysician("Reg", null);
             this.facade.AddUnregisteredPhysician(registered);
-            Database.Current.Physicians.Single(r => r.Id == registered.AssociatedPerson.Id).IsRegistered = true;
+            Db.Physicians.Single(r => r.Id == registered.AssociatedPerson.Id).IsRegistered = true;
             registered.ExternalId = Unique("REG");
             Assert.True(this.facade.UpdateRegisteredPhysicianListInformation(registered));
             Assert.Equal(registered.ExternalId, this.facade.GetPhysician(registered.AssociatedPerson.Id).ExternalId);
@@ -217,7 +201,7 @@ namespace Encore.BL.Tests
 
             int patientId = NewPatient(this.officeId, 0, id);
             this.facade.TransferPhysicianAssignments(id, registered.AssociatedPerson.Id);
-            Assert.Equal(registered.AssociatedPerson.Id, Database.Current.Patients.Single(r => r.Id == patientId).SleepDoctorId);
+            Assert.Equal(registered.AssociatedPerson.Id, Db.Patients.Single(r => r.Id == patientId).SleepDoctorId);
 
             this.facade.RemovePhysician(id);
             Assert.Null(this.facade.GetPhysician(id));
@@ -286,7 +270,7 @@ namespace Encore.BL.Tests
             this.facade.AddUnregisteredPhysician(physician);
             Office lab = NewLab(null, false);
             this.facade.AddUnregisteredSleepLab(lab);
-            int otherCompany = NewCompany();
+            int otherCompany = NewCompany().Id;
 
             Assert.True(this.facade.InsuranceProviderExists(plan.Guid));
             Assert.True(this.facade.CompanyInsuranceProviderExists(this.companyId, plan.Guid));
@@ -316,10 +300,10 @@ namespace Encore.BL.Tests
         [Fact]
         public void CompanyRecordChecks_AnswerForTheirOwnKindOfRecord()
         {
-            int otherCompany = NewCompany();
+            int otherCompany = NewCompany().Id;
             Reminder reminder = new Reminder { ReminderText = "Call", DueDate = DateTime.Today };
             ReminderFacade.Factory().InsertReminder(reminder, "someone", this.companyId);
-            Guid reminderGuid = Database.Current.Reminders.Single(r => r.ReminderId == reminder.ReminderId).ReminderGuid;
+            Guid reminderGuid = Db.Reminders.Single(r => r.ReminderId == reminder.ReminderId).ReminderGuid;
             InteractionData interaction = new InteractionData { PatientID = NewPatient(this.officeId, 0, 0) };
             PatientFacade.Factory().AddInteraction(interaction, "someone", this.companyId);
             Note note = new Note { PatientID = interaction.PatientID, Text = "Seen" };
@@ -341,10 +325,10 @@ namespace Encore.BL.Tests
         {
             ValidationResults invalid = this.facade.SetCompanyBackupSettings(new BackupSettingsData { CompanyId = this.companyId, BackupLocation = "", BackupHour = 24, RetentionDays = 7 });
             Assert.Equal(new[] { "BackupSettingsDataVR_LocationRequired", "BackupSettingsDataVR_HourOutOfRange" }, invalid.Select(r => r.Key));
-            Assert.DoesNotContain(Database.Current.BackupSettings, b => b.CompanyId == this.companyId);
+            Assert.DoesNotContain(Db.BackupSettings, b => b.CompanyId == this.companyId);
 
             Assert.True(this.facade.SetCompanyBackupSettings(new BackupSettingsData { CompanyId = this.companyId, BackupLocation = "/backups", BackupHour = 2, RetentionDays = 7 }).IsValid);
-            Assert.Equal("/backups", Database.Current.BackupSettings.Single(b => b.CompanyId == this.companyId).BackupLocation);
+            Assert.Equal("/backups", Db.BackupSettings.Single(b => b.CompanyId == this.companyId).BackupLocation);
         }
 
         [Fact]
@@ -364,7 +348,7 @@ namespace Encore.BL.Tests
             int recordId;
             Assert.Equal(physician.AssociatedPerson.GUID, this.facade.GetListTypeGUIDByExternalID((int)ListTypes.Physician, physician.ExternalId, out recordId));
             Assert.Equal(physician.AssociatedPerson.Id, recordId);
-            Assert.Equal(Guid.Empty, this.facade.GetListTypeGUIDByExternalID((int)ListTypes.Physician, physician.ExternalId, NewCompany(), out recordId));
+            Assert.Equal(Guid.Empty, this.facade.GetListTypeGUIDByExternalID((int)ListTypes.Physician, physician.ExternalId, NewCompany().Id, out recordId));
             Assert.Equal(0, recordId);
 
             string newExternalId = Unique("PH");
@@ -382,13 +366,13 @@ namespace Encore.BL.Tests
             string field = Guid.NewGuid().ToString();
             this.facade.SetUserDefinedFieldValues("someone", UserFieldDefinitionEntity.Physician, physician.AssociatedPerson.Id, new Dictionary<string, object> { { field, "A" } });
             this.facade.SetUserDefinedFieldValues("someone", UserFieldDefinitionEntity.Physician, physician.AssociatedPerson.Id, new Dictionary<string, object> { { field, "B" } });
-            Assert.Equal("B", Database.Current.UserDefinedFieldValues.Single(v => v.FieldGuid == field).Value);
+            Assert.Equal("B", Db.UserDefinedFieldValues.Single(v => v.FieldGuid == field).Value);
         }
 
         [Fact]
         public void EntitySettings_AreSavedResolvedUpTheHierarchyAndReset()
         {
-            int labOffice = NewOffice(this.companyId, OfficeTypes.SleepLab);
+            int labOffice = NewOffice(this.companyId, OfficeTypes.SleepLab, false);
             IEnumerable<Encore.DataContainers.Entity.EntitySettingDefinition.SettingDefinition> nhs = EntitySettingDefinitions.OneAsMany(EntitySettingDefinitions.UseNHSNumber);
             EntitySetting inEffect = this.facade.GetEntitySettings(nhs, EntityHierarchyLevel.Office, labOffice, false).GetSettingByDefinition(EntitySettingDefinitions.UseNHSNumber);
             Assert.Equal(EntityHierarchyLevel.Application, inEffect.Level);
@@ -468,12 +452,12 @@ namespace Encore.BL.Tests
             Assert.Null(this.facade.GetPatientGroup(group.ID));
 
             UserRow user = new UserRow { UserName = Unique("login"), CompanyId = this.companyId };
-            UserRow otherUser = new UserRow { UserName = Unique("login"), CompanyId = NewCompany() };
-            Database.Current.InsertUser(user);
-            Database.Current.InsertUser(otherUser);
+            UserRow otherUser = new UserRow { UserName = Unique("login"), CompanyId = NewCompany().Id };
+            Db.InsertUser(user);
+            Db.InsertUser(otherUser);
             this.facade.ExpireAllUserPasswordsByCompany(this.companyId);
-            Assert.True(Database.Current.Users.Single(u => u.Id == user.Id).PasswordExpired);
-            Assert.False(Database.Current.Users.Single(u => u.Id == otherUser.Id).PasswordExpired);
+            Assert.True(Db.Users.Single(u => u.Id == user.Id).PasswordExpired);
+            Assert.False(Db.Users.Single(u => u.Id == otherUser.Id).PasswordExpired);
         }
     }
 }

@@ -5,12 +5,11 @@ using Encore.BL.Device;
 using Encore.BL.Interface.Prescription;
 using Encore.DAL.SQLServer;
 using Encore.DataContainers;
-using Encore.DataContainers.BusinessUnits;
-using Encore.DataContainers.People;
 using Encore.DataContainers.Prescription;
 using Encore.DataContainers.Security;
 using Encore.DI;
 using Xunit;
+using static Encore.BL.Tests.TestPrincipal;
 
 namespace Encore.BL.Tests
 {
@@ -25,30 +24,9 @@ namespace Encore.BL.Tests
         /// <summary>Each test signs in as a fresh user of a fresh company.</summary>
         public DeviceAndPrescriptionTests()
         {
-            companyId = Db.NextIdentity("Companies");
-            Db.Companies.Add(new Company { Id = companyId, Name = Unique("Co") });
-            user = new UserRow { UserName = Unique("user"), CompanyId = companyId, FirstName = "F", LastName = "L" };
-            Db.InsertUser(user);
+            companyId = NewCompany().Id;
+            user = NewUser(companyId, 0);
             TestPrincipal.Set(user.UserName, user.Id, companyId, 0, OfficeTypes.DME, EncoreRoleType.OfficeAdmin);
-        }
-
-        private static Database Db
-        {
-            get { return Database.Current; }
-        }
-
-        private static string Unique(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
-        }
-
-        private int NewPatient(string lastName)
-        {
-            Patient patient = new Patient { PatientID = Db.NextIdentity("Persons") };
-            patient.AssociatedPerson.FirstName = "Pat";
-            patient.AssociatedPerson.LastName = lastName;
-            Db.Patients.Add(new PatientRow { Patient = patient, CompanyId = companyId, Active = true });
-            return patient.PatientID;
         }
 
         private static DeviceRxData DeviceRx(int patientId, EquipmentData device, string serial, DateTime rxDate)
@@ -122,7 +100,7 @@ namespace Encore.BL.Tests
         public void J42_EquipmentListsAndDeviceData()
         {
             DeviceFacade facade = DeviceFacade.Factory();
-            int patientId = NewPatient(Unique("Lee"));
+            int patientId = NewPatientRow(companyId, 0, Unique("Lee")).PatientID;
             int maskId = facade.AddMask(new Mask { Description = "Full Face", SortOrder = 2 });
             facade.AddMask(new Mask { Description = "Nasal", SortOrder = 1 });
             int humId = facade.AddHumidifier(new Humidifier { Description = "Heated" });
@@ -160,7 +138,7 @@ namespace Encore.BL.Tests
         public void J43_Prescriptions_AddedThroughBusinessObjectsAreReadBack()
         {
             PrescriptionFacade facade = PrescriptionFacade.Factory();
-            int patientId = NewPatient(Unique("Kim"));
+            int patientId = NewPatientRow(companyId, 0, Unique("Kim")).PatientID;
             EquipmentData device = new EquipmentData { ID = 7, Description = "Auto 300" };
             DateTime rxDate = new DateTime(2021, 6, 1);
             Assert.Equal(DateTime.MinValue, facade.GetRxDeliveryDate(patientId));
@@ -212,7 +190,7 @@ namespace Encore.BL.Tests
         public void GetAccessoryPrescriptions_GroupedKeepsLatestPerDescription_UngroupedKeepsStoredOrder()
         {
             PrescriptionFacade facade = PrescriptionFacade.Factory();
-            int patientId = NewPatient(Unique("Ray"));
+            int patientId = NewPatientRow(companyId, 0, Unique("Ray")).PatientID;
             facade.AddAccessoryPrescription(AccessoryRx(patientId, 1, "Tubing", 5));
             facade.AddAccessoryPrescription(AccessoryRx(patientId, 2, "Filter", 1));
             facade.AddAccessoryPrescription(AccessoryRx(patientId, 3, "Tubing", 9));
@@ -230,7 +208,7 @@ namespace Encore.BL.Tests
         public void QueueModemSendConfigRequest_QueuesTheAddedDevicePrescription()
         {
             PrescriptionFacade facade = PrescriptionFacade.Factory();
-            int patientId = NewPatient(Unique("Ito"));
+            int patientId = NewPatientRow(companyId, 0, Unique("Ito")).PatientID;
             string serial = Unique("SN");
             facade.AddDevicePrescription(DeviceRx(patientId, new EquipmentData { ID = 3, Description = "Auto 300" }, serial, new DateTime(2021, 1, 1)));
             int rxId = Db.DeviceRxs.Single(r => r.PatientID == patientId).ID;

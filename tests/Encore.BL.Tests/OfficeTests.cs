@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using Encore.DAL.SQLServer;
@@ -13,6 +12,7 @@ using Encore.DataContainers.Security;
 using Encore.DataContainers.Settings;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Xunit;
+using static Encore.BL.Tests.TestPrincipal;
 
 namespace Encore.BL.Tests
 {
@@ -22,47 +22,6 @@ namespace Encore.BL.Tests
     /// </summary>
     public class OfficeTests
     {
-        private static Database Db
-        {
-            get { return Database.Current; }
-        }
-
-        private static string Unique(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
-        }
-
-        private static Company NewCompany(Country country = Country.US, string name = null)
-        {
-            Company company = new Company { Id = Db.NextIdentity("Companies"), Name = name ?? Unique("Co"), ShippedToCountry = country };
-            Db.Companies.Add(company);
-            return company;
-        }
-
-        private static int NewOffice(Company company, OfficeTypes type, bool registered, string name = null, string externalId = null)
-        {
-            Office office = new Office { Name = name ?? Unique("Office"), Type = type, IsRegistered = registered, ExternalId = externalId, ParentCompany = new Company { Id = company.Id }, TimeZoneId = 3 };
-            return new OfficeDataAccess().AddOffice(office);
-        }
-
-        private static UserRow NewUser(Company company, int officeId, UserStatus status, params EncoreRoleType[] roles)
-        {
-            UserRow user = new UserRow { UserName = Unique("user"), CompanyId = company.Id, OfficeId = officeId, Status = status, FirstName = Unique("F"), LastName = Unique("L") };
-            user.Roles.AddRange(roles);
-            Db.InsertUser(user);
-            return user;
-        }
-
-        private static int NewPatient(Company company, int officeId, string lastName)
-        {
-            Patient patient = new Patient { PatientID = Db.NextIdentity("Persons") };
-            patient.AssociatedPerson.FirstName = "Pat";
-            patient.AssociatedPerson.LastName = lastName;
-            patient.DmeOffice = new Office { Id = officeId };
-            Db.Patients.Add(new PatientRow { Patient = patient, CompanyId = company.Id, Active = true });
-            return patient.PatientID;
-        }
-
         private static EncoreIdentity SignIn(Company company, int officeId, OfficeTypes officeType = OfficeTypes.DME)
         {
             EncoreIdentity identity = TestPrincipal.Set(Unique("login"), 1, company.Id, officeId, officeType, EncoreRoleType.OfficeAdmin);
@@ -75,18 +34,6 @@ namespace Encore.BL.Tests
             return new OfficeDetail { CompanyId = company.Id, OfficeName = name, ExternalID = externalId, OfficeType = OfficeTypes.DME };
         }
 
-        private static byte[] Png(int width, int height)
-        {
-            using (Bitmap bitmap = new Bitmap(width, height))
-            using (Graphics graphics = Graphics.FromImage(bitmap))
-            using (MemoryStream stream = new MemoryStream())
-            {
-                graphics.Clear(Color.Red);
-                bitmap.Save(stream, ImageFormat.Png);
-                return stream.ToArray();
-            }
-        }
-
         private static Bitmap Image(object bytes)
         {
             return new Bitmap(new MemoryStream((byte[])bytes));
@@ -96,7 +43,7 @@ namespace Encore.BL.Tests
         public void J12_DropDownListsComeFromTheTables()
         {
             Company company = NewCompany();
-            int officeId = NewOffice(company, OfficeTypes.DME, true);
+            int officeId = NewOffice(company.Id, OfficeTypes.DME);
             SignIn(company, officeId);
             Db.ContactTypes.Add(new Database.ListItemRow { Id = Db.NextIdentity("ContactTypes"), CompanyId = company.Id, Description = "Phone call" });
             Db.ContactReasons.Add(new Database.ListItemRow { Id = Db.NextIdentity("ContactReasons"), CompanyId = company.Id, Description = "Setup" });
@@ -104,13 +51,13 @@ namespace Encore.BL.Tests
             Db.Clinicians.Add(new Database.ClinicianRow { Id = Db.NextIdentity("Persons"), CompanyId = company.Id, FirstName = "Al", LastName = "Able" });
             Db.PatientGroups.Add(new Database.PatientGroupRow { Id = Db.NextIdentity("PatientGroups"), CompanyId = company.Id, Name = "Group A" });
             Db.ReminderGroups.Add(new Database.ReminderGroupRow { ReminderGroupID = Db.NextIdentity("ReminderGroups"), CompanyId = company.Id, Name = "Follow-up" });
-            int labId = NewOffice(company, OfficeTypes.SleepLab, false);
+            int labId = NewOffice(company.Id, OfficeTypes.SleepLab, false);
             int physicianId = Db.NextIdentity("Persons");
             Db.Physicians.Add(new Database.PhysicianRow { Id = physicianId, CompanyId = company.Id, FirstName = "Ann", LastName = "Smith" });
-            UserRow user = NewUser(company, officeId, UserStatus.Active, EncoreRoleType.Clinician);
-            Db.UserPatients.Add(new Database.UserPatientRow { UserId = user.Id, PatientId = NewPatient(company, officeId, "Zed") });
-            Db.UserPatients.Add(new Database.UserPatientRow { UserId = user.Id, PatientId = NewPatient(company, officeId, "Abel") });
-            NewPatient(company, officeId, "Other");
+            UserRow user = NewUser(company.Id, officeId, UserStatus.Active, EncoreRoleType.Clinician);
+            Db.UserPatients.Add(new Database.UserPatientRow { UserId = user.Id, PatientId = NewPatientRow(company.Id, officeId, "Zed").PatientID });
+            Db.UserPatients.Add(new Database.UserPatientRow { UserId = user.Id, PatientId = NewPatientRow(company.Id, officeId, "Abel").PatientID });
+            NewPatientRow(company.Id, officeId, "Other");
             ListFacade facade = ListFacade.Factory();
 
             Assert.Equal(new[] { "Abel, Pat", "Zed, Pat" }, facade.GetPatientsByUser(user.Id).Select(i => i.DataValue));
@@ -134,10 +81,10 @@ namespace Encore.BL.Tests
         {
             Company owner = NewCompany(name: "");
             Company zeta = NewCompany(name: "Zeta Clinic");
-            UserRow user = NewUser(owner, NewOffice(owner, OfficeTypes.DME, true), UserStatus.Active, EncoreRoleType.OfficeAdmin);
-            int zetaPractice = NewOffice(zeta, OfficeTypes.SleepLab, true, "Zeta Lab");
-            int alphaPractice = NewOffice(owner, OfficeTypes.SleepLab, false, "Alpha Practice");
-            int naPractice = NewOffice(owner, OfficeTypes.SleepLab, false, "NA");
+            UserRow user = NewUser(owner.Id, NewOffice(owner.Id, OfficeTypes.DME), UserStatus.Active, EncoreRoleType.OfficeAdmin);
+            int zetaPractice = NewOffice(zeta.Id, OfficeTypes.SleepLab, true, "Zeta Lab");
+            int alphaPractice = NewOffice(owner.Id, OfficeTypes.SleepLab, false, "Alpha Practice");
+            int naPractice = NewOffice(owner.Id, OfficeTypes.SleepLab, false, "NA");
             foreach (Tuple<string, int> physician in new[] { Tuple.Create("Young", zetaPractice), Tuple.Create("Brown", alphaPractice), Tuple.Create("Adams", naPractice) })
             {
                 Db.Physicians.Add(new Database.PhysicianRow { Id = Db.NextIdentity("Persons"), CompanyId = owner.Id, FirstName = "Al", LastName = physician.Item1, GroupPracticeId = physician.Item2 });
@@ -156,13 +103,13 @@ namespace Encore.BL.Tests
         public void J28_OfficeListsByCompanyTypeAndState()
         {
             Company company = NewCompany();
-            int dme1 = NewOffice(company, OfficeTypes.DME, true, "B " + Unique(""));
-            int dme2 = NewOffice(company, OfficeTypes.DME, false, "A " + Unique(""));
-            int lab = NewOffice(company, OfficeTypes.SleepLab, true);
-            NewUser(company, dme1, UserStatus.Active, EncoreRoleType.Clinician);
-            NewUser(company, dme1, UserStatus.Active, EncoreRoleType.OFFICE_STAFF);
-            NewUser(company, dme1, UserStatus.Deleted, EncoreRoleType.Clinician);
-            NewUser(company, dme1, UserStatus.Active, EncoreRoleType.PATIENT);
+            int dme1 = NewOffice(company.Id, OfficeTypes.DME, true, "B " + Unique(""));
+            int dme2 = NewOffice(company.Id, OfficeTypes.DME, false, "A " + Unique(""));
+            int lab = NewOffice(company.Id, OfficeTypes.SleepLab);
+            NewUser(company.Id, dme1, UserStatus.Active, EncoreRoleType.Clinician);
+            NewUser(company.Id, dme1, UserStatus.Active, EncoreRoleType.OFFICE_STAFF);
+            NewUser(company.Id, dme1, UserStatus.Deleted, EncoreRoleType.Clinician);
+            NewUser(company.Id, dme1, UserStatus.Active, EncoreRoleType.PATIENT);
             OfficeFacade facade = OfficeFacade.Factory();
             OfficeManagement management = new OfficeManagement();
 
@@ -254,7 +201,7 @@ namespace Encore.BL.Tests
             SignIn(company, 0);
             string name = Unique("DME");
             string externalId = Unique("EXT");
-            NewOffice(company, OfficeTypes.DME, true, name, externalId);
+            NewOffice(company.Id, OfficeTypes.DME, true, name, externalId);
             OfficeManagement management = new OfficeManagement();
             int officeId;
 
@@ -272,10 +219,10 @@ namespace Encore.BL.Tests
         public void J30_OfficeUsersByRoleAndStatus()
         {
             Company company = NewCompany();
-            int officeId = NewOffice(company, OfficeTypes.DME, true);
-            UserRow clinician = NewUser(company, officeId, UserStatus.Active, EncoreRoleType.DMEClinician);
-            UserRow deleted = NewUser(company, officeId, UserStatus.Deleted, EncoreRoleType.DMEClinician);
-            NewUser(company, officeId, UserStatus.Active, EncoreRoleType.Modem);
+            int officeId = NewOffice(company.Id, OfficeTypes.DME);
+            UserRow clinician = NewUser(company.Id, officeId, UserStatus.Active, EncoreRoleType.DMEClinician);
+            UserRow deleted = NewUser(company.Id, officeId, UserStatus.Deleted, EncoreRoleType.DMEClinician);
+            NewUser(company.Id, officeId, UserStatus.Active, EncoreRoleType.Modem);
             OfficeManagement management = new OfficeManagement();
 
             Assert.Equal(new[] { clinician.UserName }, OfficeFacade.Factory().GetUsersByOffice(officeId, EncoreRoleType.DMEClinician).Select(u => u.Username));
@@ -292,13 +239,13 @@ namespace Encore.BL.Tests
         public void UserBriefsFollowEachClassRolePrecedence()
         {
             Company company = NewCompany();
-            int officeId = NewOffice(company, OfficeTypes.DME, true);
-            UserRow both = NewUser(company, officeId, UserStatus.Active, EncoreRoleType.CompanyAdmin, EncoreRoleType.OfficeAdmin, EncoreRoleType.Clinician, EncoreRoleType.ClinicAdmin, EncoreRoleType.Modem);
-            UserRow patient = NewUser(company, officeId, UserStatus.Active, EncoreRoleType.Patient, EncoreRoleType.Reporting);
-            UserRow old = NewUser(company, officeId, UserStatus.Active, EncoreRoleType.OFFICE_ADMIN, EncoreRoleType.SYS_ADMIN, EncoreRoleType.PHYSICIAN, EncoreRoleType.PULMONOLOGIST, EncoreRoleType.MODEM);
-            UserRow staff = NewUser(company, officeId, UserStatus.Deleted, EncoreRoleType.OFFICE_STAFF, EncoreRoleType.PHYSICIAN, EncoreRoleType.OFFICE_REPORTS);
-            UserRow tech = NewUser(company, officeId, UserStatus.Active, EncoreRoleType.TECH);
-            UserRow patientTech = NewUser(company, officeId, UserStatus.Active, EncoreRoleType.PATIENT, EncoreRoleType.TECH);
+            int officeId = NewOffice(company.Id, OfficeTypes.DME);
+            UserRow both = NewUser(company.Id, officeId, UserStatus.Active, EncoreRoleType.CompanyAdmin, EncoreRoleType.OfficeAdmin, EncoreRoleType.Clinician, EncoreRoleType.ClinicAdmin, EncoreRoleType.Modem);
+            UserRow patient = NewUser(company.Id, officeId, UserStatus.Active, EncoreRoleType.Patient, EncoreRoleType.Reporting);
+            UserRow old = NewUser(company.Id, officeId, UserStatus.Active, EncoreRoleType.OFFICE_ADMIN, EncoreRoleType.SYS_ADMIN, EncoreRoleType.PHYSICIAN, EncoreRoleType.PULMONOLOGIST, EncoreRoleType.MODEM);
+            UserRow staff = NewUser(company.Id, officeId, UserStatus.Deleted, EncoreRoleType.OFFICE_STAFF, EncoreRoleType.PHYSICIAN, EncoreRoleType.OFFICE_REPORTS);
+            UserRow tech = NewUser(company.Id, officeId, UserStatus.Active, EncoreRoleType.TECH);
+            UserRow patientTech = NewUser(company.Id, officeId, UserStatus.Active, EncoreRoleType.PATIENT, EncoreRoleType.TECH);
 
 #pragma warning disable 618
             IList<UserBrief> briefs = OfficeFacade.Factory().GetEncoreUsersByOffice(officeId, UserStatus.Active);
@@ -322,8 +269,8 @@ namespace Encore.BL.Tests
         {
             Company company = NewCompany();
             string externalId = Unique("EXT");
-            int officeId = NewOffice(company, OfficeTypes.DME, true, null, externalId);
-            UserRow user = NewUser(company, officeId, UserStatus.Active, EncoreRoleType.OfficeAdmin);
+            int officeId = NewOffice(company.Id, OfficeTypes.DME, true, null, externalId);
+            UserRow user = NewUser(company.Id, officeId, UserStatus.Active, EncoreRoleType.OfficeAdmin);
             OfficeFacade facade = OfficeFacade.Factory();
             OfficeManagement management = new OfficeManagement();
 
@@ -340,7 +287,7 @@ namespace Encore.BL.Tests
             Assert.Equal(OfficeTypes.DME, management.GetOfficeTypeByID(officeId));
             Assert.Contains(facade.GetTimeZones(), z => z.TimeZoneOffset == -5);
             Assert.Equal(-6, facade.GetTzOffsetByUser(user.UserName).TimeZoneOffset);
-            Assert.Equal(-6, facade.GetTzOffsetByPatient(NewPatient(company, officeId, "Tz")).TimeZoneOffset);
+            Assert.Equal(-6, facade.GetTzOffsetByPatient(NewPatientRow(company.Id, officeId, "Tz").PatientID).TimeZoneOffset);
         }
 
         [Theory]
@@ -367,7 +314,7 @@ namespace Encore.BL.Tests
         public void J33_PcmLogosAreWhiteBackedThumbnailsAndNullStaysNull()
         {
             Company company = NewCompany();
-            int officeId = NewOffice(company, OfficeTypes.DME, true);
+            int officeId = NewOffice(company.Id, OfficeTypes.DME);
             PCMManagement pcm = new PCMManagement();
 
             Assert.Equal(company.Name, pcm.GetCompany(company.Id).Name);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using Encore.BL.Security;
@@ -21,6 +20,7 @@ using Encore.EDI.DataContainers;
 using Encore.Exception;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Xunit;
+using static Encore.BL.Tests.TestPrincipal;
 
 #pragma warning disable 618 // UpdatePatient is obsolete but public (J15)
 
@@ -31,13 +31,7 @@ namespace Encore.BL.Tests
     /// </summary>
     public class PatientFacadeTests
     {
-        private static Database Db { get { return Database.Current; } }
         private static PatientFacade Facade { get { return PatientFacade.Factory(); } }
-
-        private static string Unique(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
-        }
 
         private readonly Company company;
         private readonly int officeId;
@@ -48,24 +42,11 @@ namespace Encore.BL.Tests
         /// <summary>A fresh company with a DME office, a signed-in office user and a clinician.</summary>
         public PatientFacadeTests()
         {
-            company = new Company { Id = Db.NextIdentity("Companies"), Name = Unique("Co") };
-            Db.Companies.Add(company);
-            officeId = NewOffice(OfficeTypes.DME);
-            user = NewUser(officeId);
-            clinician = NewUser(officeId);
+            company = NewCompany();
+            officeId = NewOffice(company.Id, OfficeTypes.DME);
+            user = NewUser(company.Id, officeId);
+            clinician = NewUser(company.Id, officeId);
             identity = TestPrincipal.Set(user.UserName, user.Id, company.Id, officeId, OfficeTypes.DME, EncoreRoleType.OfficeAdmin);
-        }
-
-        private int NewOffice(OfficeTypes type)
-        {
-            return new OfficeDataAccess().AddOffice(new Office { Name = Unique("Office"), Type = type, IsRegistered = true, ParentCompany = new Company { Id = company.Id }, TimeZoneId = 3 });
-        }
-
-        private UserRow NewUser(int office)
-        {
-            UserRow row = new UserRow { UserName = Unique("user"), CompanyId = company.Id, OfficeId = office, FirstName = Unique("F"), LastName = Unique("L") };
-            Db.InsertUser(row);
-            return row;
         }
 
         private Patient NewPatient(string lastName = null, int clinicianId = 0)
@@ -162,14 +143,14 @@ namespace Encore.BL.Tests
         public void J15_UpdatePatient_ReassignsOnlyWhenAUserChanged()
         {
             Patient patient = AddPatient(clinicianId: clinician.Id);
-            UserRow other = NewUser(officeId);
+            UserRow other = NewUser(company.Id, officeId);
             Facade.AssignPatientToUser(patient.PatientID, other.Id);
             ValidationResults results;
 
             Assert.True(Facade.UpdatePatient(patient, new EntitySettings(), 0, 0, 0, out results));
             Assert.Contains(Db.UserPatients, a => a.PatientId == patient.PatientID && a.UserId == other.Id);
 
-            UserRow newClinician = NewUser(officeId);
+            UserRow newClinician = NewUser(company.Id, officeId);
             patient.PrimaryClinician.AssociatedPerson.Id = newClinician.Id;
             Assert.True(Facade.UpdatePatient(patient, new EntitySettings(), 0, 0, 0, out results));
             Assert.Equal(new[] { newClinician.Id }, Db.UserPatients.Where(a => a.PatientId == patient.PatientID).Select(a => a.UserId));
@@ -233,8 +214,8 @@ namespace Encore.BL.Tests
         [Fact]
         public void J17_SearchPatients_InternalForDmeUsers_ExternalOtherwise()
         {
-            int labId = NewOffice(OfficeTypes.SleepLab);
-            UserRow labUser = NewUser(labId);
+            int labId = NewOffice(company.Id, OfficeTypes.SleepLab);
+            UserRow labUser = NewUser(company.Id, labId);
             Patient sent = AddPatient(change: p => p.SleepLab.Id = labId);
             AddPatient();
             int found = 0;
@@ -335,15 +316,7 @@ namespace Encore.BL.Tests
         public void J22_Photo_StoredAsThumbnail()
         {
             Patient patient = AddPatient();
-            byte[] png;
-            using (Bitmap bitmap = new Bitmap(400, 300))
-            using (MemoryStream stream = new MemoryStream())
-            {
-                bitmap.Save(stream, ImageFormat.Png);
-                png = stream.ToArray();
-            }
-
-            Facade.SetPatientPhoto(patient.PatientID, png, user.UserName, company.Id);
+            Facade.SetPatientPhoto(patient.PatientID, Png(400, 300), user.UserName, company.Id);
 
             using (Image stored = Image.FromStream(new MemoryStream((byte[])Facade.GetPatientPhoto(patient.PatientID))))
             {
@@ -372,7 +345,7 @@ namespace Encore.BL.Tests
         [Fact]
         public void J25_AssignmentsTransferUsageAndDeviceSerial()
         {
-            int labId = NewOffice(OfficeTypes.SleepLab);
+            int labId = NewOffice(company.Id, OfficeTypes.SleepLab);
             Patient patient = AddPatient(null, clinician.Id, p => p.SleepLab.Id = labId);
             Db.PatientInsurances.Add(new Database.PatientInsuranceRow { PatientId = patient.PatientID, InsuranceProviderId = 4242 });
 
@@ -381,7 +354,7 @@ namespace Encore.BL.Tests
             Assert.Contains(Facade.GetPatientsAssignedToCompany(), i => i.DataID == patient.PatientID);
             Assert.Contains(Facade.GetPatientsAssignedToInsuranceProvider(4242), i => i.DataID == patient.PatientID);
 
-            UserRow other = NewUser(officeId);
+            UserRow other = NewUser(company.Id, officeId);
             Facade.TransferPatient(patient.PatientID, clinician.Id, other.Id);
             Assert.Equal(other.Id, Facade.GetClinicianByPatientID(patient.PatientID).AssociatedPerson.Id);
             Assert.Contains(Facade.GetPatientList(other.UserName), i => i.DataID == patient.PatientID);

@@ -12,6 +12,7 @@ using Encore.DataContainers.People;
 using Encore.DataContainers.SR;
 using Encore.Features;
 using Xunit;
+using static Encore.BL.Tests.TestPrincipal;
 using Error = Encore.BL.RIAdminFacade.EncoreSAPIFError;
 
 namespace Encore.BL.Tests
@@ -23,20 +24,10 @@ namespace Encore.BL.Tests
     {
         private static long nextId = 100000000000L + DateTime.UtcNow.Ticks % 1000000000L * 100;
 
-        private static Database Db
-        {
-            get { return Database.Current; }
-        }
-
         /// <summary>A sold-to or ship-to id no company has.</summary>
         private static string NewId()
         {
             return (nextId++).ToString();
-        }
-
-        private static string Unique(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
         }
 
         private static Error Create(string soldTo, string shipTo, string name, string country, int featureSet, out string username, out string password)

@@ -4,7 +4,6 @@ using System.Linq;
 using Encore.BL.Interface.DataTransferObjects;
 using Encore.DAL.SQLServer;
 using Encore.DataContainers;
-using Encore.DataContainers.BusinessUnits;
 using Encore.DataContainers.Communications;
 using Encore.DataContainers.CustomQuestionnaire;
 using Encore.DataContainers.Entity;
@@ -12,6 +11,7 @@ using Encore.DataContainers.People;
 using Encore.DataContainers.Security;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Xunit;
+using static Encore.BL.Tests.TestPrincipal;
 
 namespace Encore.BL.Tests
 {
@@ -21,27 +21,6 @@ namespace Encore.BL.Tests
     /// </summary>
     public class ReminderTests
     {
-        private static Database Db
-        {
-            get { return Database.Current; }
-        }
-
-        private static string Unique(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
-        }
-
-        /// <summary>A fresh company with one office of the type and a login in it, signed in.</summary>
-        private static EncoreIdentity SignIn(OfficeTypes officeType, params EncoreRoleType[] roles)
-        {
-            Company company = new Company { Id = Db.NextIdentity("Companies"), Name = Unique("Co") };
-            Db.Companies.Add(company);
-            int officeId = new OfficeDataAccess().AddOffice(new Office { Name = Unique("Office"), Type = officeType, IsRegistered = true, ParentCompany = new Company { Id = company.Id } });
-            UserRow user = new UserRow { UserName = Unique("user"), CompanyId = company.Id, OfficeId = officeId, FirstName = "F", LastName = "L" };
-            int userId = Db.InsertUser(user);
-            return TestPrincipal.Set(user.UserName, userId, company.Id, officeId, officeType, roles);
-        }
-
         private static int NewPatient(EncoreIdentity identity, string lastName)
         {
             Patient patient = new Patient { CompanyPatientId = Unique("UUID") };
@@ -87,7 +66,7 @@ namespace Encore.BL.Tests
         [Fact]
         public void J35_Reminders_AreFoundByUserPatientAndId()
         {
-            EncoreIdentity me = SignIn(OfficeTypes.DME, EncoreRoleType.Clinician);
+            EncoreIdentity me = SignInToNewCompany(EncoreRoleType.Clinician);
             int smith = NewPatient(me, "Smith"), jones = NewPatient(me, "Jones");
             ReminderFacade facade = ReminderFacade.Factory();
             Reminder call = NewReminder(smith, "Call", DateTime.Today.AddDays(2));
@@ -130,7 +109,7 @@ namespace Encore.BL.Tests
         [InlineData("Call", -1, "ReminderDataVR_ReminderDueDateInvalid")]
         public void Save_RefusesAnInvalidReminder(string text, int patient, string key)
         {
-            EncoreIdentity me = SignIn(OfficeTypes.DME, EncoreRoleType.Clinician);
+            EncoreIdentity me = SignInToNewCompany(EncoreRoleType.Clinician);
             int patientId = patient == 0 ? 0 : NewPatient(me, "Smith");
             Reminder reminder = NewReminder(patientId, text, patient < 0 ? DateTime.Today.AddDays(-1) : DateTime.Today.AddDays(1));
 
@@ -144,7 +123,7 @@ namespace Encore.BL.Tests
         [Fact]
         public void Save_StoresAValidReminderDueDateWithoutItsTime()
         {
-            EncoreIdentity me = SignIn(OfficeTypes.DME, EncoreRoleType.Clinician);
+            EncoreIdentity me = SignInToNewCompany(EncoreRoleType.Clinician);
             DateTime due = DateTime.Today.AddDays(3).AddHours(14).AddMinutes(30);
             Reminder reminder = NewReminder(NewPatient(me, "Smith"), "Call", due);
 
@@ -156,7 +135,7 @@ namespace Encore.BL.Tests
         [Fact]
         public void UpdateReminder_LetsTheBackdatedMessageAloneThroughWithEmptyResults()
         {
-            EncoreIdentity me = SignIn(OfficeTypes.DME, EncoreRoleType.Clinician);
+            EncoreIdentity me = SignInToNewCompany(EncoreRoleType.Clinician);
             ReminderFacade facade = ReminderFacade.Factory();
             Reminder reminder = NewReminder(NewPatient(me, "Smith"), "Call", DateTime.Today.AddDays(3));
             facade.InsertReminder(reminder);
@@ -182,7 +161,7 @@ namespace Encore.BL.Tests
         [Fact]
         public void J37_ReminderGroups_AreSavedListedCountedAndDeleted()
         {
-            SignIn(OfficeTypes.DME, EncoreRoleType.OfficeAdmin);
+            SignInToNewCompany();
             ReminderFacade facade = ReminderFacade.Factory();
             Assert.False(facade.IsReminderGroupDefaultPresentForCompany());
             ReminderGroup standard = new ReminderGroup { Name = "Standard", IsDefault = true };
@@ -212,7 +191,7 @@ namespace Encore.BL.Tests
         [Fact]
         public void CreateRemindersFromTemplates_CountsSetupFromSetupDateOthersFromCurrentAndDropsOverdue()
         {
-            EncoreIdentity me = SignIn(OfficeTypes.DME, EncoreRoleType.Clinician);
+            EncoreIdentity me = SignInToNewCompany(EncoreRoleType.Clinician);
             int patientId = NewPatient(me, "Smith");
             DateTime setup = DateTime.Today.AddDays(-10), now = DateTime.Now;
             ReminderGroup group = new ReminderGroup();
@@ -269,7 +248,7 @@ namespace Encore.BL.Tests
         [InlineData(false)]
         public void J38_SleepLabClinicianTree_ShowsConnectionNodesOnlyWithPCMAcceptConnections(bool accept)
         {
-            EncoreIdentity me = SignIn(OfficeTypes.SleepLab, EncoreRoleType.Clinician);
+            EncoreIdentity me = SignInToNewCompany(EncoreRoleType.Clinician, OfficeTypes.SleepLab);
             if (accept)
             {
                 EntitySettings settings = new EntitySettings();
@@ -297,7 +276,7 @@ namespace Encore.BL.Tests
         [Fact]
         public void MyDayTree_SleepLabDMEUser_GetsPatientTasksUnderOfficeTasks()
         {
-            EncoreIdentity me = SignIn(OfficeTypes.SleepLab, EncoreRoleType.DMEUser);
+            EncoreIdentity me = SignInToNewCompany(EncoreRoleType.DMEUser, OfficeTypes.SleepLab);
 
             IList<MyDayNavDataItem> tree = Tree(me);
 
@@ -309,7 +288,7 @@ namespace Encore.BL.Tests
         [Fact]
         public void MyDayTree_DMEOfficeAdmin_GetsRecentNodesAndTheDevicesNodeTwice()
         {
-            EncoreIdentity me = SignIn(OfficeTypes.DME, EncoreRoleType.OfficeAdmin);
+            EncoreIdentity me = SignInToNewCompany();
 
             IList<MyDayNavDataItem> tree = Tree(me);
 
@@ -324,8 +303,8 @@ namespace Encore.BL.Tests
         [Fact]
         public void J39_MyDayLists_ComeFromTheUsersItems()
         {
-            EncoreIdentity me = SignIn(OfficeTypes.DME, EncoreRoleType.Clinician);
-            EncoreIdentity someoneElse = SignIn(OfficeTypes.DME, EncoreRoleType.Clinician);
+            EncoreIdentity me = SignInToNewCompany(EncoreRoleType.Clinician);
+            EncoreIdentity someoneElse = SignInToNewCompany(EncoreRoleType.Clinician);
             TestPrincipal.Set(me.Name, me.UserId, me.CompanyId, me.OfficeId, me.OfficeType, EncoreRoleType.Clinician);
             int adams = NewPatient(me, "Adams"), brown = NewPatient(me, "Brown");
             DateTime earlier = DateTime.Now.AddHours(-2);
@@ -359,7 +338,7 @@ namespace Encore.BL.Tests
         [Fact]
         public void AcknowledgeAndDeleteByPatient_ActOnlyOnTheUsersCompanyAndPatient()
         {
-            EncoreIdentity me = SignIn(OfficeTypes.DME, EncoreRoleType.Clinician);
+            EncoreIdentity me = SignInToNewCompany(EncoreRoleType.Clinician);
             int adams = NewPatient(me, "Adams"), brown = NewPatient(me, "Brown");
             int otherCompany = Db.NextIdentity("Companies");
             MyDayNavItemType red = MyDayNavItemType.CLINICIAN_REDALERT;
@@ -387,7 +366,7 @@ namespace Encore.BL.Tests
         [Fact]
         public void J40_QuestionnaireTemplates_AreSavedVersionedAndOfferedWhileActive()
         {
-            EncoreIdentity me = SignIn(OfficeTypes.DME, EncoreRoleType.OfficeAdmin);
+            EncoreIdentity me = SignInToNewCompany();
             int patientId = NewPatient(me, "Smith");
             CustomQuestionnaireManagement management = CustomQuestionnaireManagement.GetInstance();
             CustomQuestionnaire template = new CustomQuestionnaire { Name = Unique("Sleepiness"), Active = true };
@@ -405,7 +384,7 @@ namespace Encore.BL.Tests
             Assert.Empty(management.GetActiveTemplates(patientId));
             Assert.False(management.GetQuestionnaireTemplates().Single().Active);
 
-            EncoreIdentity otherCompany = SignIn(OfficeTypes.DME, EncoreRoleType.OfficeAdmin);
+            EncoreIdentity otherCompany = SignInToNewCompany();
             management.UpdateQuestionnaireTemplateStatus(template.QuestionnaireTemplateID, true);
             Assert.Empty(management.GetActiveTemplates(NewPatient(otherCompany, "Jones")));
             Assert.Empty(management.GetQuestionnaireTemplates());

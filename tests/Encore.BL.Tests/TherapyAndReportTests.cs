@@ -8,12 +8,12 @@ using System.Text;
 using System.Threading;
 using Encore.DAL.SQLServer;
 using Encore.DataContainers;
-using Encore.DataContainers.BusinessUnits;
 using Encore.DataContainers.Communications;
 using Encore.DataContainers.Entity;
 using Encore.DataContainers.People;
 using Encore.DataContainers.Security;
 using Xunit;
+using static Encore.BL.Tests.TestPrincipal;
 
 namespace Encore.BL.Tests
 {
@@ -25,43 +25,9 @@ namespace Encore.BL.Tests
     {
         private static readonly ResourceManager Resources = new ResourceManager("Encore.BL.Properties.Resources", typeof(BusinessReportFacade).Assembly);
 
-        private static Database Db
-        {
-            get { return Database.Current; }
-        }
-
-        private static string Unique(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
-        }
-
         private static string R(string name)
         {
             return Resources.GetString(name);
-        }
-
-        /// <summary>A fresh company with one office (DME unless given) and a login in it, signed in.</summary>
-        private static EncoreIdentity SignInToNewCompany(OfficeTypes officeType = OfficeTypes.DME, int timeZoneId = 3)
-        {
-            Company company = new Company { Id = Db.NextIdentity("Companies"), Name = Unique("Co"), ShippedToCountry = Country.US };
-            Db.Companies.Add(company);
-            Office office = new Office { Name = Unique("Office"), Type = officeType, IsRegistered = true, ParentCompany = new Company { Id = company.Id }, TimeZoneId = timeZoneId };
-            int officeId = new OfficeDataAccess().AddOffice(office);
-            UserRow user = new UserRow { UserName = Unique("user"), CompanyId = company.Id, OfficeId = officeId, FirstName = "F", LastName = "L" };
-            int userId = Db.InsertUser(user);
-            return TestPrincipal.Set(user.UserName, userId, company.Id, officeId, officeType, EncoreRoleType.OfficeAdmin);
-        }
-
-        /// <summary>A patient of the identity's company and office.</summary>
-        private static Patient NewPatient(EncoreIdentity identity, string lastName, int startOfDayHour = 0, int sleepLabId = 0)
-        {
-            Patient patient = new Patient { PatientID = Db.NextIdentity("Persons"), GUID = Guid.NewGuid(), CompanyPatientId = Unique("UUID") };
-            patient.AssociatedPerson.FirstName = "Pat";
-            patient.AssociatedPerson.LastName = lastName;
-            patient.DmeOffice = new Office { Id = identity.OfficeId };
-            patient.SleepLab = new Office { Id = sleepLabId };
-            Db.Patients.Add(new PatientRow { Patient = patient, CompanyId = identity.CompanyId, Active = true, StartOfDayHour = startOfDayHour });
-            return patient;
         }
 
         private static void Row<T>(List<Database.ReportRow<T>> table, int companyId, T details)
@@ -196,9 +162,9 @@ namespace Encore.BL.Tests
         [Fact]
         public void LastComplianceDate_InPatientTimeZoneAndTherapyDay()
         {
-            EncoreIdentity identity = SignInToNewCompany(timeZoneId: 3);   // UTC-6
+            EncoreIdentity identity = SignInToNewCompany();   // offices are in time zone 3, UTC-6
             PatientTherapyDataFacade facade = PatientTherapyDataFacade.Factory();
-            int patientId = NewPatient(identity, "Day", startOfDayHour: 12).PatientID;
+            int patientId = NewPatientRow(identity.CompanyId, identity.OfficeId, "Day", startOfDayHour: 12).PatientID;
             Assert.Null(facade.GetLastComplianceDate(patientId));
 
             AddSession(patientId, new DateTime(2023, 6, 1, 3, 0, 0), TimeSpan.FromHours(6));
@@ -335,9 +301,9 @@ namespace Encore.BL.Tests
         public void ReminderCsv_ByUserAndByPatient_HeadersFromResources()
         {
             EncoreIdentity dme = SignInToNewCompany();
-            EncoreIdentity lab = SignInToNewCompany(OfficeTypes.SleepLab);
-            Patient referred = NewPatient(dme, "Smith", sleepLabId: lab.OfficeId);
-            Patient own = NewPatient(lab, "Own");
+            EncoreIdentity lab = SignInToNewCompany(officeType: OfficeTypes.SleepLab);
+            Patient referred = NewPatientRow(dme.CompanyId, dme.OfficeId, "Smith", lab.OfficeId);
+            Patient own = NewPatientRow(lab.CompanyId, lab.OfficeId, "Own");
             Reminder call = new Reminder { ReminderText = "Call \"Bob\", today", DueDate = DateTime.Today.AddDays(3) };
             call.Patient.PatientID = referred.PatientID;
             Reminder visit = new Reminder { ReminderText = "Visit", DueDate = DateTime.Today.AddDays(4) };
@@ -443,8 +409,8 @@ namespace Encore.BL.Tests
             string bob = Unique("bob");
             int bobId = Db.InsertUser(new UserRow { UserName = bob, CompanyId = identity.CompanyId, FirstName = "Bob", Locked = true });
             PatientDataAccess patients = new PatientDataAccess();
-            patients.AssignPatientToUser(NewPatient(identity, "Doe").PatientID, bobId);
-            patients.AssignPatientToUser(NewPatient(identity, "Roe").PatientID, bobId);
+            patients.AssignPatientToUser(NewPatientRow(identity.CompanyId, identity.OfficeId, "Doe").PatientID, bobId);
+            patients.AssignPatientToUser(NewPatientRow(identity.CompanyId, identity.OfficeId, "Roe").PatientID, bobId);
             Db.InsertUser(new UserRow { UserName = Unique("eve"), CompanyId = other.CompanyId });
             string officeName = Db.Offices.Single(o => o.Id == identity.OfficeId).Name;
 

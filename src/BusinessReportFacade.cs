@@ -680,11 +680,11 @@ namespace Encore.BL
         /// Get full name from template
         ///</summary>
         ///<param name="template">format of a full name</param>
-        ///<param name="fName">first name</param>
         ///<param name="lName">last name</param>
+        ///<param name="fName">first name</param>
         ///<param name="title">title</param>
         ///<returns>full name</returns>
-        private static string GetFullName(string template, string fName, string lName, string title)
+        private static string GetFullName(string template, string lName, string fName, string title)
         {
             string fullName = string.Empty;
             // An empty template gives an empty name whatever the parts are.

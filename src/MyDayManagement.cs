@@ -249,8 +249,6 @@ namespace Encore.BL
       }
       if(user.IsInRole(EncoreRoleType.OfficeAdmin)|| user.IsInRole(EncoreRoleType.Supervisor) || user.IsInRole(EncoreRoleType.Clerical))
       {
-        // A non-sleep-lab office admin, supervisor or clerical user reaches this branch after also
-        // receiving the devices node above, so that node type appears twice in the list.
         if (userType != OfficeTypes.SleepLab)
         {
           //response
@@ -259,9 +257,6 @@ namespace Encore.BL
           dataSource.Add(CreateNavDataItem(MyDayNavItemType.RECENT_ALERT, root));
           //Notification
           dataSource.Add(CreateNavDataItem(MyDayNavItemType.RECENT_NOTIFICATION, root));
-          //Devices Office
-          MyDayNavDataItem Devicesoffice = CreateNavDataItem(CPAPDeviceManagement.Get().GetMyDayOfficeNavItemType(), null);
-          dataSource.Add(Devicesoffice);
         }
         else
         {

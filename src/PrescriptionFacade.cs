@@ -173,6 +173,7 @@ namespace Encore.BL
             dpo.LoadByPatientID(patientID);
             // The enum value is sent as its integer, which must match the stored config type IDs.
             rxda.QueueModemSendConfigRequest(dpo.Data.Equipment.SerialNumber, dpo.Data.ID, (int)configTypeID, patientID);
+            opRetVal = true;
 
             return opRetVal;
         }

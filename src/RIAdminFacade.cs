@@ -535,9 +535,7 @@ namespace Encore.BL
 			}
 			catch (SystemException e)
 			{
-				// Only the inner exception is passed on, not e itself, so the outer exception's
-				// stack is lost. The message is appended to the text with no separator.
-				throw new EncoreSystemException("Could not create referral account" + e.Message.ToString(), e.InnerException);
+				throw new EncoreSystemException("Could not create referral account: " + e.Message.ToString(), e);
 			}
 		}
 		public void GetUniqueSoldToShipTo(Company company, string soldToSeed, string shipToSeed)

@@ -1218,7 +1218,7 @@ namespace Encore.BL.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} ({2}) {1} ({3})-({4}).
+        ///   Looks up a localized string similar to %LastName%, %FirstName%.
         /// </summary>
         internal static string FullNameTemplate {
             get {

@@ -769,7 +769,10 @@ namespace Encore.DAL.SQLServer
         public void AddNote(Note note)
         {
             note.NoteID = Db.NextIdentity("Notes");
-            note.NoteGUID = Guid.NewGuid();
+            if (note.NoteGUID == Guid.Empty)
+            {
+                note.NoteGUID = Guid.NewGuid();
+            }
             if (note.CreatedDate == default(DateTime))
             {
                 note.CreatedDate = DateTime.UtcNow;

@@ -255,11 +255,12 @@ namespace Encore.DAL.SQLServer
             return row == null ? null : row.ToProfile().WhoAmI;
         }
 
-        /// <summary>Users of the status holding the role whose office is of the type, by last and first name.</summary>
+        /// <summary>Users of the status holding the role whose office is of the type, of the signed-in company when one is signed in, by last and first name.</summary>
         public IList<UserPersonProfile> GetUsersByRole(EncoreRoleType role, OfficeTypes officeType, UserStatus status)
         {
+            int companyId = Database.CurrentCompanyId;
             return Db.Users
-                .Where(u => u.HasStatus(status) && u.Roles.Contains(role))
+                .Where(u => u.HasStatus(status) && u.Roles.Contains(role) && (companyId == 0 || u.CompanyId == companyId))
                 .Where(u => { Office office = OfficeDataAccess.OfficeRow(u.OfficeId); return office != null && office.Type == officeType; })
                 .OrderBy(u => u.LastName, StringComparer.OrdinalIgnoreCase).ThenBy(u => u.FirstName, StringComparer.OrdinalIgnoreCase)
                 .Select(u => u.ToProfile()).ToList();

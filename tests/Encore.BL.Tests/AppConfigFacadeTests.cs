@@ -306,7 +306,8 @@ namespace Encore.BL.Tests
             Guid reminderGuid = Db.Reminders.Single(r => r.ReminderId == reminder.ReminderId).ReminderGuid;
             InteractionData interaction = new InteractionData { PatientID = NewPatient(this.officeId, 0, 0) };
             PatientFacade.Factory().AddInteraction(interaction, "someone", this.companyId);
-            Note note = new Note { PatientID = interaction.PatientID, Text = "Seen" };
+            Guid noteGuid = Guid.NewGuid();
+            Note note = new Note { PatientID = interaction.PatientID, Text = "Seen", NoteGUID = noteGuid };
 #pragma warning disable 618
             PatientFacade.Factory().AddNote(note);
 #pragma warning restore 618
@@ -314,8 +315,8 @@ namespace Encore.BL.Tests
             Assert.True(this.facade.CompanyReminderExists(this.companyId, reminderGuid));
             Assert.False(this.facade.CompanyReminderExists(otherCompany, reminderGuid));
             Assert.False(this.facade.CompanyNoteExists(this.companyId, reminderGuid));
-            Assert.True(this.facade.CompanyNoteExists(this.companyId, note.NoteGUID));
-            Assert.False(this.facade.CompanyNoteExists(otherCompany, note.NoteGUID));
+            Assert.True(this.facade.CompanyNoteExists(this.companyId, noteGuid));
+            Assert.False(this.facade.CompanyNoteExists(otherCompany, noteGuid));
             Assert.True(this.facade.CompanyInteractionExists(this.companyId, interaction.InteractionGUID));
             Assert.False(this.facade.CompanyInteractionExists(otherCompany, interaction.InteractionGUID));
         }

@@ -213,7 +213,7 @@ namespace Encore.BL.Tests
             facade.AddDevicePrescription(DeviceRx(patientId, new EquipmentData { ID = 3, Description = "Auto 300" }, serial, new DateTime(2021, 1, 1)));
             int rxId = Db.DeviceRxs.Single(r => r.PatientID == patientId).ID;
 
-            facade.QueueModemSendConfigRequest(patientId, (ConfigTypes)2);
+            Assert.True(facade.QueueModemSendConfigRequest(patientId, (ConfigTypes)2));
 
             ModemConfigRequest request = Db.ModemConfigRequests.Single(r => r.PatientID == patientId);
             Assert.Equal(serial, request.SerialNumber);

@@ -223,6 +223,9 @@ namespace Encore.BL.Tests
             UserRow clinician = NewUser(company.Id, officeId, UserStatus.Active, EncoreRoleType.DMEClinician);
             UserRow deleted = NewUser(company.Id, officeId, UserStatus.Deleted, EncoreRoleType.DMEClinician);
             NewUser(company.Id, officeId, UserStatus.Active, EncoreRoleType.Modem);
+            Company other = NewCompany();
+            UserRow otherClinician = NewUser(other.Id, NewOffice(other.Id, OfficeTypes.DME), UserStatus.Active, EncoreRoleType.DMEClinician);
+            SignIn(company, officeId);
             OfficeManagement management = new OfficeManagement();
 
             Assert.Equal(new[] { clinician.UserName }, OfficeFacade.Factory().GetUsersByOffice(officeId, EncoreRoleType.DMEClinician).Select(u => u.Username));
@@ -232,7 +235,7 @@ namespace Encore.BL.Tests
             Assert.Equal(new[] { clinician.LastName + ", " + clinician.FirstName }, lists.GetDMEClinicians(officeId, "%Title% %LastName%, %FirstName%").Select(i => i.DataValue));
             List<GenericListItem> byRole = lists.GetDMEClinicians("%FirstName% %LastName%").ToList();
             Assert.Contains(byRole, i => i.DataID == clinician.Id && i.DataValue == clinician.FirstName + " " + clinician.LastName);
-            Assert.DoesNotContain(byRole, i => i.DataID == deleted.Id);
+            Assert.DoesNotContain(byRole, i => i.DataID == deleted.Id || i.DataID == otherClinician.Id);
         }
 
         [Fact]

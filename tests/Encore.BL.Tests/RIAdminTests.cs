@@ -238,6 +238,12 @@ namespace Encore.BL.Tests
             Assert.All(agreements, a => Assert.Equal(company.Id, a.CompanyId));
             Assert.Equal("Boss", agreements.Single(a => a.IsResupply).AuthorizedLastName);
             Assert.Equal(adminUsername, agreements.Single(a => a.AgreementText == "company licence text").UserName);
+
+            string twice = Unique("twice");
+            List<UserPersonProfile> clash = new List<UserPersonProfile> { new UserPersonProfile { Username = twice, WhoAmI = new EncoreUser() }, new UserPersonProfile { Username = twice, WhoAmI = new EncoreUser() } };
+            EncoreSystemException failure = Assert.Throws<EncoreSystemException>(() => facade.CreateReferralAccount(new Company { Name = Unique("Clash ") }, clash, out adminUsername, out adminPassword, 1033));
+            Assert.StartsWith("Could not create referral account: The user name " + twice + " is taken.", failure.Message);
+            Assert.IsType<ArgumentException>(failure.InnerException);
         }
 
         [Fact]

@@ -286,13 +286,13 @@ namespace Encore.BL.Tests
         }
 
         [Fact]
-        public void MyDayTree_DMEOfficeAdmin_GetsRecentNodesAndTheDevicesNodeTwice()
+        public void MyDayTree_DMEOfficeAdmin_GetsRecentNodesAndOneDevicesNode()
         {
             EncoreIdentity me = SignInToNewCompany();
 
             IList<MyDayNavDataItem> tree = Tree(me);
 
-            Assert.Equal(new[] { MyDayNavItemType.MYDAY, MyDayNavItemType.DEVICES_OFFICE, MyDayNavItemType.RECENT_RESPONSE, MyDayNavItemType.RECENT_ALERT, MyDayNavItemType.RECENT_NOTIFICATION, MyDayNavItemType.DEVICES_OFFICE },
+            Assert.Equal(new[] { MyDayNavItemType.MYDAY, MyDayNavItemType.DEVICES_OFFICE, MyDayNavItemType.RECENT_RESPONSE, MyDayNavItemType.RECENT_ALERT, MyDayNavItemType.RECENT_NOTIFICATION },
                 Types(tree));
             Assert.Equal(new[] { MyDayNavItemType.RECENT_RESPONSE, MyDayNavItemType.RECENT_ALERT, MyDayNavItemType.RECENT_NOTIFICATION }, Types(tree[0].Children));
         }

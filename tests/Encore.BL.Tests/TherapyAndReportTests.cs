@@ -366,6 +366,7 @@ namespace Encore.BL.Tests
             Assert.Equal(38, fields.Length);
             Assert.Equal(new[] { "\"Doe\"", "\"Jane\"", "\"\"", nhs ? "\"943 476 5919\"" : "\"9434765919\"", "\"\"", "\"02/03/2022\"" }, fields.Take(6));
             Assert.Equal("\"Leeds\"", fields[8]);
+            Assert.Equal("\"Lee, Ann\"", fields[24]);
             Assert.Equal("\"" + R("DemoReportCol_Active") + "\"", fields[35]);
             Assert.Equal("\"\"", fields[36]);
             Assert.Equal("\"PhoneIn\"", fields[37]);

@@ -15,6 +15,7 @@ using Encore.Exception;
 using Encore.DataContainers;
 using Encore.DataContainers.Entity;
 using Encore.DataContainers.Security;
+using Encore.Utilities;
 
 namespace Encore.BL
 {
@@ -410,14 +411,13 @@ namespace Encore.BL
                     fullDemographicDetails.PatientID = LocalizationFormatUtilities.FormatNHSNumber(fullDemographicDetails.PatientID, false);
                 }
 
-                // Every field is wrapped in double quotes, but embedded quotes are not doubled
-                // here as FormatCsvDataItem does, so a value that contains a quote will break the
-                // field boundary.
+                // Every field is wrapped in double quotes, with embedded quotes doubled as
+                // FormatCsvDataItem does.
                 demo = string.Format("\"{0}\"{4}\"{1}\"{4}\"{2}\"{4}\"{3}\"{4}",
-                    fullDemographicDetails.LastName,
-                    fullDemographicDetails.FirstName,
-                    fullDemographicDetails.MiddleName,
-                    fullDemographicDetails.PatientID,
+                    Utility.EscapeCsvQuotes(fullDemographicDetails.LastName),
+                    Utility.EscapeCsvQuotes(fullDemographicDetails.FirstName),
+                    Utility.EscapeCsvQuotes(fullDemographicDetails.MiddleName),
+                    Utility.EscapeCsvQuotes(fullDemographicDetails.PatientID),
                     sep);
 
                 demo += "\"";
@@ -439,30 +439,30 @@ namespace Encore.BL
                 // The arguments must stay in the same order as the headings in capsHeaderString;
                 // {24} is the separator and it follows every field, including the last one.
                 demo += string.Format("\"{0}\"{24}\"{1}\"{24}\"{2}\"{24}\"{3}\"{24}\"{4}\"{24}\"{5}\"{24}\"{6}\"{24}\"{7}\"{24}\"{8}\"{24}\"{9}\"{24}\"{10}\"{24}\"{11}\"{24}\"{12}\"{24}\"{13}\"{24}\"{14}\"{24}\"{15}\"{24}\"{16}\"{24}\"{17}\"{24}\"{18}\"{24}\"{19}\"{24}\"{20}\"{24}\"{21}\"{24}\"{22}\"{24}\"{23}\"{24}",
-                      fullDemographicDetails.Address1
-                    , fullDemographicDetails.Address2
-                    , fullDemographicDetails.City
-                    , fullDemographicDetails.State
-                    , fullDemographicDetails.PostalCode
-                    , fullDemographicDetails.Country
-                    , fullDemographicDetails.HomePhone
-                    , fullDemographicDetails.WorkPhone
-                    , fullDemographicDetails.AlternatePhone
-                    , fullDemographicDetails.Fax
-                    , fullDemographicDetails.Email
-                    , fullDemographicDetails.BestContactTime
-                    , fullDemographicDetails.PatientReference
-                    , fullDemographicDetails.PrimaryInsuranceProvider
-                    , fullDemographicDetails.PrimaryInsurancePlan
-                    , fullDemographicDetails.SecondaryInsuranceProvider
-                    , fullDemographicDetails.SecondaryInsurancePlan
-                    , fullDemographicDetails.DMEOffice
-                    , GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, fullDemographicDetails.DMEClinicianLastName, fullDemographicDetails.DMEClinicianFirstName, fullDemographicDetails.DMEClinicianTitle)
-                    , GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, fullDemographicDetails.PCPLastName, fullDemographicDetails.PCPFirstName, fullDemographicDetails.PCPTitle)
-                    , GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, fullDemographicDetails.SleepPhysicianLastName, fullDemographicDetails.SleepPhysicianFirstName, fullDemographicDetails.SleepPhysicianTitle)
-                    , fullDemographicDetails.SleepLabName
-                    , fullDemographicDetails.TherapyMode
-                    , fullDemographicDetails.TherapyDevice, sep);
+                      Utility.EscapeCsvQuotes(fullDemographicDetails.Address1)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.Address2)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.City)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.State)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.PostalCode)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.Country)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.HomePhone)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.WorkPhone)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.AlternatePhone)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.Fax)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.Email)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.BestContactTime)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.PatientReference)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.PrimaryInsuranceProvider)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.PrimaryInsurancePlan)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.SecondaryInsuranceProvider)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.SecondaryInsurancePlan)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.DMEOffice)
+                    , Utility.EscapeCsvQuotes(GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, fullDemographicDetails.DMEClinicianLastName, fullDemographicDetails.DMEClinicianFirstName, fullDemographicDetails.DMEClinicianTitle))
+                    , Utility.EscapeCsvQuotes(GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, fullDemographicDetails.PCPLastName, fullDemographicDetails.PCPFirstName, fullDemographicDetails.PCPTitle))
+                    , Utility.EscapeCsvQuotes(GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, fullDemographicDetails.SleepPhysicianLastName, fullDemographicDetails.SleepPhysicianFirstName, fullDemographicDetails.SleepPhysicianTitle))
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.SleepLabName)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.TherapyMode)
+                    , Utility.EscapeCsvQuotes(fullDemographicDetails.TherapyDevice), sep);
 
                 demo += "\"";
 
@@ -471,7 +471,7 @@ namespace Encore.BL
 
                 demo = demo + "\"" + sep;
 
-                demo = demo + "\"" + fullDemographicDetails.Mask + "\"" + sep;
+                demo = demo + "\"" + Utility.EscapeCsvQuotes(fullDemographicDetails.Mask) + "\"" + sep;
 
                 demo += "\"";
 
@@ -480,7 +480,7 @@ namespace Encore.BL
 
                 demo = demo + "\"" + sep;
 
-                demo = demo + "\"" + fullDemographicDetails.Humidifier + "\"" + sep;
+                demo = demo + "\"" + Utility.EscapeCsvQuotes(fullDemographicDetails.Humidifier) + "\"" + sep;
 
                 demo += "\"";
 
@@ -615,10 +615,10 @@ namespace Encore.BL
                     PatientId = LocalizationFormatUtilities.FormatNHSNumber(fullDispensingDetails.PatientID, false);
                 }
                 dispensing = string.Format("\"{0}\"{4}\"{1}\"{4}\"{2}\"{4}\"{3}\"{4}",
-                    fullDispensingDetails.LastName,
-                    fullDispensingDetails.FirstName,
-                    fullDispensingDetails.MiddleName,
-                    PatientId,
+                    Utility.EscapeCsvQuotes(fullDispensingDetails.LastName),
+                    Utility.EscapeCsvQuotes(fullDispensingDetails.FirstName),
+                    Utility.EscapeCsvQuotes(fullDispensingDetails.MiddleName),
+                    Utility.EscapeCsvQuotes(PatientId),
                     sep);
 
                 if (fullDispensingDetails.PatientStatus == true)
@@ -634,12 +634,12 @@ namespace Encore.BL
                 dispensing = dispensing + "\"" + sep;
 
                 dispensing += string.Format("\"{0}\"{7}\"{1}\"{7}\"{2}\"{7}\"{3}\"{7}\"{4}\"{7}\"{5}\"{7}\"{6}\"{7}",
-                    fullDispensingDetails.PatientReference
-                   , fullDispensingDetails.PrimaryInsuranceProvider
-                   , fullDispensingDetails.SleepLab
-                   , GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, fullDispensingDetails.PCPLastName, fullDispensingDetails.PCPFirstName, fullDispensingDetails.PCPTitle)
-                   , fullDispensingDetails.DMEOffice
-                   , GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, fullDispensingDetails.DMEClinicianLastName, fullDispensingDetails.DMEClinicianFirstName, fullDispensingDetails.DMEClinicianTitle)
+                    Utility.EscapeCsvQuotes(fullDispensingDetails.PatientReference)
+                   , Utility.EscapeCsvQuotes(fullDispensingDetails.PrimaryInsuranceProvider)
+                   , Utility.EscapeCsvQuotes(fullDispensingDetails.SleepLab)
+                   , Utility.EscapeCsvQuotes(GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, fullDispensingDetails.PCPLastName, fullDispensingDetails.PCPFirstName, fullDispensingDetails.PCPTitle))
+                   , Utility.EscapeCsvQuotes(fullDispensingDetails.DMEOffice)
+                   , Utility.EscapeCsvQuotes(GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, fullDispensingDetails.DMEClinicianLastName, fullDispensingDetails.DMEClinicianFirstName, fullDispensingDetails.DMEClinicianTitle))
                    , Encore.BL.Properties.Resources.ResourceManager.GetString(fullDispensingDetails.RxType)
                    , sep);
 
@@ -650,7 +650,7 @@ namespace Encore.BL
 
                 dispensing = dispensing + "\"" + sep;
 
-                dispensing += string.Format("\"{0}\"{3}\"{1}\"{3}\"{2}\"{3}", fullDispensingDetails.SerialNumber, fullDispensingDetails.TherapyDevice, fullDispensingDetails.TherapyMode, sep);
+                dispensing += string.Format("\"{0}\"{3}\"{1}\"{3}\"{2}\"{3}", Utility.EscapeCsvQuotes(fullDispensingDetails.SerialNumber), Utility.EscapeCsvQuotes(fullDispensingDetails.TherapyDevice), Utility.EscapeCsvQuotes(fullDispensingDetails.TherapyMode), sep);
 
                 if (fullDispensingDetails.PatientonModem == true)
                     dispensing = dispensing + "\"" + Encore.BL.Properties.Resources.Yes + "\"";
@@ -661,11 +661,11 @@ namespace Encore.BL
 
                 // The Accessory field has no trailing separator, so the closing quote is added
                 // separately below, while the header line ends with one extra separator.
-                dispensing += string.Format("\"{0}\"{5}\"{1}\"{5}\"{2}\"{5}\"{3}\"{5}\"{4}", fullDispensingDetails.EncoreID
-                                    , fullDispensingDetails.Mask
-                                    , fullDispensingDetails.MastComment
-                                    , fullDispensingDetails.Humidifier
-                                    , fullDispensingDetails.Accessory
+                dispensing += string.Format("\"{0}\"{5}\"{1}\"{5}\"{2}\"{5}\"{3}\"{5}\"{4}", Utility.EscapeCsvQuotes(fullDispensingDetails.EncoreID)
+                                    , Utility.EscapeCsvQuotes(fullDispensingDetails.Mask)
+                                    , Utility.EscapeCsvQuotes(fullDispensingDetails.MastComment)
+                                    , Utility.EscapeCsvQuotes(fullDispensingDetails.Humidifier)
+                                    , Utility.EscapeCsvQuotes(fullDispensingDetails.Accessory)
 
                                     , sep);
                 dispensing += "\"\n";
@@ -807,14 +807,14 @@ namespace Encore.BL
             foreach (Encore.DataContainers.People.UserManagementDetails userDetails in companyUserList)
             {
                 user = string.Empty;
-                user = "\"" + userDetails.UserName + "\"" + sep;
-                user = user + "\"" + userDetails.FirstName + "\"" + sep;
-                user = user + "\"" + userDetails.LastName + "\"" + sep;
-                user = user + "\"" + userDetails.OfficeName + "\"" + sep;
-                user = user + "\"" + userDetails.Status + "\"" + sep;
+                user = "\"" + Utility.EscapeCsvQuotes(userDetails.UserName) + "\"" + sep;
+                user = user + "\"" + Utility.EscapeCsvQuotes(userDetails.FirstName) + "\"" + sep;
+                user = user + "\"" + Utility.EscapeCsvQuotes(userDetails.LastName) + "\"" + sep;
+                user = user + "\"" + Utility.EscapeCsvQuotes(userDetails.OfficeName) + "\"" + sep;
+                user = user + "\"" + Utility.EscapeCsvQuotes(userDetails.Status) + "\"" + sep;
                 user = user + "\"" + userDetails.Active + "\"" + sep;
-                user = user + "\"" + userDetails.UserAccessFilter + "\"" + sep;
-                user = user + "\"" + userDetails.Description + "\"" + sep;
+                user = user + "\"" + Utility.EscapeCsvQuotes(userDetails.UserAccessFilter) + "\"" + sep;
+                user = user + "\"" + Utility.EscapeCsvQuotes(userDetails.Description) + "\"" + sep;
                 user = user + "\"" + userDetails.AssignedPatients + "\"" + sep;
                 // LastLogIn goes out using the culture's full date-and-time format, not the short
                 // date used elsewhere; MinValue means never logged in and gives an empty field.
@@ -822,7 +822,7 @@ namespace Encore.BL
                     user = user + "\"" + userDetails.LastLogIn + "\"" + sep;
                 else
                     user = user + "\"\"" + sep;
-                user = user + "\"" + userDetails.ExternalID + "\"" + sep;
+                user = user + "\"" + Utility.EscapeCsvQuotes(userDetails.ExternalID) + "\"" + sep;
                 // Each row ends with a trailing separator, which matches the trailing separator in
                 // the header line.
                 user += Environment.NewLine;
@@ -917,10 +917,10 @@ namespace Encore.BL
                 }
 
                 medicare = string.Format("\"{0}\"{4}\"{1}\"{4}\"{2}\"{4}\"{3}\"{4}",
-                    demographicDetails.LastName,
-                    demographicDetails.FirstName,
-                    demographicDetails.MiddleName,
-                    demographicDetails.PatientID,
+                    Utility.EscapeCsvQuotes(demographicDetails.LastName),
+                    Utility.EscapeCsvQuotes(demographicDetails.FirstName),
+                    Utility.EscapeCsvQuotes(demographicDetails.MiddleName),
+                    Utility.EscapeCsvQuotes(demographicDetails.PatientID),
                     sep);
 
                 medicare += "\"";
@@ -931,16 +931,16 @@ namespace Encore.BL
                 medicare = medicare + "\"" + sep;
 
                 medicare += string.Format("\"{0}\"{10}\"{1}\"{10}\"{2}\"{10}\"{3}\"{10}\"{4}\"{10}\"{5}\"{10}\"{6}\"{10}\"{7}\"{10}\"{8}\"{10}\"{9}\"{10}",
-                      demographicDetails.PatientReference
-                    , demographicDetails.PrimaryInsuranceProvider
-                    , demographicDetails.PrimaryInsurancePlan
-                    , demographicDetails.SecondaryInsuranceProvider
-                    , demographicDetails.SecondaryInsurancePlan
-                    , demographicDetails.DMEOffice
-                    , GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, demographicDetails.DMEClinicianLastName, demographicDetails.DMEClinicianFirstName, demographicDetails.DMEClinicianTitle)
-                    , GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, demographicDetails.PCPLastName, demographicDetails.PCPFirstName, demographicDetails.PCPTitle)
-                    , GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, demographicDetails.SleepPhysicianLastName, demographicDetails.SleepPhysicianFirstName, demographicDetails.SleepPhysicianTitle)
-                    , demographicDetails.SleepLabName
+                      Utility.EscapeCsvQuotes(demographicDetails.PatientReference)
+                    , Utility.EscapeCsvQuotes(demographicDetails.PrimaryInsuranceProvider)
+                    , Utility.EscapeCsvQuotes(demographicDetails.PrimaryInsurancePlan)
+                    , Utility.EscapeCsvQuotes(demographicDetails.SecondaryInsuranceProvider)
+                    , Utility.EscapeCsvQuotes(demographicDetails.SecondaryInsurancePlan)
+                    , Utility.EscapeCsvQuotes(demographicDetails.DMEOffice)
+                    , Utility.EscapeCsvQuotes(GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, demographicDetails.DMEClinicianLastName, demographicDetails.DMEClinicianFirstName, demographicDetails.DMEClinicianTitle))
+                    , Utility.EscapeCsvQuotes(GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, demographicDetails.PCPLastName, demographicDetails.PCPFirstName, demographicDetails.PCPTitle))
+                    , Utility.EscapeCsvQuotes(GetFullName(Encore.BL.Properties.Resources.FullNameTemplate, demographicDetails.SleepPhysicianLastName, demographicDetails.SleepPhysicianFirstName, demographicDetails.SleepPhysicianTitle))
+                    , Utility.EscapeCsvQuotes(demographicDetails.SleepLabName)
                     , sep);
 
                 medicare += "\"";
@@ -950,7 +950,7 @@ namespace Encore.BL
 
                 medicare = medicare + "\"" + sep;
 
-                medicare = medicare + "\"" + demographicDetails.Mask + "\"" + sep;
+                medicare = medicare + "\"" + Utility.EscapeCsvQuotes(demographicDetails.Mask) + "\"" + sep;
 
                 medicare += "\"";
 
@@ -959,7 +959,7 @@ namespace Encore.BL
 
                 medicare = medicare + "\"" + sep;
 
-                medicare = medicare + "\"" + demographicDetails.Humidifier + "\"" + sep;
+                medicare = medicare + "\"" + Utility.EscapeCsvQuotes(demographicDetails.Humidifier) + "\"" + sep;
 
                 medicare += "\"";
 
@@ -1101,16 +1101,16 @@ namespace Encore.BL
                 {
                     vic90Data = string.Empty;
                     vic90Data = string.Format("\"{0}\"{14}\"{1}\"{14}\"{2}\"{14}\"{3}\"{14}\"{4}\"{14}\"{5}\"{14}\"{6}\"{14}\"{7}\"{14}\"{8}\"{14}\"{9}\"{14}\"{10}\"{14}\"{11}\"{14}\"{12}\"{14}\"{13}\"{14}",
-                        vic90Details.PatientLastName,
-                        vic90Details.PatientFirstName,
-                        vic90Details.PatientMiddleName,
-                        vic90Details.PatientID,
-                        vic90Details.PatientOffice,
+                        Utility.EscapeCsvQuotes(vic90Details.PatientLastName),
+                        Utility.EscapeCsvQuotes(vic90Details.PatientFirstName),
+                        Utility.EscapeCsvQuotes(vic90Details.PatientMiddleName),
+                        Utility.EscapeCsvQuotes(vic90Details.PatientID),
+                        Utility.EscapeCsvQuotes(vic90Details.PatientOffice),
                         vic90Details.PatientSetupDate.ToShortDateString(),
                         vic90Details.InteractionDate.ToShortDateString(),
-                        vic90Details.PrimaryInsuranceProvider,
-                        vic90Details.PrimaryInsurancePlanName,
-                        vic90Details.BenefitManagerID,
+                        Utility.EscapeCsvQuotes(vic90Details.PrimaryInsuranceProvider),
+                        Utility.EscapeCsvQuotes(vic90Details.PrimaryInsurancePlanName),
+                        Utility.EscapeCsvQuotes(vic90Details.BenefitManagerID),
                         vic90Details.VIC90Code.Insert(11, ".").Insert(7, ".").Insert(3, "."),
                         vic90Details.StartDate.ToShortDateString(),
                         vic90Details.EndDate.ToShortDateString(),

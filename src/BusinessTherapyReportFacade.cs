@@ -125,8 +125,7 @@ namespace Encore.BL
             OfficeFacade.Factory().GetTzOffsetByUser(Thread.CurrentPrincipal.Identity.Name);
             foreach (CNAMBillingReportData iterator in cnamBillingData)
             {
-                // Values are wrapped in quotes but embedded quotes are not doubled, so a value
-                // containing a quote character changes how that row is split.
+                // Values are wrapped in quotes, with embedded quotes doubled.
                 string recordString = string.Format(
                     "\"{0}\"" + listSeparator + //CompanyName
                     "\"{1}\"" + listSeparator + //Serial #
@@ -151,18 +150,18 @@ namespace Encore.BL
                     "\"{20}\"" + //ModelNumber
                     "{21}" +
                     "\n",
-                    iterator.CompanyName,
-                    iterator.DeviceSerialNumber,
-                    iterator.ModemEncoreID,
-                    iterator.HomecareProviderID,
-                    iterator.PatientLastName,
-                    iterator.PatientFirstName,
+                    Utility.EscapeCsvQuotes(iterator.CompanyName),
+                    Utility.EscapeCsvQuotes(iterator.DeviceSerialNumber),
+                    Utility.EscapeCsvQuotes(iterator.ModemEncoreID),
+                    Utility.EscapeCsvQuotes(iterator.HomecareProviderID),
+                    Utility.EscapeCsvQuotes(iterator.PatientLastName),
+                    Utility.EscapeCsvQuotes(iterator.PatientFirstName),
                     FormatDateTime(iterator.PatientDateOfBirth),
-                    iterator.PayerCode,
-                    iterator.PatientPayerID,
-                    iterator.Other1,
-                    iterator.Other2,
-                    iterator.Other3,
+                    Utility.EscapeCsvQuotes(iterator.PayerCode),
+                    Utility.EscapeCsvQuotes(iterator.PatientPayerID),
+                    Utility.EscapeCsvQuotes(iterator.Other1),
+                    Utility.EscapeCsvQuotes(iterator.Other2),
+                    Utility.EscapeCsvQuotes(iterator.Other3),
                     FormatDateTime(iterator.SetupDate),
                     FormatDateTime(iterator.BillingStartDate),
                     FormatDateTime(iterator.CycleStartDate),
@@ -170,8 +169,8 @@ namespace Encore.BL
                     iterator.TotalUsage,
                     iterator.DaysMeetingUsageThreshold,
                     (iterator.Compliant) ? Properties.Resources.Yes : Properties.Resources.No,
-                    iterator.ReimbursementCode,
-                    iterator.ModelNumber,
+                    Utility.EscapeCsvQuotes(iterator.ReimbursementCode),
+                    Utility.EscapeCsvQuotes(iterator.ModelNumber),
                     listSeparator
                     );
                 // Each record is encoded and appended on its own, so an empty data list yields a

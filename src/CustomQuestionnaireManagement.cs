@@ -26,15 +26,17 @@ namespace Encore.BL
         {
             try
             {
-                // The null check sits outside the lock and is not repeated inside it, so
-                // concurrent first calls may each create an instance; the last one assigned is
-                // kept.
+                // The null check is repeated inside the lock, so concurrent first calls create
+                // one instance.
                 if (_cqm == null)
                 {
                     lock (_singletonLock)
                     {
-                        ICustomQuestionnaireDataAccess cqda = (ICustomQuestionnaireDataAccess)DIContext.GetObject("CustomQuestionnaireDataAccess");
-                        _cqm = new CustomQuestionnaireManagement(cqda);
+                        if (_cqm == null)
+                        {
+                            ICustomQuestionnaireDataAccess cqda = (ICustomQuestionnaireDataAccess)DIContext.GetObject("CustomQuestionnaireDataAccess");
+                            _cqm = new CustomQuestionnaireManagement(cqda);
+                        }
                     }
                 }
             }

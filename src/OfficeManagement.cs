@@ -220,10 +220,14 @@ namespace Encore.BL
                     results = this._officeDetailV.Validate( officeDetail );
                     if ( results.IsValid )
                     {
-                        // If validation fails, officeId stays 0 and the loop below stamps 0 onto
-                        // the office-level settings. The throw further down then rolls the
-                        // transaction back before anything is committed.
                         officeId = this._ioda.AddOffice( officeDetail );
+                    }
+                    else
+                    {
+                        // Nothing has been written yet: end the transaction and hand back the
+                        // validation results, as the name and external ID checks do.
+                        transaction.RollbackTransaction();
+                        return results;
                     }
 
                     // Set up settings with the proper entity ID for the office settings
@@ -242,9 +246,9 @@ namespace Encore.BL
                     mockResults = facade.SaveEntitySettings( officeSettings );
                     results.AddAllResults( mockResults );
 
-                    // Throws when either the office details or the saved settings failed, so the
-                    // catch below rolls back the inserted office row and any settings already
-                    // written. Callers see an exception here rather than the returned results.
+                    // Throws when the saved settings failed, so the catch below rolls back the
+                    // inserted office row and any settings already written. Callers see an
+                    // exception here rather than the returned results.
                     if ( !( mockResults.IsValid ) || ( !( results.IsValid ) ) )
                     {
                         EncoreNetException encoreNetException = new EncoreNetException( "The office details and/or organization settings did not pass validation when adding a new DME office", MethodBase.GetCurrentMethod().DeclaringType );

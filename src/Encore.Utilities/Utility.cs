@@ -9,7 +9,7 @@ namespace Encore.Utilities
 {
     /// <summary>
     /// Helpers shared by the business layer: images, therapy days, SQL date ranges, enum and
-    /// exception text, GUID parsing.
+    /// exception text, GUID parsing, CSV quoting.
     /// </summary>
     public static class Utility
     {
@@ -103,6 +103,12 @@ namespace Encore.Utilities
         {
             Guid guid;
             return Guid.TryParse(text, out guid) ? guid : Guid.Empty;
+        }
+
+        /// <summary>The text with each double quote doubled, for a quoted CSV field; null stays null.</summary>
+        public static string EscapeCsvQuotes(string text)
+        {
+            return text == null ? null : text.Replace("\"", "\"\"");
         }
 
         private static byte[] ToPng(Image image)

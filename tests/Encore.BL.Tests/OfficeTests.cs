@@ -195,7 +195,7 @@ namespace Encore.BL.Tests
         }
 
         [Fact]
-        public void AddDMEOfficeChecksNameThenExternalIdAndRollsBackOnBadSettings()
+        public void AddDMEOfficeChecksNameThenExternalIdThenDetailsAndRollsBackOnBadSettings()
         {
             Company company = NewCompany();
             SignIn(company, 0);
@@ -207,6 +207,7 @@ namespace Encore.BL.Tests
 
             Assert.Equal(new[] { "errOfficeNameExists" }, management.AddDMEOffice(Detail(company, name, externalId), new EntitySettings(), new byte[0], out officeId).Select(r => r.Key));
             Assert.Equal(new[] { "errOfficeExternalIDExists" }, management.AddDMEOffice(Detail(company, Unique("DME"), externalId), new EntitySettings(), new byte[0], out officeId).Select(r => r.Key));
+            Assert.Equal(new[] { "OfficeDetailVR_OfficeNameRequired" }, management.AddDMEOffice(Detail(company, " "), new EntitySettings(), new byte[0], out officeId).Select(r => r.Key));
 
             EntitySettings bad = new EntitySettings();
             bad.Add(new EntitySetting(null, EntityHierarchyLevel.Office, 0, "x"));

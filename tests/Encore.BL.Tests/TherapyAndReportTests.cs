@@ -474,11 +474,11 @@ namespace Encore.BL.Tests
         }
 
         [Fact]
-        public void CNAMBillingCsv_HeaderRowsYesNoAndEmptyUnsetDates()
+        public void CNAMBillingCsv_HeaderRowsQuotesDoubledYesNoAndEmptyUnsetDates()
         {
             EncoreIdentity other = SignInToNewCompany();
             EncoreIdentity identity = SignInToNewCompany();
-            Row(Db.CNAMBillingRows, identity.CompanyId, new CNAMBillingReportData { CompanyName = "Co", PatientLastName = "Doe", PatientDateOfBirth = new DateTime(1960, 5, 6), SetupDate = DateTime.MinValue, TotalUsage = 120.5, DaysMeetingUsageThreshold = 25, Compliant = true, ModelNumber = "M1" });
+            Row(Db.CNAMBillingRows, identity.CompanyId, new CNAMBillingReportData { CompanyName = "Co", PatientLastName = "Doe", PatientFirstName = "Jo \"JJ\"", PatientDateOfBirth = new DateTime(1960, 5, 6), SetupDate = DateTime.MinValue, TotalUsage = 120.5, DaysMeetingUsageThreshold = 25, Compliant = true, ModelNumber = "M1" });
             Row(Db.CNAMBillingRows, identity.CompanyId, new CNAMBillingReportData { PatientLastName = "Eve", Compliant = false });
             Row(Db.CNAMBillingRows, other.CompanyId, new CNAMBillingReportData { PatientLastName = "Other" });
 
@@ -488,7 +488,7 @@ namespace Encore.BL.Tests
             Assert.StartsWith("\"" + R("CNAMBillingCol_CompanyName") + "\";\"" + R("CNAMBillingCol_DeviceSerialNumber") + "\";", lines[0]);
             string[] doe = lines[1].Split(';');
             Assert.Equal(22, doe.Length);
-            Assert.Equal(new[] { "\"Doe\"", "\"\"", "\"05/06/1960\"" }, doe.Skip(4).Take(3));
+            Assert.Equal(new[] { "\"Doe\"", "\"Jo \"\"JJ\"\"\"", "\"05/06/1960\"" }, doe.Skip(4).Take(3));
             Assert.Equal("\"\"", doe[12]);
             Assert.Equal(new[] { "\"120.5\"", "\"25\"", "\"" + R("Yes") + "\"" }, doe.Skip(16).Take(3));
             Assert.Equal("\"M1\"", doe[20]);

@@ -88,28 +88,28 @@ namespace Encore.BL
 		}
 
 		/// <summary>
-		/// Factory method for creating SapInterfaceFacade object
+		/// Factory method for creating RIAdminFacade object
 		/// </summary>
 		/// <returns></returns>
 		public static RIAdminFacade Factory()
 		{
 			// Any failure while resolving the dependencies surfaces as a DataAccessException, so
 			// callers never get a half-built facade.
-			RIAdminFacade sapFacadeState = null;
+			RIAdminFacade facade = null;
 			try
 			{
 				IRIAdminDataAccess ada = (IRIAdminDataAccess)DIContext.GetObject("RIAdminDataAccess");
 				FormsSecurityFacade sf = FormsSecurityFacade.Factory();
 				UserFacade uf = UserFacade.Factory();
 
-				sapFacadeState = new RIAdminFacade(ada, sf, uf);
+				facade = new RIAdminFacade(ada, sf, uf);
 			}
 			catch (System.Exception e)
 			{
 				throw new DataAccessException("RIAdminFacade::Factory could not create RIAdminFacade", e);
 			}
 
-			return sapFacadeState;
+			return facade;
 		}
 
 		/// <summary>
@@ -164,7 +164,7 @@ namespace Encore.BL
 			
 			// This runs outside the transaction, so a company created between this check and the
 			// insert is not caught here.
-			CompanyStatus companyStatus = (CompanyStatus)GetCompanyStatus(soldToCompanyID, shipToCompanyID);
+			CompanyStatus companyStatus = GetCompanyStatus(soldToCompanyID, shipToCompanyID);
 
 			switch (companyStatus)
 			{
@@ -285,7 +285,7 @@ namespace Encore.BL
 					return EncoreSAPIFError.ArgumentCsrID;
 				}
 
-				CompanyStatus companyStatus = (CompanyStatus)GetCompanyStatus(soldToCompanyID, shipToCompanyID);
+				CompanyStatus companyStatus = GetCompanyStatus(soldToCompanyID, shipToCompanyID);
 
 				switch (companyStatus)
 				{
@@ -416,7 +416,7 @@ namespace Encore.BL
 					return EncoreSAPIFError.ArgumentCsrID;
 				}
 
-				CompanyStatus companyStatus = (CompanyStatus)GetCompanyStatus(soldToCompanyID, shipToCompanyID);
+				CompanyStatus companyStatus = GetCompanyStatus(soldToCompanyID, shipToCompanyID);
 
 				switch (companyStatus)
 				{
@@ -535,7 +535,7 @@ namespace Encore.BL
 			}
 			catch (SystemException e)
 			{
-				throw new EncoreSystemException("Could not create referral account: " + e.Message.ToString(), e);
+				throw new EncoreSystemException("Could not create referral account: " + e.Message, e);
 			}
 		}
 		public void GetUniqueSoldToShipTo(Company company, string soldToSeed, string shipToSeed)

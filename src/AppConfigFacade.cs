@@ -832,11 +832,11 @@ namespace Encore.BL
         /// </summary>
         /// <param name="userName">Name of the user setting the values</param>
         /// <param name="entity">EncoreType for the User Defined Field - Physician/Sleep Lab</param>
-        /// <param name="personIDID">PHysician/Sleep Lab item ID for which the value has to be assigned.</param>
+        /// <param name="recordID">PHysician/Sleep Lab item ID for which the value has to be assigned.</param>
         /// <param name="keyguidValuePairs">GUID and the value for the User Defined Field.</param>
-        public void SetUserDefinedFieldValues(string userName, UserFieldDefinitionEntity entity, int personIDID, IDictionary<string, object> keyguidValuePairs)
+        public void SetUserDefinedFieldValues(string userName, UserFieldDefinitionEntity entity, int recordID, IDictionary<string, object> keyguidValuePairs)
         {
-            this.iacda.SetUserDefinedFieldValues(userName, entity, personIDID, keyguidValuePairs);
+            this.iacda.SetUserDefinedFieldValues(userName, entity, recordID, keyguidValuePairs);
         }
         #endregion User Defined Fields
 

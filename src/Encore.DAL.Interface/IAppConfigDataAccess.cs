@@ -90,7 +90,7 @@ namespace Encore.DAL.Interface
         bool ExternalIDExists(string externalID, int listTypeID, string userName);
         bool ExternalIDExists(string externalID, int listTypeID, int companyID);
         Guid GetListTypeGUIDByExternalID(int companyID, int listTypeID, string externalID, out int recordID);
-        void SetUserDefinedFieldValues(string userName, UserFieldDefinitionEntity entity, int personIDID, IDictionary<string, object> keyguidValuePairs);
+        void SetUserDefinedFieldValues(string userName, UserFieldDefinitionEntity entity, int recordID, IDictionary<string, object> keyguidValuePairs);
 
         EntitySettings GetEntitySettings(IEnumerable<SettingDefinition> settingDefinitionsToGet, EntityHierarchyLevel levelToGetSettingsUpTo, int entityIDToGetSettingsFor, bool getAntecedentValues);
         void ResetEntitySettings(IEnumerable<SettingDefinition> definitionsOfSettingsToReset, EntityHierarchyLevel levelOfEntityToResetSettingsFor, int entityIdToResetSettingsFor);

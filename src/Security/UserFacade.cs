@@ -16,11 +16,11 @@ namespace Encore.BL.Security
     {
         private const int MaxUsernameBaseLength = 40;
 
-        private IRIAdminDataAccess uda;
+        private IRIAdminDataAccess ada;
 
-        private UserFacade(IRIAdminDataAccess uda)
+        private UserFacade(IRIAdminDataAccess ada)
         {
-            this.uda = uda;
+            this.ada = ada;
         }
 
         public static UserFacade Factory()
@@ -37,24 +37,24 @@ namespace Encore.BL.Security
         /// <summary>The login and its person, or null for an unknown user name.</summary>
         public UserPersonProfile GetProfile(string username)
         {
-            return uda.GetUserProfile(username);
+            return ada.GetUserProfile(username);
         }
 
         /// <summary>The person of a user, or null for an unknown user id.</summary>
         public Person GetPersonByUserId(int userId)
         {
-            return uda.GetPersonByUserId(userId);
+            return ada.GetPersonByUserId(userId);
         }
 
         /// <summary>Users of the status who hold the role and belong to an office of the type.</summary>
         public IList<UserPersonProfile> GetUsersByRole(EncoreRoleType role, OfficeTypes officeType, UserStatus status)
         {
-            return uda.GetUsersByRole(role, officeType, status);
+            return ada.GetUsersByRole(role, officeType, status);
         }
 
         public bool UserExists(string username)
         {
-            return uda.UserExists(username);
+            return ada.UserExists(username);
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Encore.BL.Security
         {
             string candidate = username;
             int suffix = 0;
-            while (uda.UserExists(candidate))
+            while (ada.UserExists(candidate))
             {
                 suffix++;
                 candidate = username + suffix.ToString();

@@ -440,12 +440,12 @@ namespace Encore.DAL.SQLServer
             return version != null && version == GetCurrentDatabaseVersion();
         }
 
-        public void SetUserDefinedFieldValues(string userName, UserFieldDefinitionEntity entity, int personIDID, IDictionary<string, object> keyguidValuePairs)
+        public void SetUserDefinedFieldValues(string userName, UserFieldDefinitionEntity entity, int recordID, IDictionary<string, object> keyguidValuePairs)
         {
             foreach (KeyValuePair<string, object> pair in keyguidValuePairs)
             {
-                Db.UserDefinedFieldValues.RemoveAll(r => r.Entity == entity && r.RecordId == personIDID && Same(r.FieldGuid, pair.Key));
-                Db.UserDefinedFieldValues.Add(new Database.UserDefinedFieldValueRow { Entity = entity, RecordId = personIDID, FieldGuid = pair.Key, Value = pair.Value, SetBy = userName });
+                Db.UserDefinedFieldValues.RemoveAll(r => r.Entity == entity && r.RecordId == recordID && Same(r.FieldGuid, pair.Key));
+                Db.UserDefinedFieldValues.Add(new Database.UserDefinedFieldValueRow { Entity = entity, RecordId = recordID, FieldGuid = pair.Key, Value = pair.Value, SetBy = userName });
             }
         }
 

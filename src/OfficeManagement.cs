@@ -175,12 +175,12 @@ namespace Encore.BL
 		/// </summary>
 		/// <param name="officeDetail"></param>
 		/// <param name="officeId"></param>
-		/// <returns>Office Id</returns>
+		/// <returns>The validation results</returns>
 		public ValidationResults AddDMEOffice(OfficeDetail officeDetail, EntitySettings officeSettings, byte[] officeLogo, out int officeId)
 		{
 			officeId = 0;
 			ValidationResults results = new ValidationResults();
-			ValidationResults mockResults = new ValidationResults();
+			ValidationResults settingsResults = new ValidationResults();
 
             // defensive coding - exit if office name already exists          
             int tempOfficeId = this._ioda.GetOfficeIdByName(officeDetail.CompanyId, officeDetail.OfficeName);
@@ -231,25 +231,25 @@ namespace Encore.BL
                     }
 
                     // Set up settings with the proper entity ID for the office settings
-                    foreach ( EntitySetting process in officeSettings )
+                    foreach ( EntitySetting setting in officeSettings )
                     {
                         // Company-level settings keep their own entity ID. Only office-level rows
                         // are pointed at the newly inserted office.
-                        if ( process.Level == EntityHierarchyLevel.Office ) // only set the Office level entityId,(not company) //
+                        if ( setting.Level == EntityHierarchyLevel.Office ) // only set the Office level entityId,(not company) //
                         {
-                            process.SetEntityId( officeId );
+                            setting.SetEntityId( officeId );
                         }
                     }
 
                     // Now save the settings 
                     AppConfigFacade facade = AppConfigFacade.Factory();
-                    mockResults = facade.SaveEntitySettings( officeSettings );
-                    results.AddAllResults( mockResults );
+                    settingsResults = facade.SaveEntitySettings( officeSettings );
+                    results.AddAllResults( settingsResults );
 
                     // Throws when the saved settings failed, so the catch below rolls back the
                     // inserted office row and any settings already written. Callers see an
                     // exception here rather than the returned results.
-                    if ( !( mockResults.IsValid ) || ( !( results.IsValid ) ) )
+                    if ( !( settingsResults.IsValid ) || ( !( results.IsValid ) ) )
                     {
                         EncoreNetException encoreNetException = new EncoreNetException( "The office details and/or organization settings did not pass validation when adding a new DME office", MethodBase.GetCurrentMethod().DeclaringType );
                         throw encoreNetException;
@@ -280,7 +280,7 @@ namespace Encore.BL
 		/// </summary>
 		/// <param name="officeDetail"></param>
 		/// <param name="officeId"></param>
-		/// <returns>Office Id</returns>
+		/// <returns>The validation results</returns>
 		public ValidationResults AddOffice(OfficeDetail officeDetail, out int officeId)
 		{
 			officeId = 0;

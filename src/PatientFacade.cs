@@ -516,15 +516,15 @@ namespace Encore.BL
         public bool PatientExists(string govtID, out Patient patient)
         {
             //Get the principal object
-            string pertinentCompanyName = string.Empty;
-            // For an identity of another type, an empty company name is passed to the lookup.
+            string userName = string.Empty;
+            // For an identity of another type, an empty user name is passed to the lookup.
             EncoreIdentity identity = Thread.CurrentPrincipal.Identity as EncoreIdentity;
             if (identity != null)
             {
-                pertinentCompanyName = identity.Name;
+                userName = identity.Name;
             }
             //Call the actual DAL.
-            return ipda.PatientExists(govtID, pertinentCompanyName, out patient);
+            return ipda.PatientExists(govtID, userName, out patient);
         }
 
         /// <summary>
@@ -637,12 +637,12 @@ namespace Encore.BL
         /// <returns>Total number of unfilterd records</returns>
         public int GetPatientListCounts(PatientSearchType searchType, FilterType filterType, string filterValue)
         {
-            int page = 0;
+            int pageCount = 0;
             int recordCount = 0;
             // Page 1 with int.MaxValue rows per page puts every match on one page. The sort
-            // arguments then have no effect, and only recordCount is kept; the page value is
+            // arguments then have no effect, and only recordCount is kept; the page count is
             // discarded.
-            ipda.GetPatientList(searchType, filterType, filterValue, 1, int.MaxValue, "FullName", "Ascending", true, ref page, ref recordCount);
+            ipda.GetPatientList(searchType, filterType, filterValue, 1, int.MaxValue, "FullName", "Ascending", true, ref pageCount, ref recordCount);
             return recordCount;
         }
 
@@ -1189,9 +1189,9 @@ namespace Encore.BL
             // is null do both hour flags count, and then each null counts as false. For example,
             // IsInCPAPCheckMode = null, ContinuousTherapyHoursAchieved = true and
             // MinimumTherapyHoursAchieved = null give false.
-            bool noTherapyHoursReached = trialStatus.IsInCPAPCheckMode ??
-                                         ((trialStatus.ContinuousTherapyHoursAchieved ?? false) &&
-                                          (trialStatus.MinimumTherapyHoursAchieved ?? false)); 
+            bool therapyHoursReached = trialStatus.IsInCPAPCheckMode ??
+                                       ((trialStatus.ContinuousTherapyHoursAchieved ?? false) &&
+                                        (trialStatus.MinimumTherapyHoursAchieved ?? false)); 
 
             // Both day counts must be present, and the used days must have reached the issued
             // days. For example, 7 used of 7 issued passes this check, while 6 of 7 returns false.
@@ -1202,7 +1202,7 @@ namespace Encore.BL
             {
                 // With all trial days used, the patient is stuck only if the device still reports
                 // auto-trial mode and the hours condition above is not met.
-                return mbTrial && !noTherapyHoursReached;
+                return mbTrial && !therapyHoursReached;
             }
 
             return false;

@@ -126,10 +126,10 @@ namespace Encore.BL
 
         public void AddAccessoryPrescription(AccessoryPrescriptionData ap)
         {
-            IAccessoryPrescription none = (IAccessoryPrescription)DIContext.GetObject("AccessoryPrescription");
+            IAccessoryPrescription apno = (IAccessoryPrescription)DIContext.GetObject("AccessoryPrescription");
             // Data is set before Save, which persists the assigned container.
-            none.Data = ap;
-            none.Save();
+            apno.Data = ap;
+            apno.Save();
         }
 
 
@@ -153,9 +153,9 @@ namespace Encore.BL
         {
             IDeviceRxBO dpo = (IDeviceRxBO)DIContext.GetObject("DeviceRxBO");
             dpo.Data = dp;
-            bool ObAID, ObDMD;
+            bool added, deviceChanged;
             // Both out flags from Save are ignored here.
-            dpo.Save(out ObAID, out ObDMD);
+            dpo.Save(out added, out deviceChanged);
         }
 
 

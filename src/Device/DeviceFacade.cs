@@ -180,9 +180,9 @@ namespace Encore.BL.Device
         {
             int theHumidifierId = 0;
 
-            int humidifierId = Convert.ToInt32(ListTypes.Humidifier);
+            int listTypeID = Convert.ToInt32(ListTypes.Humidifier);
 
-            if (!ExternalIDExists(hum.ExternalId, humidifierId))
+            if (!ExternalIDExists(hum.ExternalId, listTypeID))
             {
                 theHumidifierId = idda.AddHumidifier(hum);
             }
@@ -213,9 +213,9 @@ namespace Encore.BL.Device
         {
             int theMaskId = 0;
 
-            int maskId = Convert.ToInt32(ListTypes.Masks);
+            int listTypeID = Convert.ToInt32(ListTypes.Masks);
 
-            if (!ExternalIDExists(mask.ExternalId, maskId))
+            if (!ExternalIDExists(mask.ExternalId, listTypeID))
             {
                 theMaskId = idda.AddMask(mask);
             }
@@ -248,9 +248,9 @@ namespace Encore.BL.Device
         {
             int theAccessoryId = 0;
 
-            int accessoryId = Convert.ToInt32(ListTypes.Accessories);
+            int listTypeID = Convert.ToInt32(ListTypes.Accessories);
 
-            if (!ExternalIDExists(acc.ExternalId, accessoryId))
+            if (!ExternalIDExists(acc.ExternalId, listTypeID))
             {
                 theAccessoryId = idda.AddAccessory(acc);
             }
@@ -343,14 +343,14 @@ namespace Encore.BL.Device
         /// </summary>
         public int AddHumidifier(EncoreListItem item)
         {
-            Humidifier accessory = new Humidifier();
-            accessory.Deleted = false;
-            accessory.Description = item.DataValue;
-            accessory.ID = item.DataID;
-            accessory.SortOrder = item.SortOrder;
-            accessory.ExternalId = item.ExternalId;
+            Humidifier humidifier = new Humidifier();
+            humidifier.Deleted = false;
+            humidifier.Description = item.DataValue;
+            humidifier.ID = item.DataID;
+            humidifier.SortOrder = item.SortOrder;
+            humidifier.ExternalId = item.ExternalId;
 
-            return AddHumidifier(accessory);
+            return AddHumidifier(humidifier);
         }
 
         /// <summary>
@@ -359,19 +359,19 @@ namespace Encore.BL.Device
         /// </summary>
         public int AddMask(EncoreListItem item)
         {
-            Mask accessory = new Mask();
-            accessory.Deleted = false;
-            accessory.Description = item.DataValue;
-            accessory.ID = item.DataID;
-            accessory.SortOrder = item.SortOrder;
-            accessory.ExternalId = item.ExternalId;
+            Mask mask = new Mask();
+            mask.Deleted = false;
+            mask.Description = item.DataValue;
+            mask.ID = item.DataID;
+            mask.SortOrder = item.SortOrder;
+            mask.ExternalId = item.ExternalId;
 
-            return AddMask(accessory);
+            return AddMask(mask);
         }
 
         /// <summary>
-        /// The duplicate check is scoped by the current user's name, so the same external ID may be
-        /// accepted for a different user's scope.
+        /// The duplicate check is scoped to the company of the current user's name, so the same
+        /// external ID may be accepted in another company.
         /// </summary>
         public bool ExternalIDExists(string externalID, int listTypeID)
         {

@@ -816,7 +816,7 @@ namespace Encore.BL
                 user = user + "\"" + Utility.EscapeCsvQuotes(userDetails.UserAccessFilter) + "\"" + sep;
                 user = user + "\"" + Utility.EscapeCsvQuotes(userDetails.Description) + "\"" + sep;
                 user = user + "\"" + userDetails.AssignedPatients + "\"" + sep;
-                // LastLogIn goes out using the culture's full date-and-time format, not the short
+                // LastLogIn goes out using the culture's general date-and-time format, not the short
                 // date used elsewhere; MinValue means never logged in and gives an empty field.
                 if (userDetails.LastLogIn != DateTime.MinValue)
                     user = user + "\"" + userDetails.LastLogIn + "\"" + sep;

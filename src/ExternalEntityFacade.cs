@@ -95,7 +95,7 @@ namespace Encore.BL
 
         /// <summary>
         /// Filters the wizard-completed results further to the listed company types; an empty type
-        /// list returns nothing, and a null list throws.
+        /// list returns nothing, and a null list throws once any company is found.
         /// </summary>
         public IList<CompanySearchResult> GetExternalCompanies(string searchText, IList<CompanyTypes> companyTypes)
         { 

@@ -55,8 +55,8 @@ namespace Encore.BL
         /// <summary>
         /// Constructs the ListFacade instance with the given data access object.
         /// </summary>
-        /// <param name="lda">An IListAccess instance for data access.</param>
-        /// <param name="uda">An IUserDataAccess instance for listing physicians.</param>
+        /// <param name="lda">An IListDataAccess instance for data access.</param>
+        /// <param name="uda">An IUserDataAccess instance for listing patient groups.</param>
         private ListFacade(IListDataAccess lda, IUserDataAccess uda)
         {
             this.lda = lda;
